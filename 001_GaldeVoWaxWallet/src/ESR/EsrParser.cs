@@ -1,0 +1,35 @@
+using System;
+using GaldeVo.WaxWallet.ESR.Dtos;
+using GaldeVo.WaxWallet.ESR.Models;
+using Newtonsoft.Json;
+
+namespace GaldeVo.WaxWallet.ESR
+{
+    using System.Runtime.CompilerServices;
+    using RestSharp;
+
+    public class EsrParser
+    {
+        private static RestClient _client;
+
+        public static RestClient Client => _client ?? (_client = new RestClient("http://192.168.1.179:7777"));
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static AlTransaction ParseEsr(string esr, string accountName, string permission)
+        {
+            var dynamic = new EsrReq {url = esr, account = accountName, permission = permission};
+            var request = new RestRequest("/api/v1/graphene/parse", Method.POST);
+            request.RequestFormat = DataFormat.Json;
+            request.AddJsonBody(dynamic);
+            string text = Client.Execute(request).Content;
+            dynamic response = JsonConvert.DeserializeObject<dynamic>(text);
+            var data = response.data;
+            if (data == "txid")
+            {
+                dynamic parsedEsr = JsonConvert.DeserializeObject<AlTransaction>(response.request.ToString());
+                return parsedEsr;
+            }
+            throw new InvalidOperationException("Signature not found " + esr + " " + accountName + " " + permission + " " + text);
+        }
+    }
+}

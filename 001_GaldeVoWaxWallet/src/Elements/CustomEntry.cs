@@ -1,0 +1,8 @@
+using Xamarin.Forms;
+
+namespace GaldeVo.WaxWallet.Elements
+{
+    public class CustomEntry : Entry
+    {
+    }
+}

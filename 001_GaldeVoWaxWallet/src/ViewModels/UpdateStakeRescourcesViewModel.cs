@@ -1,0 +1,347 @@
+namespace GaldeVo.WaxWallet.ViewModels
+{
+    using System;
+    using System.Globalization;
+    using System.Threading;
+    using System.Threading.Tasks;
+    using System.Windows.Input;
+    using GaldeVo.WaxWallet.Dependencies;
+    using GaldeVo.WaxWallet.Helpers;
+    using GaldeVo.WaxWallet.ViewModels.Core;
+    using GaldeVo.WaxWallet.Views;
+    using EosSharp.Core.Exceptions;
+    using Newtonsoft.Json;
+    using RendaNo.Wallet.EosSdk;
+    using Xamarin.Forms;
+
+    /// <summary>
+    /// Update stake rescources view model.
+    /// </summary>
+    public class UpdateStakeRescourcesViewModel : BaseViewModel
+    {
+        /// <summary>
+        /// Gets or sets the back command.
+        /// </summary>
+        /// <value>The back command.</value>
+        public ICommand BackCommand { get; set; }
+
+        /// <summary>
+        /// Gets or sets the update command.
+        /// </summary>
+        /// <value>The update command.</value>
+        public ICommand UpdateCommand { get; set; }
+
+        /// <summary>
+        /// Gets or sets the refresh command.
+        /// </summary>
+        /// <value>The refresh command.</value>
+        public ICommand RefreshCommand { get; set; }
+
+        private string _balance;
+        private decimal _cPU;
+        private decimal _network;
+        private decimal _oldCpu;
+        private decimal _oldNetwork;
+
+        /// <summary>
+        /// Gets or sets the CPU.
+        /// </summary>
+        /// <value>The CPU.</value>
+        public decimal CPU
+        {
+            get => _cPU;
+            set
+            {
+                _cPU = value;
+                RaisePropertyChanged(nameof(CPU));
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the network.
+        /// </summary>
+        /// <value>The network.</value>
+        public decimal Network
+        {
+            get => _network;
+            set
+            {
+                _network = value;
+                RaisePropertyChanged(nameof(Network));
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the balance.
+        /// </summary>
+        /// <value>The balance.</value>
+        public string Balance
+        {
+            get => _balance;
+            set
+            {
+                _balance = value;
+                RaisePropertyChanged(nameof(Balance));
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the translator.
+        /// </summary>
+        /// <value>The translator.</value>
+        public ITranslator Translator { get; set; }
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="UpdateStakeRescourcesViewModel"/> class.
+        /// </summary>
+        /// <param name="page">Page.</param>
+        public UpdateStakeRescourcesViewModel(Page page) : base (page)
+        {
+            RefreshCommand = new Command(async () => await RefreshAction());
+
+            BackCommand = new Command(() => BackAction());
+
+            UpdateCommand = new Command(async () => await UpdateAction());
+
+            Translator = DependencyService.Get<ITranslator>();
+        }
+
+        /// <summary>
+        /// Backs the action.
+        /// </summary>
+        private void BackAction()
+        {
+            Xamarin.Forms.Application.Current.MainPage.Navigation.PopModalAsync();
+        }
+
+        /// <summary>
+        /// Updates the action.
+        /// </summary>
+        /// <returns>The action.</returns>
+        private async Task UpdateAction()
+        {
+            try
+            {
+                // The update is computed as the difference from the amounts captured by the last
+                // refresh, so only the change is staked or unstaked. Example: 10.0000 staked for
+                // CPU, slider moved to 12.5000, so cpu is 2.5000 and a stake of 2.5000 is sent;
+                // moved to 7.0000 instead, cpu is -3.0000 and an unstake of 3.0000 is sent.
+                decimal cpu = CPU - _oldCpu;
+                decimal network = Network - _oldNetwork;
+
+                // Each sign combination maps to at most one stake and one unstake call, and a zero
+                // side is sent as 0.0 rather than skipped. When both differences are zero, a stake
+                // of 0.0 and 0.0 is still sent.
+                if (cpu >= 0 && network >= 0)
+                {
+                    Stake((double)cpu, (double)network);
+                }
+                else if (cpu >= 0 && network < 0)
+                {
+                    // The stake is skipped when its amount would be zero, so a pure unstake on
+                    // network does not also send an empty stake.
+                    if (cpu > 0)
+                    {
+                        Stake((double)cpu, 0.0);
+                    }
+                    // The stake runs before the unstake here, and in the next branch the unstake
+                    // runs first; each call blocks until its transaction finishes.
+                    Unstake(0.0, Math.Abs((double)network));
+                }
+                else if (cpu < 0 && network >= 0)
+                {
+                    Unstake(Math.Abs((double)cpu), 0.0);
+                    if (network > 0)
+                    {
+                        Stake(0.0, (double)network);
+                    }
+                }
+                else if (cpu < 0 && network < 0)
+                {
+                    Unstake(Math.Abs((double)cpu), Math.Abs((double)network));
+                }
+
+                // The toast and the page close run even if Stake or Unstake showed an error,
+                // because those methods catch their own exceptions and never rethrow.
+                Thread.Sleep(500);
+                Toast(Translator.Translate("STAKE_UPDATED"));
+                Application.Current.MainPage.Navigation.PopModalAsync();
+            } catch (Exception ex)
+            {
+                CrashLogger.Report(ex);
+            }
+        }
+
+        /// <summary>
+        /// Stake the specified newCpu and newNetwork.
+        /// </summary>
+        /// <param name="newCpu">New cpu.</param>
+        /// <param name="newNetwork">New network.</param>
+        private void Stake(double newCpu, double newNetwork)
+        {
+            // The work runs on a pool thread and Wait() blocks the caller until the transaction
+            // and any alert have finished. This keeps the stake ordered before a following
+            // unstake.
+            Task.Run(async () =>
+            {
+                try
+                {
+                    // The client is initialised with the current account key, API endpoint and
+                    // chain id before every transaction; if that fails, a configuration alert is
+                    // shown and nothing is sent.
+                    if (!EosClient.Init(App.CurrentAccount.PrivateKey, App.CurrentAPI, App.CurrentChainId))
+                    {
+                        await ShowAlert(Translator.Translate("CONFIG_ERROR"), "WAX-WALLET ERROR");
+                        return;
+                    }
+
+                    // Amounts are formatted with four decimals and the invariant culture, so 2.5
+                    // becomes "2.5000" with a dot separator on every device locale.
+                    _ = await EosClient.Stake(App.CurrentAccount.AccountName, newCpu.ToString("0.0000", CultureInfo.InvariantCulture), newNetwork.ToString("0.0000", CultureInfo.InvariantCulture));
+                }
+                catch (EosSharp.Core.Exceptions.ApiErrorException exz)
+                {
+                    // The error name, description and each detail entry are stored as crash-log
+                    // keys before the report, so the report carries the chain's error text.
+                    // Details are numbered from 1.
+                    CrashLogger.SetCustomKey("TransactionErrorName", exz.error?.name);
+                    CrashLogger.SetCustomKey("TransactionErrorWhat", exz.error?.what);
+                    var detailIndex = 0;
+                    // This loop throws if the error or its details list is null, because the
+                    // null-conditional still hands null to foreach.
+                    foreach(var item in exz.error?.details)
+                    {
+                        detailIndex++;
+                        CrashLogger.SetCustomKey(string.Format("TransactionErrorDetail{0}", detailIndex), string.Format("{0} ({1}) -> {2}", item?.file, item?.line_number, item?.message));
+                    }
+                    CrashLogger.Report(exz);
+                    // The first detail message is used as the user-facing alert text.
+                    await ShowAlert(exz.error.details[0]?.message, "WAX-WALLET ERROR");
+                }
+                catch (EosSharp.Core.Exceptions.ApiException exx)
+                {
+                    CrashLogger.Report(exx);
+                    // Content is parsed as dynamic JSON to read the code and message fields for
+                    // the alert.
+                    dynamic push = JsonConvert.DeserializeObject<dynamic>(exx.Content);
+                    await ShowAlert(string.Format("TRANSACTION_FAILURE", push.code, push.message), "WAX-WALLET ERROR");
+                }
+                catch (Exception ex)
+                {
+                    CrashLogger.Report(ex);
+                    await ShowAlert(ex.Message, "WAX-WALLET ERROR");
+                }
+            }).Wait();
+        }
+
+        /// <summary>
+        /// Unstake the specified newCpu and newNetwork.
+        /// </summary>
+        /// <param name="newCpu">New cpu.</param>
+        /// <param name="newNetwork">New network.</param>
+        private void Unstake(double newCpu, double newNetwork)
+        {
+            Task.Run(async () =>
+            {
+                try
+                {
+                    if (!EosClient.Init(App.CurrentAccount.PrivateKey, App.CurrentAPI, App.CurrentChainId))
+                    {
+                        await ShowAlert(Translator.Translate("CONFIG_ERROR"), "WAX-WALLET ERROR");
+                        return;
+                    }
+
+                    // Amounts use the same four-decimal invariant format as Stake.
+                    _ = await EosClient.Unstake(App.CurrentAccount.AccountName, newCpu.ToString("0.0000", CultureInfo.InvariantCulture), newNetwork.ToString("0.0000", CultureInfo.InvariantCulture));
+                }
+                catch (EosSharp.Core.Exceptions.ApiErrorException exz)
+                {
+                    CrashLogger.SetCustomKey("TransactionErrorName", exz.error?.name);
+                    CrashLogger.SetCustomKey("TransactionErrorWhat", exz.error?.what);
+                    var detailIndex = 0;
+                    foreach(var item in exz.error?.details)
+                    {
+                        detailIndex++;
+                        CrashLogger.SetCustomKey(string.Format("TransactionErrorDetail{0}", detailIndex), string.Format("{0} ({1}) -> {2}", item?.file, item?.line_number, item?.message));
+                    }
+                    CrashLogger.Report(exz);
+                    await ShowAlert(exz.error.details[0]?.message, "WAX-WALLET ERROR");
+                }
+                catch (EosSharp.Core.Exceptions.ApiException exx)
+                {
+                    CrashLogger.Report(exx);
+                    dynamic push = JsonConvert.DeserializeObject<dynamic>(exx.Content);
+                    await ShowAlert(string.Format("TRANSACTION_FAILURE", push.code, push.message), "WAX-WALLET ERROR");
+                }
+                catch (Exception ex)
+                {
+                    CrashLogger.Report(ex);
+                    await ShowAlert(ex.Message, "WAX-WALLET ERROR");
+                }
+            }).Wait();
+                
+        }
+
+        /// <summary>
+        /// Refreshes the balance and the staked resources.
+        /// </summary>
+        /// <returns>The action.</returns>
+        private async Task RefreshAction()
+        {
+            // Shows a placeholder while the balance and staked amounts load.
+            Balance = "...";
+
+            await Task.Run(async () =>
+            {
+                try
+                {
+                    if (!EosClient.Init(App.CurrentAccount.PrivateKey, App.CurrentAPI, App.CurrentChainId))
+                    {
+                        await ShowAlert(Translator.Translate("CONFIG_ERROR"), "WAX-WALLET ERROR");
+                        return;
+                    }
+
+                    // The balance is read for the "wax" symbol from the eosio.token contract.
+                    var balance = await EosClient.GetBalanceV2(App.CurrentAccount.AccountName, "wax", "eosio.token");
+                    Balance = balance + " WAX / " + Translator.Translate("WAX_VALUE");
+                    var account = await EosClient.GetAccount(App.CurrentAccount.AccountName);
+
+                    // Self-staked CPU and network are parsed from the account, and the old values
+                    // are set from them so that the next update computes its difference from these
+                    // amounts. If loading fails, the old values keep whatever they held before.
+                    CPU = (decimal)BalanceHelper.FromString(account.CpuSelfStaked);
+                    _oldCpu = CPU;
+                    Network = (decimal)BalanceHelper.FromString(account.NetSelfStaked);
+                    _oldNetwork = Network;
+                }
+                catch (EosSharp.Core.Exceptions.ApiErrorException exz)
+                {
+                    CrashLogger.SetCustomKey("TransactionErrorName", exz.error?.name);
+                    CrashLogger.SetCustomKey("TransactionErrorWhat", exz.error?.what);
+                    var detailIndex = 0;
+                    foreach(var item in exz.error?.details)
+                    {
+                        detailIndex++;
+                        CrashLogger.SetCustomKey(string.Format("TransactionErrorDetail{0}", detailIndex), string.Format("{0} ({1}) -> {2}", item?.file, item?.line_number, item?.message));
+                    }
+                    CrashLogger.Report(exz);
+                    await ShowAlert(exz.error.details[0]?.message, "WAX-WALLET ERROR");
+                }
+                catch (EosSharp.Core.Exceptions.ApiException exx)
+                {
+                    CrashLogger.Report(exx);
+                    dynamic push = JsonConvert.DeserializeObject<dynamic>(exx.Content);
+                    await ShowAlert(string.Format("TRANSACTION_FAILURE", push.code, push.message), "WAX-WALLET ERROR");
+                }
+                catch (Exception ex)
+                {
+                    CrashLogger.Report(ex);
+                    await ShowAlert(ex.Message, "WAX-WALLET ERROR");
+                }
+            });
+
+            // Busy is cleared once loading ends, whether it succeeded or an error was shown.
+            IsBusy = false;
+        }
+    }
+}

@@ -1,0 +1,373 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Globalization;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows.Input;
+using GaldeVo.WaxWallet.Dependencies;
+using GaldeVo.WaxWallet.Extensions;
+using GaldeVo.WaxWallet.Helpers;
+using GaldeVo.WaxWallet.Models;
+using EosSharp.Core.Exceptions;
+using Newtonsoft.Json;
+using RendaNo.Wallet.EosSdk;
+using Plugin.Toast;
+using Plugin.Toast.Abstractions;
+using Rg.Plugins.Popup.Services;
+using Views = GaldeVo.WaxWallet.Views;
+using Xamarin.Forms;
+namespace GaldeVo.WaxWallet.ViewModels {
+    /// <summary>
+    /// View model for the wallet transfer list: LoadMoreAction pages through history and merges the
+    /// pages, RefreshAction reloads one large batch and replaces what is shown.
+    /// </summary>
+    public class WalletDetailsTransactionListViewModel : Core.BaseViewModel, INotifyPropertyChanged {
+        string _title;
+        public string Title {
+            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            get => _title;
+            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            set => _title = value;
+
+        }
+        public virtual event PropertyChangedEventHandler PropertyChanged;
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public virtual void RaisePropertyChanged(string propName) {
+            var handler = PropertyChanged;
+            if (handler != null) {
+                handler(this, new PropertyChangedEventArgs(propName));
+            }
+        }
+        bool _isRefreshing;
+        public bool IsRefreshing
+        {
+            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            get => _isRefreshing;
+            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            set {
+                _isRefreshing = value;
+                RaisePropertyChanged(LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(14776));
+            }
+        }
+        Views.Wallet_Details_TransactionsList View;
+        public ICommand RefreshCommand;
+        public ICommand ShowDetailsCommand;
+        List<Transaction> allTransactions;
+        List<Transaction> transactions;
+        public List<Transaction> Transactions
+        {
+            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            get => transactions;
+            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            set {
+                transactions = value;
+                RaisePropertyChanged(LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(23910));
+            }
+        }
+        List<EosTransaction> eosTransactions;
+        public List<EosTransaction> EosTransactions
+        {
+            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            get => eosTransactions;
+            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            set {
+                eosTransactions = value;
+                RaisePropertyChanged(LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28594));
+            }
+        }
+        ICommand _loadMore;
+        public ICommand LoadMore
+        {
+            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            get => _loadMore;
+            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            set => _loadMore = value;
+
+        }
+        int _currentSkip;
+        int _pageSize;
+        GaldeVo.WaxWallet.Helpers.ITranslator _translator;
+        public GaldeVo.WaxWallet.Helpers.ITranslator Translator
+        {
+            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            get => _translator;
+            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            set => _translator = value;
+
+        }
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public WalletDetailsTransactionListViewModel(Views.Wallet_Details_TransactionsList view) {
+            Title = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28628);
+            View = view;
+            RefreshCommand = new Command(async () => { await RefreshAction(); });
+            ShowDetailsCommand = new Command<Transaction>(async (transaction) => { await ShowDetailsAction(transaction); });
+            allTransactions = new List<Transaction>();
+            LoadMore = new Command(async () => { await LoadMoreAction(); });
+            // Paging state: each LoadMoreAction call asks for _pageSize rows at offset
+            // _currentSkip and then advances the offset. The first call uses 20 rows at offset 0,
+            // the second uses offset 20, and so on.
+            _currentSkip = 0;
+            _pageSize = 20;
+            // Runs before Translator is assigned on the next line and is not awaited. The work
+            // starts inside Task.Run, so it usually finds Translator set, but the init-failure
+            // alert would throw if it got there first.
+            LoadMoreAction();
+            Translator = DependencyService.Get<GaldeVo.WaxWallet.Helpers.ITranslator>();
+        }
+        /// <summary>
+        /// Empties only the accumulated list; Transactions and _currentSkip keep their values, so
+        /// the next LoadMoreAction continues from the current offset into an empty list.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public Task ClearTransactions() {
+            allTransactions.Clear();
+            return Task.CompletedTask;
+        }
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        async Task LoadMoreAction() {
+            try {
+                IsRefreshing = true;
+                await Task.Run(async () => {
+                    #region Init Blockchain Engine
+                    if (!EosClient.Init(App.CurrentAccount.PrivateKey, App.CurrentAPI, App.CurrentChainId)) {
+                        await ShowAlert(Translator.Translate(LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(23532)), LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(23992));
+                        IsRefreshing = false;
+                        return;
+                    }
+                    #endregion
+                    List<Transaction> preTransactions = new List<Transaction>();
+                    // The arguments go in as (account, page size, skip), but RefreshAction calls
+                    // the same method as (account, 0, 500). The order of the last two is the
+                    // reverse in the two calls.
+                    EosTransactions = await EosClient.GetTransactionsHybirionV2(App.CurrentAccount.AccountName, _pageSize, _currentSkip);
+                    // The offset advances as soon as the fetch returns, before mapping. If mapping
+                    // later throws, that page is not retried by the next call.
+                    _currentSkip += _pageSize;
+                    // Drops rows sent to one fixed recipient before mapping, so the offset counts
+                    // rows the user never sees. A page can show fewer than 20 rows, or none.
+                    EosTransactions = EosTransactions.Where(t => t.To != LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28698)).ToList();
+                    foreach (var transaction in EosTransactions) {
+                        var trx = new Transaction {
+                            Date = transaction.Time?.ToString(CultureInfo.InvariantCulture),
+                            Memo = transaction.Memo,
+                            Hash = transaction.Hash,
+                        };
+                        // Token transfers from one contract get an amount with a sign and a
+                        // rounded dollar value. The recipient and sender checks run in order, so
+                        // the fixed-party cases win over the plain sent/received cases.
+                        if (transaction.Account == LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(26286)) {
+                            // Rounded to 2 places. If the conversion gives 12.3456, the row shows
+                            // 12.35.
+                            var usdPrice = Math.Round(App.CryptoExchange.Convert(LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(23128), LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(23138), transaction.Quantity.FromString()), 2);
+                            if (transaction.To == LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28726)) {
+                                trx.Address = Translator.Translate(LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(5664));
+                                trx.Score = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(26280) + transaction.Quantity;
+                                trx.Price = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28748) + usdPrice.ToString(CultureInfo.InvariantCulture);
+                                trx.Image = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(4948);
+                            } else if (transaction.To == LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28756)) {
+                                trx.Address = Translator.Translate(LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28782));
+                                trx.Score = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(26280) + transaction.Quantity;
+                                trx.Price = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28748) + usdPrice.ToString(CultureInfo.InvariantCulture);
+                                trx.Image = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28816);
+                            } else if (transaction.From == LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28756)) {
+                                trx.Address = Translator.Translate(LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28844));
+                                trx.Score = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(20644) + transaction.Quantity;
+                                trx.Price = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28882) + usdPrice.ToString(CultureInfo.InvariantCulture);
+                                trx.Image = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28816);
+                            } else if (transaction.From == App.CurrentAccount.AccountName) {
+                                trx.Address = transaction.To;
+                                trx.Score = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(26280) + transaction.Quantity;
+                                trx.Price = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28748) + usdPrice.ToString(CultureInfo.InvariantCulture);
+                                trx.Image = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28890);
+                            } else {
+                                trx.Address = transaction.From;
+                                trx.Score = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(20644) + transaction.Quantity;
+                                trx.Price = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28882) + usdPrice.ToString(CultureInfo.InvariantCulture);
+                                trx.Image = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28910);
+                            }
+                        } else if (transaction.Account == LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28936)) {
+                            if (transaction.From == App.CurrentAccount.AccountName) {
+                                trx.Address = transaction.To;
+                                trx.Score = transaction.Asset_Ids?.FirstOrDefault() ?? "";
+                                trx.Price = Translator.Translate(LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28964));
+                                trx.Image = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28976);
+                            } else {
+                                trx.Address = transaction.From;
+                                trx.Score = transaction.Asset_Ids?.FirstOrDefault() ?? "";
+                                trx.Price = Translator.Translate(LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(20650));
+                                trx.Image = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28976);
+                            }
+                        }
+                        preTransactions.Add(trx);
+                    }
+                    // An empty page leaves Transactions unchanged, so the list keeps its rows when
+                    // the history runs out.
+                    if (preTransactions.Count != 0) {
+                        foreach (var trx in preTransactions) {
+                            // De-duplicates by Hash against everything loaded so far, so
+                            // overlapping pages do not add rows twice. This is a linear scan for
+                            // each row, so cost grows with list length times page size.
+                            if (allTransactions.Count(t => t.Hash == trx.Hash) == 0) {
+                                allTransactions.Add(trx);
+                            }
+                        }
+                        // A new list instance is assigned so that the property setter raises
+                        // change notification; changing allTransactions alone would not notify the
+                        // view.
+                        Transactions = new List<Transaction>(allTransactions);
+                    }
+                });
+            } catch (ApiErrorException ex) {
+                CrashLogger.SetCustomKey(LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(24042), ex.error?.name);
+                CrashLogger.SetCustomKey(LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(24078), ex.error?.what);
+                int label = 0;
+                // If ex.error is null, the ?. gives null and the foreach throws. Details are
+                // numbered from 1 as separate crash keys.
+                foreach (var error in ex.error?.details) {
+                    label++;
+                    CrashLogger.SetCustomKey(String.Format(LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(24114), label), String.Format(LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(24162), error?.file, error?.line_number, error?.message));
+                }
+                CrashLogger.Report(ex);
+                // Shows only the first detail message, which requires details to have at least one
+                // entry.
+                await ShowAlert(ex.error.details[0]?.message, LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(23992));
+            } catch (ApiException ex) {
+                CrashLogger.Report(ex);
+                // Reads the error body as dynamic JSON and expects error and error_description
+                // fields in it.
+                dynamic eResponse = JsonConvert.DeserializeObject(ex.Content);
+                await ShowAlert(string.Format(LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(23560), eResponse.error, eResponse.error_description), LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(23992));
+            } catch (Exception ex) {
+                CrashLogger.Report(ex);
+                await ShowAlert(ex.Message, LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(23992));
+            } finally {
+                IsRefreshing = false;
+            }
+        }
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        async Task RefreshAction() {
+            try {
+                IsRefreshing = true;
+                await Task.Run(async () => {
+                    #region Init Blockchain Engine
+                    if (!EosClient.Init(App.CurrentAccount.PrivateKey, App.CurrentAPI, App.CurrentChainId)) {
+                        await ShowAlert(Translator.Translate(LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(23532)), LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(23992));
+                        IsRefreshing = false;
+                        return;
+                    }
+                    #endregion
+
+                    List<Transaction> preTransactions = new List<Transaction>();
+                    // The endpoint flags pick the history source. V2 is checked first, so an
+                    // endpoint with both flags uses the V2 call.
+                    if (App.ActiveEndpoint.IsV2) {
+                        EosTransactions = await EosClient.GetTransactionsHybirionV2(App.CurrentAccount.AccountName, 0, 500);
+                    } else if (App.ActiveEndpoint.IsFullHistoryNode) {
+                        EosTransactions = await EosClient.GetTransactions(App.CurrentAccount.AccountName);
+                    } else {
+                        EosTransactions = await EosClient.GetTransactionsHybirion(App.CurrentAccount.AccountName, 0, 500);
+                    }
+                    // Same recipient filter as in paging, so both paths leave out the same rows.
+                    EosTransactions = EosTransactions.Where(t => t.To != LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28698)).ToList();
+                    foreach (var transaction in EosTransactions) {
+                        var trx = new Transaction {
+                            Date = transaction.Time?.ToString(CultureInfo.InvariantCulture),
+                            Memo = transaction.Memo,
+                            Hash = transaction.Hash,
+                        };
+                        if (transaction.Account == LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(26286)) {
+                            var usdPrice = Math.Round(App.CryptoExchange.Convert(LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(23128), LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(23138), transaction.Quantity.FromString()), 2);
+                            if (transaction.To == LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28726)) {
+                                trx.Address = Translator.Translate(LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(5664));
+                                trx.Score = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(26280) + transaction.Quantity;
+                                trx.Price = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28748) + usdPrice.ToString(CultureInfo.InvariantCulture);
+                                trx.Image = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(4948);
+                            } else if (transaction.To == LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28756)) {
+                                trx.Address = Translator.Translate(LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28782));
+                                trx.Score = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(26280) + transaction.Quantity;
+                                trx.Price = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28748) + usdPrice.ToString(CultureInfo.InvariantCulture);
+                                trx.Image = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28816);
+                            } else if (transaction.From == LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28756)) {
+                                trx.Address = Translator.Translate(LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28844));
+                                trx.Score = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(20644) + transaction.Quantity;
+                                trx.Price = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28882) + usdPrice.ToString(CultureInfo.InvariantCulture);
+                                trx.Image = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28816);
+                            } else if (transaction.From == App.CurrentAccount.AccountName) {
+                                trx.Address = transaction.To;
+                                trx.Score = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(26280) + transaction.Quantity;
+                                trx.Price = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28748) + usdPrice.ToString(CultureInfo.InvariantCulture);
+                                trx.Image = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28890);
+                            } else {
+                                trx.Address = transaction.From;
+                                trx.Score = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(20644) + transaction.Quantity;
+                                trx.Price = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28882) + usdPrice.ToString(CultureInfo.InvariantCulture);
+                                trx.Image = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28910);
+                            }
+                        } else if (transaction.Account == LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28936)) {
+                            if (transaction.From == App.CurrentAccount.AccountName) {
+                                trx.Address = transaction.To;
+                                trx.Score = transaction.Asset_Ids?.FirstOrDefault() ?? "";
+                                trx.Price = Translator.Translate(LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28964));
+                                trx.Image = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28976);
+                            } else {
+                                trx.Address = transaction.From;
+                                trx.Score = transaction.Asset_Ids?.FirstOrDefault() ?? "";
+                                trx.Price = Translator.Translate(LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(20650));
+                                trx.Image = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28976);
+                            }
+                        }
+
+                        preTransactions.Add(trx);
+                    }
+                    // Replaces the shown list outright, including when it is empty. No
+                    // de-duplication by hash is done here.
+                    Transactions = new List<Transaction>(preTransactions);
+                });
+            } catch (ApiErrorException ex) {
+                CrashLogger.SetCustomKey(LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(24042), ex.error?.name);
+                CrashLogger.SetCustomKey(LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(24078), ex.error?.what);
+                int label = 0;
+                foreach (var error in ex.error?.details) {
+                    label++;
+                    CrashLogger.SetCustomKey(String.Format(LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(24114), label), String.Format(LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(24162), error?.file, error?.line_number, error?.message));
+                }
+                CrashLogger.Report(ex);
+                await ShowAlert(ex.error.details[0]?.message, LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(23992));
+            } catch (ApiException ex) {
+                CrashLogger.Report(ex);
+                dynamic eResponse = JsonConvert.DeserializeObject(ex.Content);
+                await ShowAlert(string.Format(LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(23560), eResponse.error, eResponse.error_description), LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(23992));
+            } catch (Exception ex) {
+                CrashLogger.Report(ex);
+                await ShowAlert(ex.Message, LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(23992));
+            } finally {
+                IsRefreshing = false;
+            }
+        }
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private async Task ShowDetailsAction(Transaction transaction) {
+            // Passes the current page height to the popup, so this must run after the view has
+            // been laid out.
+            var popup = new Views.Popup_Wallet_Details_TransactionDetails(transaction, this.View.Height);
+            await PopupNavigation.Instance.PushAsync(popup, true);
+        }
+        #region Alerts
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public async Task ShowAlert(string message, string buttonText = "Dismiss") {
+            async void displayAlert() {
+                await this.View.GetParentPage().DisplayAlert(this.Title, message, buttonText);
+            }
+            try {
+                Device.BeginInvokeOnMainThread(displayAlert);
+            } catch (Exception) {
+                // ignored
+            }
+        }
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public async Task Toast(string message) {
+            CrossToastPopUp.Current.ShowToastMessage(message, ToastLength.Short);
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,502 @@
+using System;
+using System.Numerics;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using ProgressRing.Forms.Plugin;
+using Rg.Plugins.Popup.Services;
+using GaldeVo.WaxWallet.Services;
+using GaldeVo.WaxWallet.ViewModels;
+using GaldeVo.WaxWallet.Classes;
+using GaldeVo.WaxWallet.Resources;
+using Syncfusion.XForms.Buttons;
+using Plugin.Toast;
+using Plugin.Toast.Abstractions;
+using GaldeVo.WaxWallet.Respositories;
+using Essentials = Xamarin.Essentials;
+using System.Globalization;
+
+namespace GaldeVo.WaxWallet.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+	public partial class Home : ContentPage
+	{
+        #region Variables
+
+        HomeViewModel viewModel;
+        public HomeViewModel ViewModel
+        {
+            get { return viewModel; }
+            set { viewModel = value; }
+        }
+
+        Color activeTabColor;
+        Color notactiveTabColor;
+        string activeTab;
+        public string ActiveTab
+		{
+			get { return activeTab; }
+			set { activeTab = value; }
+        }
+        #endregion
+        public Home(string active = "Wallet")
+		{
+			InitializeComponent();
+
+            activeTabColor = (Color)Application.Current.Resources["PrimaryColor"];
+            notactiveTabColor = (Color)Application.Current.Resources["MutedColor"];
+
+            //Language Direction
+            FlowDirection = ((App)Application.Current).IsRTL ? FlowDirection.RightToLeft : FlowDirection.LeftToRight;
+            ToggleRTL(((App)Application.Current).IsRTL);
+
+            // The frames are sized to their current Height so that they come out square. This only
+            // has an effect if a layout pass has already set Height by this point in the
+            // constructor.
+            imageFrame.WidthRequest = imageFrame.Height;
+            accountImg.WidthRequest = accountImg.Height;
+
+            // The view model receives this page, so it is created after InitializeComponent and
+            // before it becomes the binding context.
+            ViewModel = new HomeViewModel(this);
+
+			BindingContext = ViewModel;
+
+            var walletTabtap = new TapGestureRecognizer();
+            walletTabtap.Tapped += WalletTabtap_Tapped;
+            walletTab.GestureRecognizers.Add(walletTabtap);
+
+            var nftTabtap = new TapGestureRecognizer();
+            nftTabtap.Tapped += async (s, e) =>
+            {
+                var walletList = await new WalletRepository().GetAllWalletsAsync();
+                // The popup receives one more than the number of stored wallets.
+                int walletListC = walletList.Count + 1;
+                // The push is not awaited, so the handler ends while the popup is still animating
+                // in.
+                PopupNavigation.Instance.PushAsync(new Popup_NFT_Notification(this, walletListC), true);
+            };
+            nftTab.GestureRecognizers.Add(nftTabtap);
+
+            var frindtap = new TapGestureRecognizer();
+            frindtap.Tapped += async (s, e) =>
+            {
+                // These three tabs open only when no active wallet name is stored. Otherwise the
+                // handler opens the change-wallet-name page as a modal. The Invite, Settings and
+                // Explore handlers share this rule.
+                if (String.IsNullOrWhiteSpace(await SecureStorage.GetAsync("ACTIVE_WALLET_NAME")))
+                    {
+                        SwitchTab("Invite");
+                    }
+                    else {
+                        await Navigation.PushModalAsync(new NavigationPage(new WalletManager.ChangeWallet.Popup_ChangeWallet_Name()) { BarBackgroundColor = Color.White, BarTextColor = Color.Black });
+                }
+            };
+            frindsTab.GestureRecognizers.Add(frindtap);
+
+            var settingstap = new TapGestureRecognizer();
+            settingstap.Tapped += async (s, e) =>
+            {
+                if (String.IsNullOrWhiteSpace(await SecureStorage.GetAsync("ACTIVE_WALLET_NAME")))
+                {
+                    SwitchTab("Settings");
+                }
+                else
+                {
+                    await Navigation.PushModalAsync(new NavigationPage(new WalletManager.ChangeWallet.Popup_ChangeWallet_Name()) { BarBackgroundColor = Color.White, BarTextColor = Color.Black });
+                }
+            };
+            settingsTab.GestureRecognizers.Add(settingstap);
+
+            var contractstap = new TapGestureRecognizer();
+            contractstap.Tapped += async (s, e) =>
+            {
+                if (String.IsNullOrWhiteSpace(await SecureStorage.GetAsync("ACTIVE_WALLET_NAME")))
+                {
+                    SwitchTab("Explore");
+                }
+                else
+                {
+                    await Navigation.PushModalAsync(new NavigationPage(new WalletManager.ChangeWallet.Popup_ChangeWallet_Name()) { BarBackgroundColor = Color.White, BarTextColor = Color.Black });
+                }
+            };
+            // The sign tab's tap leads to the Explore content. SwitchTab("Sign") is reached only
+            // when a caller passes "Sign".
+            signTab.GestureRecognizers.Add(contractstap);
+
+            var walletSwitchertap = new TapGestureRecognizer();
+            walletSwitchertap.Tapped += (s, e) =>
+            {
+                PopupNavigation.Instance.PushAsync(new Popup_Home_SelectAccount(this, Height), true);
+            };
+            accountFram.GestureRecognizers.Add(walletSwitchertap);
+
+            // The tab is chosen only after the tab tap handlers are attached. The balance tap is
+            // added after this call.
+            SwitchTab(active);
+
+            var balanceTap = new TapGestureRecognizer();
+            balanceTap.Tapped += async (s, e) => {
+                var walleColor = await SecureStorage.GetAsync("ACTIVE_WALLET_COLOR");
+                if (String.IsNullOrWhiteSpace(walleColor))
+                {
+                    walleColor = "Yellow";
+                }
+                // The fallback matches the "Yellow" case, so an unrecognised stored colour name
+                // gives the same colour as no stored colour.
+                var balanceColor = "#121C50";
+                switch (walleColor)
+                {
+                    case "Yellow": balanceColor = "#121C50";
+                        break;
+                    case "Red": balanceColor = "#750000";
+                        break;
+                    case "Green": balanceColor = "#0A4A0A";
+                        break;
+                    case "Blue": balanceColor = "#10163B";
+                        break;
+                    case "Purple": balanceColor = "#4D0057";
+                        break;
+                    case "Black": balanceColor = "#000000";
+                        break;
+                }
+                var name = await SecureStorage.GetAsync("ACTIVE_WALLET_NAME");
+                var address = await SecureStorage.GetAsync("ACTIVE_WALLET_PUBLIC");
+                var balance = await SecureStorage.GetAsync("ACTIVE_WALLET_TELOS_BALANCE");
+                var balanceObj = new Balance();
+
+                decimal value = 0;
+                var amountStr = "$0.00";
+
+
+                var tlosPriceStr = await SecureStorage.GetAsync("TLOS_PRICE_USD");
+                // Without a stored price the handler returns before any popup opens, so the tap
+                // does nothing until a price has been saved.
+                if (String.IsNullOrWhiteSpace(tlosPriceStr))
+                    return;
+
+                // The stored price is parsed with the invariant culture so a dot decimal separator
+                // reads the same on any device locale. A value that is not a number throws here.
+                decimal tlosPrice = decimal.Parse(tlosPriceStr, CultureInfo.InvariantCulture);
+
+                if (!String.IsNullOrWhiteSpace(balance))
+                {
+                    // Deserializing JSON "null" yields null, which the next check catches. Any
+                    // other JSON becomes a Balance whose four string fields are read below.
+                    balanceObj = Newtonsoft.Json.JsonConvert.DeserializeObject<Balance>(balance);
+                }
+                if(balanceObj != null)
+                {
+                    // Each balance string must hold a number followed by a space, e.g. "12.5000
+                    // TLOS" gives 12.5. IndexOf returns -1 when there is no space, and Substring
+                    // then throws, so all four fields need that form.
+                    var str = Math.Round(Convert.ToDouble(balanceObj.TelosMain.Substring(0, balanceObj.TelosMain.IndexOf(" ")))
+                        + Convert.ToDouble(balanceObj.TelosStaked.Substring(0, balanceObj.TelosStaked.IndexOf(" "))) + Convert.ToDouble(balanceObj.TelosUnStaked.Substring(0, balanceObj.TelosUnStaked.IndexOf(" ")))
+                        + Convert.ToDouble(balanceObj.TelosVoteStaked.Substring(0, balanceObj.TelosVoteStaked.IndexOf(" "))), 5);
+
+                    // Worked example: a total of 12.5 tokens at a stored price of 0.2 gives 2.5,
+                    // shown as "2.5". The format drops trailing zeros and has no "$", unlike the
+                    // "$0.00" default kept when no balance object exists.
+                    value = tlosPrice * Convert.ToDecimal(str);
+                    amountStr = value.ToString("0.######");
+                }
+
+                await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PushAsync(new Popup_Home_WalletDetails(this, name, address, amountStr, Height, balanceColor), true);
+            };
+            valuesPanel.GestureRecognizers.Add(balanceTap);
+        }
+
+        /// <summary>
+        /// The manage-wallet popup is opened with a mode value of 2 and this page as its owner.
+        /// </summary>
+        async void WalletTabtap_Tapped(object sender, EventArgs e)
+        {
+            var popupManageWallet = new Popup_ManageWallet(2, this);
+            await PopupNavigation.Instance.PushAsync(popupManageWallet);
+        }
+
+        /// <summary>
+        /// The active tab's view always replaces whatever the content area held before. Any name
+        /// other than the five known ones falls back to the Wallet layout, and ActiveTab is then
+        /// set to "Wallet". Only the Wallet layout uses the full header. Every other tab gets the
+        /// compact header.
+        /// </summary>
+        void SwitchTab(string active)
+        {
+            tabs.Children.Clear();
+            if (active == "Wallet")
+            {
+                tabs.Children.Add(new Home_WallteList(this));
+
+                walletTab_icon.Source = ImageSource.FromFile("tabContainer_01_Selected.png");
+                walletTab_title.TextColor = activeTabColor;
+
+                nftTab_icon.Source = ImageSource.FromFile("nft_unselected.png");
+                nftTab_title.TextColor = notactiveTabColor;
+
+                signTab_icon.Source = ImageSource.FromFile("tabContainer_03.png");
+                signTab_title.TextColor = notactiveTabColor;
+
+                frindsTab_icon.Source = ImageSource.FromFile("tabContainer_04.png");
+                frindsTab_title.TextColor = notactiveTabColor;
+
+                settingsTab_icon.Source = ImageSource.FromFile("tabContainer_05.png");
+                settingsTab_title.TextColor = notactiveTabColor;
+
+                ToggleFullPanel(true);
+                ActiveTab = "Wallet";
+            }
+            else if (active == "Sign")
+            {
+                tabs.Children.Add(new Home_Sign(this));
+
+                walletTab_icon.Source = ImageSource.FromFile("tabContainer_01.png");
+                walletTab_title.TextColor = notactiveTabColor;
+
+                nftTab_icon.Source = ImageSource.FromFile("nft_unselected.png");
+                nftTab_title.TextColor = notactiveTabColor;
+
+                signTab_icon.Source = ImageSource.FromFile("tabContainer_03_Selected.png");
+                signTab_title.TextColor = activeTabColor;
+
+                frindsTab_icon.Source = ImageSource.FromFile("tabContainer_04.png");
+                // In the Sign, NFT and Explore branches the invite title is given the active
+                // colour while its icon keeps the unselected image.
+                frindsTab_title.TextColor = activeTabColor;
+
+                settingsTab_icon.Source = ImageSource.FromFile("tabContainer_05.png");
+                settingsTab_title.TextColor = notactiveTabColor;
+
+                ToggleFullPanel(false);
+                ActiveTab = "Sign";
+            }
+            else if (active == "NFT")
+            {
+                tabs.Children.Add(new Home_NFT(this));
+
+                walletTab_icon.Source = ImageSource.FromFile("tabContainer_01.png");
+                walletTab_title.TextColor = notactiveTabColor;
+
+                // The NFT tab shows the wallet tab's selected icon when it is active. When it is
+                // inactive it uses its own unselected image.
+                nftTab_icon.Source = ImageSource.FromFile("tabContainer_01_Selected.png");
+                nftTab_title.TextColor = activeTabColor;
+
+                signTab_icon.Source = ImageSource.FromFile("tabContainer_03.png");
+                signTab_title.TextColor = notactiveTabColor;
+
+                frindsTab_icon.Source = ImageSource.FromFile("tabContainer_04.png");
+                frindsTab_title.TextColor = activeTabColor;
+
+                settingsTab_icon.Source = ImageSource.FromFile("tabContainer_05.png");
+                settingsTab_title.TextColor = notactiveTabColor;
+
+                ToggleFullPanel(false);
+                ActiveTab = "NFT";
+            }
+            else if (active == "Explore")
+            {
+                tabs.Children.Add(new Home_Explore());
+
+                walletTab_icon.Source = ImageSource.FromFile("tabContainer_01.png");
+                walletTab_title.TextColor = notactiveTabColor;
+
+                nftTab_icon.Source = ImageSource.FromFile("nft_unselected.png");
+                nftTab_title.TextColor = notactiveTabColor;
+
+                signTab_icon.Source = ImageSource.FromFile("tabContainer_03.png");
+                signTab_title.TextColor = notactiveTabColor;
+
+                frindsTab_icon.Source = ImageSource.FromFile("tabContainer_04.png");
+                frindsTab_title.TextColor = activeTabColor;
+
+                settingsTab_icon.Source = ImageSource.FromFile("tabContainer_05.png");
+                settingsTab_title.TextColor = notactiveTabColor;
+
+                ToggleFullPanel(false);
+                ActiveTab = "Explore";
+            } else if (active == "Invite")
+            {
+                tabs.Children.Add(new Home_InviteFriend());
+
+                walletTab_icon.Source = ImageSource.FromFile("tabContainer_01.png");
+                walletTab_title.TextColor = notactiveTabColor;
+
+                nftTab_icon.Source = ImageSource.FromFile("nft_unselected.png");
+                nftTab_title.TextColor = notactiveTabColor;
+
+                signTab_icon.Source = ImageSource.FromFile("tabContainer_03.png");
+                signTab_title.TextColor = notactiveTabColor;
+
+                frindsTab_icon.Source = ImageSource.FromFile("tabContainer_04_Selected.png");
+                frindsTab_title.TextColor = activeTabColor;
+
+                settingsTab_icon.Source = ImageSource.FromFile("tabContainer_05.png");
+                settingsTab_title.TextColor = notactiveTabColor;
+
+                ToggleFullPanel(false);
+                ActiveTab = "Invite";
+            }
+            else if (active == "Settings")
+            {
+                tabs.Children.Add(new Home_Settings(this));
+
+                walletTab_icon.Source = ImageSource.FromFile("tabContainer_01.png");
+                walletTab_title.TextColor = notactiveTabColor;
+
+                nftTab_icon.Source = ImageSource.FromFile("nft_unselected.png");
+                nftTab_title.TextColor = notactiveTabColor;
+
+                signTab_icon.Source = ImageSource.FromFile("tabContainer_03.png");
+                signTab_title.TextColor = notactiveTabColor;
+
+                frindsTab_icon.Source = ImageSource.FromFile("tabContainer_04.png");
+                frindsTab_title.TextColor = notactiveTabColor;
+
+                settingsTab_icon.Source = ImageSource.FromFile("tabContainer_05_Selected.png");
+                settingsTab_title.TextColor = activeTabColor;
+
+                ActiveTab = "Settings";
+                ToggleFullPanel(false);
+            }
+            else
+            {
+                tabs.Children.Add(new Home_WallteList(this));
+
+                walletTab_icon.Source = ImageSource.FromFile("tabContainer_01_Selected.png");
+                walletTab_title.TextColor = activeTabColor;
+
+                nftTab_icon.Source = ImageSource.FromFile("nft_unselected.png");
+                nftTab_title.TextColor = notactiveTabColor;
+
+                signTab_icon.Source = ImageSource.FromFile("tabContainer_03.png");
+                signTab_title.TextColor = notactiveTabColor;
+
+                frindsTab_icon.Source = ImageSource.FromFile("tabContainer_04.png");
+                frindsTab_title.TextColor = notactiveTabColor;
+
+                settingsTab_icon.Source = ImageSource.FromFile("tabContainer_05.png");
+                settingsTab_title.TextColor = notactiveTabColor;
+
+                ToggleFullPanel(true);
+                ActiveTab = "Wallet";
+            }
+        }
+
+        /// <summary>
+        /// Rows are replaced rather than edited, so both grids must already define at least the
+        /// indexed rows: two rows in containerGrid and four in headerPanelGrid. With the Auto unit
+        /// the numeric value is ignored, so the full layout sizes its header rows to their content.
+        /// The compact layout gives the header 16 of every 100 star units and collapses the middle
+        /// header rows to zero.
+        /// </summary>
+        void ToggleFullPanel(bool isFull)
+		{
+			if (isFull)
+			{
+                containerGrid.RowDefinitions[0] = new RowDefinition { Height = new GridLength(270, GridUnitType.Auto) };
+                containerGrid.RowDefinitions[1] = new RowDefinition { Height = new GridLength(65, GridUnitType.Star) };
+
+                headerPanelGrid.RowDefinitions[0] = new RowDefinition { Height = new GridLength(50, GridUnitType.Auto) };
+                headerPanelGrid.RowDefinitions[1] = new RowDefinition { Height = new GridLength(32, GridUnitType.Auto) };
+                headerPanelGrid.RowDefinitions[2] = new RowDefinition { Height = new GridLength(120, GridUnitType.Auto) };
+                headerPanelGrid.RowDefinitions[3] = new RowDefinition { Height = new GridLength(70, GridUnitType.Auto) };
+
+                // These fades are not awaited and use the default duration. Hiding uses a duration
+                // of 0, so the header controls disappear at once but fade back in. Opacity 0 does
+                // not remove them from layout or from taps.
+                shareBarCodeBtn.FadeTo(1);
+                accountFram.FadeTo(1);
+                toWebsite.FadeTo(1);
+                valuesPanel.FadeTo(1);
+            }
+			else
+			{
+                containerGrid.RowDefinitions[0] = new RowDefinition { Height = new GridLength(16, GridUnitType.Star) };
+                containerGrid.RowDefinitions[1] = new RowDefinition { Height = new GridLength(84, GridUnitType.Star) };
+
+                headerPanelGrid.RowDefinitions[0] = new RowDefinition { Height = new GridLength(34, GridUnitType.Star) };
+                headerPanelGrid.RowDefinitions[1] = new RowDefinition { Height = new GridLength(0, GridUnitType.Star) };
+                headerPanelGrid.RowDefinitions[2] = new RowDefinition { Height = new GridLength(0, GridUnitType.Star) };
+                headerPanelGrid.RowDefinitions[3] = new RowDefinition { Height = new GridLength(70, GridUnitType.Auto) };
+
+                shareBarCodeBtn.FadeTo(0, 0);
+                accountFram.FadeTo(0, 0);
+                toWebsite.FadeTo(0, 0);
+                valuesPanel.FadeTo(0, 0);
+            }
+		}
+
+		/// <summary>
+		/// The panel and balance colours are applied on every appearance, so a wallet colour
+		/// changed elsewhere shows up when the user returns. The method is async void, so it cannot
+		/// be awaited and any exception it throws goes unobserved by the caller. An unknown colour
+		/// name leaves the previous colours unchanged. Note that the balance tap falls back to its
+		/// "Yellow" colour for an unknown name.
+		/// </summary>
+		protected async override void OnAppearing()
+        {
+            base.OnAppearing();
+
+            // The balance text is shown in upper case regardless of the bound text.
+            balance.TextTransform = TextTransform.Uppercase;
+
+            var walleColor = await SecureStorage.GetAsync("ACTIVE_WALLET_COLOR");
+            if (String.IsNullOrWhiteSpace(walleColor))
+            {
+                walleColor = "Yellow";
+            }
+            switch (walleColor)
+            {
+                case "Yellow":
+                    valuesPanel.BackgroundColor = ((Color)Application.Current.Resources["YellowAccentColor"]);
+                    
+                    balance.TextColor = Color.FromHex("#755C20");
+                    break;
+                case "Red":
+                    valuesPanel.BackgroundColor = ((Color)Application.Current.Resources["LedgerRedColor"]);
+                    
+                    balance.TextColor = Color.FromHex("#FF7A82");
+                    break;
+                case "Green":
+                    valuesPanel.BackgroundColor = ((Color)Application.Current.Resources["LedgerGreenColor"]);
+                    
+                    balance.TextColor = Color.FromHex("#90EFCC");
+                    break;
+                case "Blue":
+                    valuesPanel.BackgroundColor = ((Color)Application.Current.Resources["LedgerBlueColor"]);
+                    
+                    balance.TextColor = Color.FromHex("#A9C2EA");
+                    break;
+                case "Purple":
+                    valuesPanel.BackgroundColor = ((Color)Application.Current.Resources["PurpleAccentColor"]);
+                    
+                    balance.TextColor = Color.FromHex("#EA92FF");
+                    break;
+                case "Black":
+                    valuesPanel.BackgroundColor = ((Color)Application.Current.Resources["BlackAccentColor"]);
+                    
+                    balance.TextColor = Color.FromHex("#F3F3F3");
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// In right-to-left layout the margins are even on both sides. In left-to-right layout
+        /// there is only a right margin.
+        /// </summary>
+        void ToggleRTL(bool isRTL)
+        {
+            if (isRTL)
+            {
+                shareBarCodeBtn.Margin = new Thickness(10, 0, 10, 0);
+
+                toWebsite.Margin = new Thickness(10, 0, 10, 0);
+            } else
+            {
+                shareBarCodeBtn.Margin = new Thickness(0, 0, 22, 0);
+
+                toWebsite.Margin = new Thickness(0, 0, 20, 0);
+            }
+        }
+    }
+}

@@ -1,0 +1,97 @@
+using GaldeVo.WaxWallet.Elements;
+using GaldeVo.WaxWallet.Enums;
+using GaldeVo.WaxWallet.ViewModels;
+using System;
+using System.Collections.Generic;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace GaldeVo.WaxWallet.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class Home_Settings : PopupFrameRadius
+    {
+        Home_Settings_ViewModel ViewModel;
+        public Page ParentPage { get; set; }
+        /// <summary>
+        /// Settings pop-up whose buttons each get their own tap recognizer wired here after the
+        /// XAML is loaded.
+        /// </summary>
+        public Home_Settings(Page parentPage)
+        {
+            InitializeComponent();
+            ParentPage = parentPage;
+            // The view model gets the parent page rather than this pop-up, so the navigation it
+            // starts runs from the page beneath.
+            ViewModel = new Home_Settings_ViewModel(ParentPage);
+            this.BindingContext = ViewModel;
+
+            var tGReg = new TapGestureRecognizer();
+            tGReg.Tapped += (s, e) =>
+            {
+                // Key management is reached only through the PIN page, which then redirects to it,
+                // so keys never open without a PIN prompt.
+                Navigation.PushAsync(new SetaPin(false, null, false, false, RedirectTo.KeyManagement, null));
+            };
+            KeyManagementBtn.GestureRecognizers.Add(tGReg);
+
+            var tGReg2 = new TapGestureRecognizer();
+            tGReg2.Tapped += (s, e) =>
+            {
+                try
+                {
+                    Email.ComposeAsync(new EmailMessage
+                    {
+                        To = new List<string> { "support@wallet.example" }
+                    });
+                }
+                catch (Exception)
+                {
+                    Plugin.Toast.CrossToastPopUp.Current.ShowToastMessage("Unable to send email!", Plugin.Toast.Abstractions.ToastLength.Short);
+                }
+            };
+            SupportBtn.GestureRecognizers.Add(tGReg2);
+
+            var tGReg3 = new TapGestureRecognizer();
+            tGReg3.Tapped += (s, e) =>
+            {
+                try
+                {
+                    Device.OpenUri(new Uri("https://discord.gg/invite-code", true));
+                }
+                catch
+                {
+                    Device.OpenUri(new Uri("https://discord.gg/invite-code", true));
+                }
+            };
+            JoinDiscBtn.GestureRecognizers.Add(tGReg3);
+
+            var tGReg4 = new TapGestureRecognizer();
+            tGReg4.Tapped += (s, e) =>
+            {
+                try
+                {
+                    // The market: scheme hands the listing to an installed store app.
+                    Device.OpenUri(new Uri("market://details?id=com.example.wallet"));
+                }
+                catch
+                {
+                    // When no app handles the market: scheme and opening it throws, the same
+                    // listing opens in the web store instead.
+                    Device.OpenUri(new Uri("https://play.google.com/store/apps/details?id=com.example.wallet"));
+                }
+
+            };
+            RateBtn.GestureRecognizers.Add(tGReg4);
+
+            var tGReg6 = new TapGestureRecognizer();
+            tGReg6.Tapped += (s, e) =>
+            {
+                // The tapped view is passed as the command parameter.
+                ViewModel.LanguagesCommand.Execute(s);
+            };
+            languagePanel.GestureRecognizers.Add(tGReg6);
+        }
+    }
+}
