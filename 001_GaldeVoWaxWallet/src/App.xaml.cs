@@ -105,7 +105,7 @@ namespace GaldeVo.WaxWallet
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                return "YOUR_CHAIN_ID";
+                return Constants.ConstantsManager.MAIN_CHAIN_ID;
             }
         }
 
@@ -114,7 +114,7 @@ namespace GaldeVo.WaxWallet
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                return "https://creator.wallet.example/";
+                return Settings.AccountCreatorApi;
             }
         }
 
@@ -123,7 +123,7 @@ namespace GaldeVo.WaxWallet
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                return "https://creator.wallet.example/social/";
+                return Settings.AccountCreatorSocialApi;
             }
         }
 
@@ -132,7 +132,7 @@ namespace GaldeVo.WaxWallet
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                return "https://auth.wallet.example/";
+                return Settings.AuthApi;
             }
         }
 
@@ -250,7 +250,7 @@ namespace GaldeVo.WaxWallet
 
             // The exchange provider is set before any page is created, so pages that read
             // App.CryptoExchange during construction find it non-null.
-            CryptoExchange = new CryptoCompareExchangeProvider("https://api.cryptocompare.example/", "YOUR_CRYPTOCOMPARE_API_KEY");
+            CryptoExchange = new CryptoCompareExchangeProvider(Settings.CryptoExchangeUrl, "YOUR_CRYPTOCOMPARE_API_KEY");
             InitializeComponent();
 
             try
@@ -268,15 +268,15 @@ namespace GaldeVo.WaxWallet
                 else
                 {
                     // Language is the stored setting; right-to-left is turned on only when it
-                    // contains "ara".
-                    IsRTL = Language.Contains("ara");
+                    // is Arabic ("ar-EG").
+                    IsRTL = Language.StartsWith("ar");
                     // With several stored accounts the first one returned becomes active.
                     CurrentAccount = accounts.First();
                     // The private key is loaded before the PIN page is shown, which redirects to
                     // Splash afterwards.
                     CurrentAccount.LoadPrivateKey();
 
-                    Xamarin.Forms.Application.Current.MainPage = new Xamarin.Forms.NavigationPage(new SetaPin(forPinChange: false, secondVersion: null, forUnlock: false, forExportKeys: false, RedirectTo.Splash, null));
+                    Xamarin.Forms.Application.Current.MainPage = new Xamarin.Forms.NavigationPage(new SetaPin(false, null, false, false, RedirectTo.Splash, null));
                 }
             }
             catch (Exception)

@@ -12,7 +12,7 @@ namespace GaldeVo.WaxWallet.ESR
     {
         private static RestClient _client;
 
-        public static RestClient Client => _client ?? (_client = new RestClient("http://192.168.1.179:7777"));
+        public static RestClient Client => _client ?? (_client = new RestClient(GaldeVo.WaxWallet.Helpers.Settings.EsrParseApi));
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static AlTransaction ParseEsr(string esr, string accountName, string permission)

@@ -6,7 +6,7 @@ namespace GaldeVo.WaxWallet.Helpers
 {
     public static class BalanceHelper
     {
-        public static double FromString(string balance)
+        public static double FromString(this string balance)
         {
             // Null, empty and "0.0000" all give 0.
             if (!string.IsNullOrEmpty(balance) && balance != "0.0000")

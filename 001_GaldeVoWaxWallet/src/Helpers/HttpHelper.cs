@@ -36,7 +36,7 @@ namespace GaldeVo.WaxWallet.Helpers
         /// </summary>
         static HttpHelper()
         {
-            BaseAddress = "";
+            BaseAddress = Settings.ApiBaseAddress;
             CrashLogger = DependencyService.Get<ICrashLogger>();
         }
 

@@ -1,5 +1,4 @@
 using GaldeVo.WaxWallet.ApiClient;
-using GaldeVo.WaxWallet.Resources;
 using GaldeVo.WaxWallet.Security;
 using System;
 using System.Diagnostics;

@@ -6,5 +6,10 @@ namespace GaldeVo.WaxWallet.Helpers
         /// Returns the translated form of the given text.
         /// </summary>
         string Translate(string Text);
+
+        /// <summary>
+        /// Returns the translation of key, or fallback when there is none.
+        /// </summary>
+        string Get(string key, string fallback);
     }
 }

@@ -34,7 +34,7 @@ namespace GaldeVo.WaxWallet.Models
         /// The account name has fixed length of 12 characters.
         /// </summary>
         [Required]
-        [MaxLength(12)]
+        [SQLite.MaxLength(12)]
         [MinLength(12)]
         public string AccountName { get => mAccountName; set { mAccountName = value; RaisePropertyChanged(nameof(AccountName)); }}
 

@@ -77,7 +77,7 @@ namespace GaldeVo.WaxWallet.Models
 
                 try
                 {
-                    var eosResult = await EosClient.GetBalanceV2(App.CurrentAccount.AccountName, "WAX", "eosio.token");
+                    var eosResult = await EosClient.GetBalanceV2(App.CurrentAccount.AccountName, "eosio.token", "WAX");
 
                     // Keeps only digits and dots, so the token symbol and any minus sign are
                     // dropped before an invariant-culture parse.

@@ -111,6 +111,39 @@ namespace GaldeVo.WaxWallet.ViewModels
         }
 
         /// <summary>
+        /// Set when the PIN confirms a transfer rather than a new wallet; the page then skips the
+        /// fingerprint shortcut.
+        /// </summary>
+        public bool IsFromTransfer { get; set; }
+
+        public AccountOption ActiveAccount => AccountOption;
+
+        public List<int> Pins => Pin;
+
+        /// <summary>
+        /// A fingerprint match stands for the PIN; otherwise the digits must equal the first entry.
+        /// </summary>
+        public bool IsValidPin(List<int> pin, bool isFingerprint)
+        {
+            return isFingerprint || pin.SequenceEqual(prePin);
+        }
+
+        /// <summary>
+        /// Goes on as if the first entry had been typed again: creates the wallet (or imports, when
+        /// not creating).
+        /// </summary>
+        public Task CreateAccount()
+        {
+            Pin = new List<int>(prePin);
+            return ProcessPin();
+        }
+
+        public Task LoginAccount()
+        {
+            return CreateAccount();
+        }
+
+        /// <summary>
         /// Returns null when no social account is stored.
         /// </summary>
         async Task<SocialAccount> GetSocialAccountAsync()

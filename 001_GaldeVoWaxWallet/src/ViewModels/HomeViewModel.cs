@@ -92,7 +92,7 @@ namespace GaldeVo.WaxWallet.ViewModels
 
             ViewModel = new PopupMenuViewModel(page);
             Popup = new PopupMenu { BindingContext = ViewModel };
-            Popup.SetBinding(PopupMenu.ItemsSourceProperty, nameof(PopupMenuViewModel.DataCollection));
+            Popup.SetBinding(PopupMenu.ItemsSourceProperty, nameof(PopupMenuViewModel.HomeItems));
             Popup.OnItemSelected += (sender) => Popup_OnItemSelected(sender);
 
             Translator = DependencyService.Get<ITranslator>();

@@ -34,9 +34,9 @@ namespace GaldeVo.WaxWallet.ViewModels
             {
                 BindingContext = ViewModel
             };
-            // The menu's items come from the Items property of the menu view model set as its
+            // The menu's items come from the ExploreItems property of the menu view model set as its
             // binding context above.
-            Popup.SetBinding(Xam.Plugin.PopupMenu.ItemsSourceProperty, "Items");
+            Popup.SetBinding(Xam.Plugin.PopupMenu.ItemsSourceProperty, nameof(PopupMenuViewModel.ExploreItems));
             Popup.OnItemSelected += Popup_OnItemSelected;
             // The popup is anchored to whatever the command receives as its parameter; a parameter
             // that is not a View is passed on as null.

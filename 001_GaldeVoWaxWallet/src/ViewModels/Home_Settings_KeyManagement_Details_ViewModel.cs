@@ -4,7 +4,6 @@ using Xamarin.Forms;
 using Xamarin.Essentials;
 using Plugin.Settings;
 using Xam.Plugin;
-using GaldeVo.WaxWallet.Config;
 using GaldeVo.WaxWallet.Helpers;
 using GaldeVo.WaxWallet.Views;
 using GaldeVo.WaxWallet.Models;
@@ -50,9 +49,9 @@ namespace GaldeVo.WaxWallet.ViewModels
             {
                 BindingContext = ViewModel
             };
-            // The menu starts with the "Items" list. Showing the private key switches it to
-            // "Items2", and hiding it switches it back.
-            Popup.SetBinding(PopupMenu.ItemsSourceProperty, "Items");
+            // The menu starts with the hidden-key list. Showing the private key switches it to
+            // the visible-key list, and hiding it switches it back.
+            Popup.SetBinding(PopupMenu.ItemsSourceProperty, nameof(PopupMenuViewModel.KeyManagementPrivateHiden));
 
             // Exceptions cannot escape this async handler because Popup_OnItemSelected catches
             // them and reports them to CrashLogger.
@@ -119,9 +118,9 @@ namespace GaldeVo.WaxWallet.ViewModels
                 // The menu source is rebound on every change, so the menu always matches the
                 // visibility that was just set.
                 if (_PrivateIsVisible)
-                    Popup.SetBinding(PopupMenu.ItemsSourceProperty, "Items2");
+                    Popup.SetBinding(PopupMenu.ItemsSourceProperty, nameof(PopupMenuViewModel.KeyManagementPrivateVisible));
                 else
-                    Popup.SetBinding(PopupMenu.ItemsSourceProperty, "Items");
+                    Popup.SetBinding(PopupMenu.ItemsSourceProperty, nameof(PopupMenuViewModel.KeyManagementPrivateHiden));
                 _PrivateIsVisible = false;
             }
             get { return _PrivateIsVisible; }
@@ -144,13 +143,13 @@ namespace GaldeVo.WaxWallet.ViewModels
                 {
                     // Deletion goes through the PIN screen, which is handed this view model so it
                     // can act on the account afterwards.
-                    await App.Current.MainPage.Navigation.PushModalAsync(new SetaPin(redirectTo: RedirectTo.KeyDetail, keyManagement: this));
+                    await App.Current.MainPage.Navigation.PushModalAsync(new SetaPin(false, null, false, false, RedirectTo.KeyDetail, this));
                 }
 
                 if (item == translator.Translate("HideKey"))
                 {
                     PrivateIsVisible = false;
-                    Popup.SetBinding(PopupMenu.ItemsSourceProperty, "Items");
+                    Popup.SetBinding(PopupMenu.ItemsSourceProperty, nameof(PopupMenuViewModel.KeyManagementPrivateHiden));
                 }
 
                 if (item == translator.Translate("removeAccountQuestion"))

@@ -1,4 +1,3 @@
-using GaldeVo.WaxWallet.Configuration;
 using GaldeVo.WaxWallet.Helpers;
 using GaldeVo.WaxWallet.Models;
 using GaldeVo.WaxWallet.ViewModels.Core;

@@ -240,7 +240,7 @@ namespace GaldeVo.WaxWallet.ViewModels
                     // stays on this screen.
                     if (App.CurrentAccount == null)
                     {
-                        await this.ShowAlert(I18NKeys.SavePinError);
+                        await this.ShowAlert(Translator.Translate(I18NKeys.SavePinError));
                         return;
                     }
 

@@ -51,7 +51,7 @@ namespace GaldeVo.WaxWallet.ViewModels
                 VerticalOptions = LayoutOptions.FillAndExpand,
 
                 DisplayControls = false, //true = the video player shows its built-in playback controls
-                FillMode = Constants.FillMode.ResizeAspectFill, //Controls how the video fills within the VideoPlayer canvas
+                FillMode = Octane.Xamarin.Forms.VideoPlayer.Constants.FillMode.ResizeAspectFill, //Controls how the video fills within the VideoPlayer canvas
                 AutoPlay = true //Controls if the video starts automatically upon loading
             };
 

@@ -326,12 +326,12 @@ namespace GaldeVo.WaxWallet.ViewModels
             });
 
             // The popup menu gets its own view model, and its items are bound by name to
-            // PopupMenuViewModel.Items.
+            // PopupMenuViewModel.ClearAppItems.
             PopupMenuViewModel = new PopupMenuViewModel(page);
 
             PopupMenu = new PopupMenu() { BindingContext = PopupMenuViewModel };
 
-            PopupMenu.SetBinding(PopupMenu.ItemsSourceProperty, nameof(PopupMenuViewModel.Items));
+            PopupMenu.SetBinding(PopupMenu.ItemsSourceProperty, nameof(PopupMenuViewModel.ClearAppItems));
 
             PopupMenu.OnItemSelected += Popup_OnItemSelected;
 

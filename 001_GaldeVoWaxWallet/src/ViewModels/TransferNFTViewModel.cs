@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using GaldeVo.WaxWallet.Helpers;
 using GaldeVo.WaxWallet.NFT.AtomicAssets.Dtos;
-using GaldeVo.WaxWallet.NFT.AtomicMarket.Dtos;
 using GaldeVo.WaxWallet.ViewModels.Core;
 using EosSharp.Core.Exceptions;
 using GalaSoft.MvvmLight.Command;

@@ -301,8 +301,8 @@ namespace GaldeVo.WaxWallet.ViewModels
                         return;
                     }
 
-                    // The balance is read for the "wax" symbol from the eosio.token contract.
-                    var balance = await EosClient.GetBalanceV2(App.CurrentAccount.AccountName, "wax", "eosio.token");
+                    // The balance is read for the WAX symbol from the eosio.token contract.
+                    var balance = await EosClient.GetBalanceV2(App.CurrentAccount.AccountName, "eosio.token", "WAX");
                     Balance = balance + " WAX / " + Translator.Translate("WAX_VALUE");
                     var account = await EosClient.GetAccount(App.CurrentAccount.AccountName);
 

@@ -137,9 +137,8 @@ namespace GaldeVo.WaxWallet.ViewModels {
                     }
                     #endregion
                     List<Transaction> preTransactions = new List<Transaction>();
-                    // The arguments go in as (account, page size, skip), but RefreshAction calls
-                    // the same method as (account, 0, 500). The order of the last two is the
-                    // reverse in the two calls.
+                    // The arguments go in as (account, page size, skip); RefreshAction asks for
+                    // one page of 500 from the start.
                     EosTransactions = await EosClient.GetTransactionsHybirionV2(App.CurrentAccount.AccountName, _pageSize, _currentSkip);
                     // The offset advances as soon as the fetch returns, before mapping. If mapping
                     // later throws, that page is not retried by the next call.
@@ -262,7 +261,7 @@ namespace GaldeVo.WaxWallet.ViewModels {
                     // The endpoint flags pick the history source. V2 is checked first, so an
                     // endpoint with both flags uses the V2 call.
                     if (App.ActiveEndpoint.IsV2) {
-                        EosTransactions = await EosClient.GetTransactionsHybirionV2(App.CurrentAccount.AccountName, 0, 500);
+                        EosTransactions = await EosClient.GetTransactionsHybirionV2(App.CurrentAccount.AccountName, 500, 0);
                     } else if (App.ActiveEndpoint.IsFullHistoryNode) {
                         EosTransactions = await EosClient.GetTransactions(App.CurrentAccount.AccountName);
                     } else {

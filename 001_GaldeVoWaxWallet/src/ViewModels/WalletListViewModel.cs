@@ -64,7 +64,7 @@ namespace GaldeVo.WaxWallet.ViewModels
                     }
 
 
-                    string balance_response = await EosClient.GetBalanceV2(App.CurrentAccount.AccountName, "token.wax", "WAX");
+                    string balance_response = await EosClient.GetBalanceV2(App.CurrentAccount.AccountName, "eosio.token", "WAX");
 
                     // Only digits and dots are kept, so a response like "12.5000 WAX" parses as
                     // 12.5; a minus sign is dropped, and an empty or multi-dot result throws into

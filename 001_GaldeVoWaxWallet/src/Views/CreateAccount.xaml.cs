@@ -11,8 +11,8 @@ namespace GaldeVo.WaxWallet.Views
     public partial class CreateAccount : ContentPage
     {
         /// <summary>
-        /// Also the page's BindingContext, so XAML bindings such as BackCommand, IsRunning and
-        /// Username resolve against this view model.
+        /// Also the page's BindingContext, so XAML bindings such as BackCommand, IsBusy and
+        /// Account.AccountName resolve against this view model.
         /// </summary>
         private CreateAccountViewModel ViewModel { get; set; }
         public ICrashLogger CrashLogger { get; set; }

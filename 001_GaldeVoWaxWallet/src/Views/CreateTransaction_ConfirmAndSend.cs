@@ -59,7 +59,7 @@ namespace GaldeVo.WaxWallet.Views
             closeButton.BackgroundColor = Color.Transparent;
             closeButton.FontFamily = (string)Application.Current.Resources["FontIconsRegular"];
             closeButton.Text = "xx-mark";
-            closeButton.SetBinding(Button.CommandProperty, "CancelCommand");
+            closeButton.SetBinding(Button.CommandProperty, "BackCommand");
             closeButton.Margin = new Thickness(0.0, 0.0, 0.0, 10.0);
             closeButton.FontSize = 25.0;
             closeButton.Padding = new Thickness(10.0, 0.0, 10.0, 0.0);

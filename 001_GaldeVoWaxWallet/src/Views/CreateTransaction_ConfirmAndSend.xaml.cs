@@ -10,6 +10,9 @@ namespace GaldeVo.WaxWallet.Views
     public partial class CreateTransaction_ConfirmAndSend : ContentPage
     {
         CreateTransactionViewModel ViewModel;
+        ActivityIndicator activity;
+        GaldeVo.WaxWallet.Elements.Textarea textArea;
+        GaldeVo.WaxWallet.Elements.GradientButton confirmBtn;
 
         public CreateTransaction_ConfirmAndSend(CreateTransactionViewModel vm)
         {

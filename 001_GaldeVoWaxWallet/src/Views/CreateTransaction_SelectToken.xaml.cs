@@ -6,7 +6,7 @@ using Xamarin.Forms.Xaml;
 
 namespace GaldeVo.WaxWallet.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
+    [XamlCompilation(XamlCompilationOptions.Skip)]
     public partial class CreateTransaction_SelectToken : PopupPage
     {
         CreateTransaction_SelectToken_ViewModel ViewModel;

@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using GaldeVo.WaxWallet.Enums;
 using GaldeVo.WaxWallet.Helpers;
-using GaldeVo.WaxWallet.Resx;
 using GaldeVo.WaxWallet.ViewModels;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;

@@ -7,13 +7,19 @@ using Rg.Plugins.Popup.Services;
 using GaldeVo.WaxWallet.Services;
 using GaldeVo.WaxWallet.ViewModels;
 using GaldeVo.WaxWallet.Classes;
-using GaldeVo.WaxWallet.Resources;
 using Syncfusion.XForms.Buttons;
 using Plugin.Toast;
 using Plugin.Toast.Abstractions;
 using GaldeVo.WaxWallet.Respositories;
 using Essentials = Xamarin.Essentials;
 using System.Globalization;
+using System.Diagnostics;
+using System.Linq;
+using ZXing.Rendering;
+using ZXing.Net.Mobile.Forms;
+using GaldeVo.WaxWallet.Elements;
+using GaldeVo.WaxWallet.Helpers;
+using SecureStorage = Xamarin.Essentials.SecureStorage;
 
 namespace GaldeVo.WaxWallet.Views
 {
@@ -426,60 +432,6 @@ namespace GaldeVo.WaxWallet.Views
             }
 		}
 
-		/// <summary>
-		/// The panel and balance colours are applied on every appearance, so a wallet colour
-		/// changed elsewhere shows up when the user returns. The method is async void, so it cannot
-		/// be awaited and any exception it throws goes unobserved by the caller. An unknown colour
-		/// name leaves the previous colours unchanged. Note that the balance tap falls back to its
-		/// "Yellow" colour for an unknown name.
-		/// </summary>
-		protected async override void OnAppearing()
-        {
-            base.OnAppearing();
-
-            // The balance text is shown in upper case regardless of the bound text.
-            balance.TextTransform = TextTransform.Uppercase;
-
-            var walleColor = await SecureStorage.GetAsync("ACTIVE_WALLET_COLOR");
-            if (String.IsNullOrWhiteSpace(walleColor))
-            {
-                walleColor = "Yellow";
-            }
-            switch (walleColor)
-            {
-                case "Yellow":
-                    valuesPanel.BackgroundColor = ((Color)Application.Current.Resources["YellowAccentColor"]);
-                    
-                    balance.TextColor = Color.FromHex("#755C20");
-                    break;
-                case "Red":
-                    valuesPanel.BackgroundColor = ((Color)Application.Current.Resources["LedgerRedColor"]);
-                    
-                    balance.TextColor = Color.FromHex("#FF7A82");
-                    break;
-                case "Green":
-                    valuesPanel.BackgroundColor = ((Color)Application.Current.Resources["LedgerGreenColor"]);
-                    
-                    balance.TextColor = Color.FromHex("#90EFCC");
-                    break;
-                case "Blue":
-                    valuesPanel.BackgroundColor = ((Color)Application.Current.Resources["LedgerBlueColor"]);
-                    
-                    balance.TextColor = Color.FromHex("#A9C2EA");
-                    break;
-                case "Purple":
-                    valuesPanel.BackgroundColor = ((Color)Application.Current.Resources["PurpleAccentColor"]);
-                    
-                    balance.TextColor = Color.FromHex("#EA92FF");
-                    break;
-                case "Black":
-                    valuesPanel.BackgroundColor = ((Color)Application.Current.Resources["BlackAccentColor"]);
-                    
-                    balance.TextColor = Color.FromHex("#F3F3F3");
-                    break;
-            }
-        }
-
         /// <summary>
         /// In right-to-left layout the margins are even on both sides. In left-to-right layout
         /// there is only a right margin.
@@ -497,6 +449,227 @@ namespace GaldeVo.WaxWallet.Views
 
                 toWebsite.Margin = new Thickness(0, 0, 20, 0);
             }
+        }
+
+		//----------------------------------------------------------
+		//
+		//		Refresh
+		//
+		//----------------------------------------------------------
+		//	Purpose: Refresh the balances
+		//	Access: Public
+		public void RefreshBalance()
+		{
+			// The page's own balances refresh on every call, whichever tab is shown.
+			ViewModel.RefreshCommand.Execute(null);
+			// Only the child page at index 0 is checked, so a wallet list held at any other index
+			// is not refreshed.
+			if (tabs.Children[0] is Home_WallteList)
+			{
+				((Home_WallteList)tabs.Children[0]).ViewModel.RefreshCommand.Execute(null);
+			}
+		}
+
+
+		//----------------------------------------------------------
+		//
+		//		RefreshNFTs
+		//
+		//----------------------------------------------------------
+		//	Purpose: Refresh the NFTs
+		//	Access: Public
+		public void RefreshNFTs()
+		{
+			ViewModel.RefreshCommand.Execute(null);
+			if (tabs.Children[0] is Home_NFT)
+			{
+				((Home_NFT)tabs.Children[0]).ViewModel.RefreshCommand.Execute(null);
+			}
+		}
+
+
+		//----------------------------------------------------------
+		//
+		//		OnBackButtonPressed
+		//
+		//----------------------------------------------------------
+		//	Purpose: Tab Switch back action
+		//	Access: Protected
+		protected override bool OnBackButtonPressed()
+		{
+			if (ActiveTab == $"Wallets")
+			{
+				// Closing the main window of the current process stands in for exiting the app
+				// when the wallet list is already showing.
+				var currentProcess = System.Diagnostics.Process.GetCurrentProcess();
+				currentProcess.CloseMainWindow();
+			}
+			else
+			{
+				SwitchTab($"Wallets");
+			}
+			// Returning true marks the press as handled, so the platform never runs its own back
+			// navigation, even after the process is asked to close.
+			return true;
+		}
+
+		protected override async void OnAppearing()
+		{
+			base.OnAppearing();
+			// Text direction is reapplied on every appearance, so a language change made on
+			// another page takes effect on return.
+			ToggleRTL(((App)Application.Current).IsRTL);
+			await InternetStatusHelper.CheckInternet(this);
+			// The balance refresh runs only after the connection check completes.
+			RefreshBalance();
+		}
+
+		void showSelectAccount(object s, EventArgs e)
+		{
+			// The page height is passed so the popup can size itself against the home screen.
+			PopupNavigation.Instance.PushAsync(new Popup_Home_SelectAccount(this, this.Height), true);
+		}
+
+		async void showWalletTab(object s, EventArgs e)
+		{
+			// The title colour doubles as the active-tab flag, so tapping the tab that is already
+			// shown does nothing.
+			if (walletTab_title.TextColor != activeTabColor)
+			{
+				// remove the tab if any
+				if (tabs.Children != null && tabs.Children.Count != 0)
+				{
+					// The fade-out must finish before removal; tabs is expected to hold at most
+					// one child, so first and last are the same view.
+					await tabs.Children.FirstOrDefault().FadeTo(0, 200);
+					tabs.Children.RemoveAt(tabs.Children.Count - 1);
+				}
+
+				walletTab_icon.Source = ImageSource.FromFile("icon_wallet_dark.png");
+				walletTab_title.TextColor = activeTabColor;
+				nftTab_icon.Source = ImageSource.FromFile("icon_nft.png");
+				nftTab_title.TextColor = notactiveTabColor;
+				frindsTab_icon.Source = ImageSource.FromFile("icon_friends.png");
+				frindsTab_title.TextColor = notactiveTabColor;
+				settingsTab_icon.Source = ImageSource.FromFile("icon_setting.png");
+				settingsTab_title.TextColor = notactiveTabColor;
+
+				// Only the wallet tab uses the full panel; the other tabs pass false.
+				ToggleFullPanel(true);
+
+				var newChildTab = new Home_WallteList(this) { Opacity = 0 };
+				tabs.Children.Add(newChildTab);
+				// The new tab starts at opacity 0 and is the only child after removal, so this
+				// fades in the view just added.
+				await tabs.Children.FirstOrDefault().FadeTo(1, 300);
+				this.ActiveTab = "wallet";
+			}
+		}
+
+		async void showNFTTab(object s, EventArgs e)
+		{
+			if (nftTab_title.TextColor != activeTabColor)
+			{
+				// remove the tab if any
+				if (tabs.Children != null && tabs.Children.Count != 0)
+				{
+					await tabs.Children.FirstOrDefault().FadeTo(0, 200);
+					tabs.Children.RemoveAt(tabs.Children.Count - 1);
+				}
+
+				walletTab_icon.Source = ImageSource.FromFile("icon_wallet.png");
+				walletTab_title.TextColor = notactiveTabColor;
+				nftTab_icon.Source = ImageSource.FromFile("icon_nft_dark.png");
+				nftTab_title.TextColor = activeTabColor;
+				frindsTab_icon.Source = ImageSource.FromFile("icon_friends.png");
+				frindsTab_title.TextColor = notactiveTabColor;
+				settingsTab_icon.Source = ImageSource.FromFile("icon_setting.png");
+				settingsTab_title.TextColor = notactiveTabColor;
+
+				ToggleFullPanel(false);
+
+				var newChildTab = new Home_NFT(this) { Opacity = 0 };
+				tabs.Children.Add(newChildTab);
+				await tabs.Children.FirstOrDefault().FadeTo(1, 300);
+				this.ActiveTab = "nft";
+			}
+		}
+
+		async void showFriendsTab(object s, EventArgs e)
+		{
+			if (frindsTab_title.TextColor != activeTabColor)
+			{
+				// remove the tab if any
+				if (tabs.Children != null && tabs.Children.Count != 0)
+				{
+					await tabs.Children.FirstOrDefault().FadeTo(0, 200);
+					tabs.Children.RemoveAt(tabs.Children.Count - 1);
+				}
+
+				walletTab_icon.Source = ImageSource.FromFile("icon_wallet.png");
+				walletTab_title.TextColor = notactiveTabColor;
+				nftTab_icon.Source = ImageSource.FromFile("icon_nft.png");
+				nftTab_title.TextColor = notactiveTabColor;
+				// The sign tab is reset only here; the wallet and NFT handlers leave its icon and
+				// colour unchanged.
+				signTab_icon.Source = ImageSource.FromFile("icon_scan.png");
+				signTab_title.TextColor = notactiveTabColor;
+
+				frindsTab_icon.Source = ImageSource.FromFile("icon_friends_dark.png");
+				frindsTab_title.TextColor = activeTabColor;
+				settingsTab_icon.Source = ImageSource.FromFile("icon_setting.png");
+				settingsTab_title.TextColor = notactiveTabColor;
+
+				ToggleFullPanel(false);
+
+				var newChildTab = new Home_InviteFriend { Opacity = 0 };
+				tabs.Children.Add(newChildTab);
+				await tabs.Children.FirstOrDefault().FadeTo(1, 300);
+				this.ActiveTab = "inviteFriend";
+			}
+		}
+
+        /// <summary>
+        /// Tapping settings switches the active tab. Taps while settings is already active do
+        /// nothing, because the title color is what marks it as active.
+        /// </summary>
+        private async void SettingsTab_tapped(object sender, EventArgs e)
+        {
+            if (settingsTab_title.TextColor != activeTabColor)
+            {
+                if (tabs.Children != null && tabs.Children.Count > 0)
+                {
+                    // Fades out the first child but removes the last one. This matches only while
+                    // tabs holds at most one view.
+                    await tabs.Children.FirstOrDefault().FadeTo(0, 200);
+                    tabs.Children.RemoveAt(tabs.Children.Count - 1);
+                }
+                walletTab_icon.Source = ImageSource.FromFile("walletTab_icon");
+                walletTab_title.TextColor = notactiveTabColor;
+                nftTab_icon.Source = ImageSource.FromFile("nftTab_icon");
+                nftTab_title.TextColor = notactiveTabColor;
+                signTab_icon.Source = ImageSource.FromFile("signTab_icon");
+                signTab_title.TextColor = notactiveTabColor;
+                frindsTab_icon.Source = ImageSource.FromFile("frindsTab_icon");
+                frindsTab_title.TextColor = notactiveTabColor;
+                settingsTab_icon.Source = ImageSource.FromFile("settingsTab_icon_active");
+                settingsTab_title.TextColor = activeTabColor;
+                ToggleFullPanel(false);
+                // The settings view is added fully transparent so it can fade in after the other
+                // tabs are reset and the full panel is collapsed.
+                tabs.Children.Add(new Home_Settings(this) { Opacity = 0 });
+                await tabs.Children.FirstOrDefault().FadeTo(1, 300);
+                ActiveTab = "SettingsTab";
+            }
+        }
+
+        /// <summary>
+        /// async void is needed for the event handler signature. The refresh runs without being
+        /// awaited.
+        /// </summary>
+        private async void RefreshBalance_tapped(object sender, EventArgs e)
+        {
+            RefreshBalance();
         }
     }
 }

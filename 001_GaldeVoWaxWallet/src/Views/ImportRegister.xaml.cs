@@ -2,8 +2,6 @@ using System;
 using System.Diagnostics;
 using GaldeVo.WaxWallet.Enums;
 using GaldeVo.WaxWallet.Helpers;
-using GaldeVo.WaxWallet.Helpers.Extensions;
-using GaldeVo.WaxWallet.Model;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;

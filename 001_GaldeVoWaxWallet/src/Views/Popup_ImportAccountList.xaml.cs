@@ -41,7 +41,7 @@ namespace GaldeVo.WaxWallet.Views
 
             if(importType == Enums.ImportType.New)
             {
-                Navigation.PushAsync(new SetaPin(false, option), true);
+                Navigation.PushAsync(new SetaPin(false, option, true, false), true);
             }
             else
             {

@@ -47,7 +47,7 @@ namespace GaldeVo.WaxWallet.Views
         {
             if (ViewModel.IsFirstRun)
             {
-                ViewModel.Index = 0;
+                ViewModel.Pin.Clear();
                 DrawPoints();
             }
             
@@ -112,7 +112,7 @@ namespace GaldeVo.WaxWallet.Views
                                     return;
                                 }
 
-                                await Navigation.PushAsync(new HomePage(pin));
+                                await Navigation.PushAsync(new Splash());
                             }
                             else
                             {
@@ -126,7 +126,7 @@ namespace GaldeVo.WaxWallet.Views
                 catch (Exception ex) {
                     // Any exception from availability, account lookup, secure storage, the prompt
                     // or decryption lands here, is logged, and clears one dot.
-                    ViewModel.Logger.LogError("SetaPin::IndexPage Error:", ex.ToString());
+                    ViewModel.CrashLogger.Report(ex);
                     Debug.WriteLine($"Unable to have a fingerprint login. ({ex})");
                     ClearPoints();
                 }

@@ -5,6 +5,7 @@ using GaldeVo.WaxWallet.Elements;
 using Xamarin.Forms.Platform.Android;
 using GradientLabel = GaldeVo.WaxWallet.Elements.GradientLabel;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(GradientLabel), typeof(GaldeVo.WaxWallet.Droid.Elements.GradientLabelRenderer))]
 namespace GaldeVo.WaxWallet.Droid.Elements
 {
     /// <summary>

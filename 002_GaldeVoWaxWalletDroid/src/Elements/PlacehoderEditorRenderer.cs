@@ -7,7 +7,6 @@ using Xamarin.Forms.Platform.Android;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
 using AAlignament = Android.Views.GravityFlags;
-using GaldeVo.WaxWallet.Macros;
 
 [assembly: ExportRenderer(typeof(PlaceholderEditor), typeof(PlacehoderEditorRenderer))]
 namespace GaldeVo.WaxWallet.Droid.Elements

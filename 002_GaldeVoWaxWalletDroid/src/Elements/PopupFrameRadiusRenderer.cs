@@ -8,6 +8,7 @@ using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
 using Xamarin.Forms.Platform.Android;
 using Xamarin.Forms.Platform.Android.AppCompat;
 
+[assembly: ExportRenderer(typeof(PopupFrameRadius), typeof(GaldeVo.WaxWallet.Droid.Elements.PopupFrameRadiusRenderer))]
 namespace GaldeVo.WaxWallet.Droid.Elements
 {
     /// <summary>

@@ -5,6 +5,7 @@ using GaldeVo.WaxWallet.Elements;
 using System;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Textarea), typeof(GaldeVo.WaxWallet.Droid.Elements.TextareaRenderer))]
 namespace GaldeVo.WaxWallet.Droid.Elements
 {
     public class TextareaRenderer : EditorRenderer

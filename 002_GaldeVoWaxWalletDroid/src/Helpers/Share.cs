@@ -11,6 +11,7 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Dependency(typeof(GaldeVo.WaxWallet.Droid.Helpers.Share))]
 namespace GaldeVo.WaxWallet.Droid.Helpers
 {
     public class Share : MainActivity, IShare

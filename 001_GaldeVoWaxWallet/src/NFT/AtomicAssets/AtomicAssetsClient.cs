@@ -13,7 +13,7 @@ namespace GaldeVo.WaxWallet.NFT.AtomicAssets
         {
             // A null owner formats as an empty string, so the request is sent with "owner=" and no
             // value.
-            return await HttpHelper.Get<AtomicAssetsApiResult<List<AssetDto>>>(string.Format("https://wax.api.atomicassets.io/atomicassets/v1/assets?owner={0}", owner), null);
+            return await HttpHelper.Get<AtomicAssetsApiResult<List<AssetDto>>>(string.Format(Settings.AtomicAssetsApi, owner), null);
         }
     }
 }

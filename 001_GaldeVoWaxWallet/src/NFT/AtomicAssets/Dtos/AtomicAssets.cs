@@ -42,7 +42,7 @@ namespace GaldeVo.WaxWallet.NFT.AtomicAssets.Dtos
                 // A token with a video gets an empty image URL. If Data or Img is null, the id is
                 // empty, giving ".../assets/?size=600".
                 if (!IsVideo)
-                    return string.Format("https://ipfs.blok.host/v1/assets/{0}?size=600", Data?.Img);
+                    return string.Format(GaldeVo.WaxWallet.Helpers.Settings.IpfsAssetsUrl, Data?.Img);
                 else
                     return "";
             }
@@ -54,7 +54,7 @@ namespace GaldeVo.WaxWallet.NFT.AtomicAssets.Dtos
             {
                // This URL is built even when there is no video, so callers should check IsVideo
                // before using it.
-               return string.Format("https://ipfs.blok.host/v1/assets/{0}?size=600", Data?.Video);
+               return string.Format(GaldeVo.WaxWallet.Helpers.Settings.IpfsAssetsUrl, Data?.Video);
             }
         }
 

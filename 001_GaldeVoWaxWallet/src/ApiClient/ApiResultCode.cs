@@ -1,0 +1,10 @@
+namespace GaldeVo.WaxWallet.ApiClient
+{
+    /// <summary>
+    /// ApiResult.ResultCode values.
+    /// </summary>
+    public enum ApiResultCode
+    {
+        Success = 1
+    }
+}

@@ -1,0 +1,9 @@
+namespace GaldeVo.WaxWallet.Elements
+{
+    /// <summary>
+    /// A gradient button with rounded corners (BorderRadius).
+    /// </summary>
+    public class NGradientButton : GradientButton
+    {
+    }
+}
