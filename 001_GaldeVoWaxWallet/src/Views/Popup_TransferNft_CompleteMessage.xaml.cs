@@ -26,10 +26,10 @@ namespace GaldeVo.WaxWallet.Views
         {
             // The popup must go first, since it sits above the modal stack.
             await PopupNavigation.Instance.PopAsync();
-            // Called twice to close both transfer screens; fewer than two modals on Parent's stack
-            // would fail here.
+            // Called twice to close both transfer screens. Parent leaves the modal stack with the
+            // first pop, so the second goes through the main page's navigation.
             await Parent.Navigation.PopModalAsync();
-            await Parent.Navigation.PopModalAsync();
+            await Application.Current.MainPage.Navigation.PopModalAsync();
         }
     }
 }
