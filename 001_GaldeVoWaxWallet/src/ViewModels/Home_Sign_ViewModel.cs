@@ -147,7 +147,7 @@ namespace GaldeVo.WaxWallet.ViewModels
                 {
                     // The scanner reports a user cancel as this string, so it is told apart from a
                     // null result, which gets a toast instead.
-                    if (result == "SCAN_CANCEL")
+                    if (result == "No Value!")
                     {
                         await ShowAlert(Resource.QrCancelButtonMsg, Resource.ErrorTitle);
                         return;

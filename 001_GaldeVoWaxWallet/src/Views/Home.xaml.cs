@@ -125,9 +125,10 @@ namespace GaldeVo.WaxWallet.Views
                     await Navigation.PushModalAsync(new NavigationPage(new WalletManager.ChangeWallet.Popup_ChangeWallet_Name()) { BarBackgroundColor = Color.White, BarTextColor = Color.Black });
                 }
             };
-            // The sign tab's tap leads to the Explore content. SwitchTab("Sign") is reached only
-            // when a caller passes "Sign".
+            // The sign tab's tap leads to the Explore content; a tap on its scan icon opens the
+            // Sign content.
             signTab.GestureRecognizers.Add(contractstap);
+            signTab_icon.GestureRecognizers.Add(new TapGestureRecognizer { Command = new Command(() => SwitchTab("Sign")) });
 
             var walletSwitchertap = new TapGestureRecognizer();
             walletSwitchertap.Tapped += (s, e) =>
