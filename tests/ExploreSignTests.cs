@@ -20,12 +20,10 @@ namespace GaldeVo.WaxWallet.Tests
 {
     public class ExploreSignTests
     {
-        const string AliceKey = "5JuKLEAcJsiVEynMKpPF6uFA9sStBrxTX4Mhia8dnThoTgpghR8";
-
         [Fact]
         public void ExploreTabShowsTheDAppsAndBannersAndItsMenuOpensTheAddUrlPopup()
         {
-            using (var user = new ReturningUser("walletalice1", AliceKey))
+            using (var user = new ReturningUser("walletalice1", NftTests.AliceKey))
             {
                 var app = user.App;
                 var home = (Home)app.Page;
@@ -53,7 +51,7 @@ namespace GaldeVo.WaxWallet.Tests
         [Fact]
         public void ScannedSigningRequestIsListedAndConfirmPushesItsActionsCancelDiscardsIt()
         {
-            using (var user = new ReturningUser("walletalice1", AliceKey))
+            using (var user = new ReturningUser("walletalice1", NftTests.AliceKey))
             {
                 var app = user.App;
                 var sign = OpenSignTab(app);
@@ -90,7 +88,7 @@ namespace GaldeVo.WaxWallet.Tests
         [Fact]
         public void CancelledScanShowsTheCancelMessageAndParsesNothing()
         {
-            using (var user = new ReturningUser("walletalice1", AliceKey))
+            using (var user = new ReturningUser("walletalice1", NftTests.AliceKey))
             {
                 var app = user.App;
                 var sign = OpenSignTab(app);

@@ -14,7 +14,7 @@ namespace GaldeVo.WaxWallet.Tests
 {
     public class NftTests
     {
-        const string AliceKey = "5JuKLEAcJsiVEynMKpPF6uFA9sStBrxTX4Mhia8dnThoTgpghR8";
+        internal const string AliceKey = "5JuKLEAcJsiVEynMKpPF6uFA9sStBrxTX4Mhia8dnThoTgpghR8";
 
         [Fact]
         public void NftTabListsTheAccountsAssetsWithImagesReloadsOnPullAndShowsTheEmptyState()
