@@ -10,7 +10,8 @@ namespace GaldeVo.WaxWallet.Extensions
     {
         /// <summary>
         /// Fills PublicKey from PrivateKey, and AccountName with the first chain account that key
-        /// controls. EosClient must be initialised first.
+        /// controls, read from the chain (which throws when the key controls none). EosClient must be
+        /// initialised first.
         /// </summary>
         public static async Task LoadInfoByPrivateKey(this AccountModel account)
         {
@@ -20,6 +21,7 @@ namespace GaldeVo.WaxWallet.Extensions
             var accountNames = await Task.Run(() => EosClient.GetKeyAccounts(account.PublicKey)).ConfigureAwait(false);
 
             account.AccountName = accountNames.FirstOrDefault();
+            await EosClient.GetAccount(account.AccountName).ConfigureAwait(false);
         }
     }
 }

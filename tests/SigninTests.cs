@@ -1,0 +1,330 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using AndroidHost;
+using GaldeVo.WaxWallet.Helpers;
+using GaldeVo.WaxWallet.Models;
+using GaldeVo.WaxWallet.Views;
+using Plugin.Toast;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+using Xunit;
+
+namespace GaldeVo.WaxWallet.Tests
+{
+    // Getting into the wallet as a new or returning user: each test starts with no stored account (or with one it
+    // imports) and puts the stored accounts, social accounts and keys back as it found them.
+    public class SigninTests : IDisposable
+    {
+        const string CarolKey = "5JCRUAttVn7oyoTGTwep7PWxgffwNMo45Qw21cuy8pRa6C2xr21";
+        readonly List<AccountModel> storedAccounts;
+        readonly List<SocialAccount> storedSocialAccounts;
+        readonly string keysFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "SecureStorage.json");
+        readonly string storedKeys;
+
+        public SigninTests()
+        {
+            AppFixture.Launch();
+            storedAccounts = App.Database.GeAccountsAsync().Result;
+            storedSocialAccounts = App.SocialAccDb.GeAccountsAsync().Result;
+            storedKeys = File.Exists(keysFile) ? File.ReadAllText(keysFile) : null;
+            App.Database.DeleteAllAccountsAsync().Wait();
+            App.SocialAccDb.DeleteAllAccountsAsync().Wait();
+        }
+
+        public void Dispose()
+        {
+            App.Database.DeleteAllAccountsAsync().Wait();
+            App.SocialAccDb.DeleteAllAccountsAsync().Wait();
+            using (var database = new SQLite.SQLiteConnection(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "GaldeVo_AccountDB.db3")))
+            {
+                database.InsertAll(storedAccounts.Cast<object>().Concat(storedSocialAccounts), "OR REPLACE");
+            }
+            if (storedKeys == null)
+                File.Delete(keysFile);
+            else
+                File.WriteAllText(keysFile, storedKeys);
+            Plugin.GoogleClient.CrossGoogleClient.DeviceUser = null;
+            Plugin.FacebookClient.CrossFacebookClient.DeviceUser = null;
+        }
+
+        [Fact]
+        public void CreateNamedAccountStoresItsKeyAndOpensHome()
+        {
+            var app = NewUser();
+            var name = FreeName();
+            OpenCreateAccount(app);
+            Type(app, "Username_box", name);
+            Tap(app, "createAccBtn");
+
+            Assert.True(app.WaitFor(() => app.Page is Home, AppFixture.Timeout), $"shown: {app.Page} {Dialogs(app)}");
+            AssertStored(name);
+        }
+
+        [Fact]
+        public void CreateAccountRefusesBadNamesAndTakenNames()
+        {
+            var app = NewUser();
+            var page = OpenCreateAccount(app);
+            Type(app, "Username_box", "short");
+            Tap(app, "createAccBtn");
+            Type(app, "Username_box", "Walletcarol6");
+            CrossToastPopUp.DeviceToasts.Clear();
+            Tap(app, "createAccBtn");
+            Assert.True(app.WaitFor(() => CrossToastPopUp.DeviceToasts.Contains(SharedTranslator.GetText("CreateAccountValidCharactersMessage")), AppFixture.Timeout));
+
+            Type(app, "Username_box", "walletcarol1");
+            Tap(app, "createAccBtn");
+            var alert = WaitForAlert(app);
+            Assert.Equal(SharedTranslator.GetText("CreateAccountResultMessageC"), alert.Message);
+            alert.SetResult(true);
+            Assert.Same(page, app.Page);
+            Assert.Empty(App.Database.GeAccountsAsync().Result);
+        }
+
+        [Fact]
+        public void OneClickAccountGetsANameFromTheBackend()
+        {
+            var app = NewUser();
+            Tap(app, ButtonWithText(app, "OneClickAccount"));
+            ChooseOptionAndSetPin(app, "createOptions");
+
+            Assert.True(app.WaitFor(() => app.Page is Home, AppFixture.Timeout), $"shown: {app.Page} {Dialogs(app)}");
+            AssertStored(App.CurrentAccount.AccountName);
+        }
+
+        [Fact]
+        public void GoogleAndFacebookSigninStoreTheSocialAccountAndCreateOne()
+        {
+            var app = NewUser();
+            Plugin.GoogleClient.CrossGoogleClient.DeviceUser = new Plugin.GoogleClient.Shared.GoogleUser { Id = "g1", Email = "dana@example.com", Name = "Dana" };
+            Tap(app, ButtonWithText(app, "Signin"));
+            ChooseOptionAndSetPin(app, "createOptions");
+
+            Assert.True(app.WaitFor(() => app.Page is Home, AppFixture.Timeout), $"shown: {app.Page} {Dialogs(app)}");
+            Assert.Equal("dana@example.com", App.SocialAccDb.GeAccountsAsync().Result.Single().Email);
+            AssertStored(App.CurrentAccount.AccountName);
+
+            App.Database.DeleteAllAccountsAsync().Wait();
+            app = NewUser();
+            Plugin.FacebookClient.CrossFacebookClient.DeviceUser = new Dictionary<string, string> { ["id"] = "f1", ["email"] = "erin@example.com", ["first_name"] = "Erin", ["last_name"] = "F" };
+            Tap(app, ButtonWithText(app, "SigninFacebook"));
+            ChooseOptionAndSetPin(app, "createOptions");
+
+            Assert.True(app.WaitFor(() => app.Page is Home, AppFixture.Timeout), $"shown: {app.Page} {Dialogs(app)}");
+            var social = App.SocialAccDb.GeAccountsAsync().Result.Single();
+            Assert.Equal(("erin@example.com", "Erin F"), (social.Email, social.Name));
+            AssertStored(App.CurrentAccount.AccountName);
+        }
+
+        [Fact]
+        public void SocialSigninWithoutEmailShowsTheMessage()
+        {
+            var app = NewUser();
+            Plugin.GoogleClient.CrossGoogleClient.DeviceUser = new Plugin.GoogleClient.Shared.GoogleUser { Id = "g2", Email = "", Name = "Nomail" };
+            Tap(app, ButtonWithText(app, "Signin"));
+
+            var alert = WaitForAlert(app);
+            Assert.Equal(SharedTranslator.GetText("GmailError"), alert.Message);
+            alert.SetResult(true);
+            Assert.Empty(App.SocialAccDb.GeAccountsAsync().Result);
+            Assert.Empty(app.Popups);
+        }
+
+        [Fact]
+        public void ImportByPrivateKeyStoresTheAccountWithItsPin()
+        {
+            var app = NewUser();
+            OpenImportAccount(app);
+            Type(app, "PrivateKey_box", CarolKey);
+            Tap(app, "importBtn");
+
+            Assert.True(app.WaitFor(() => app.Page is Home, AppFixture.Timeout), $"shown: {app.Page} {Dialogs(app)}");
+            var stored = App.Database.GeAccountsAsync().Result.Single();
+            Assert.Equal(("walletcarol1", StringHelper.StringSha256Hash("123456")), (stored.AccountName, stored.SecuredPin));
+            Assert.Equal(CarolKey, Xamarin.Essentials.SecureStorage.GetAsync("AccountId_" + stored.ID).Result);
+        }
+
+        [Fact]
+        public void ImportRefusesShortKeysAndKeysWithoutAccount()
+        {
+            var app = NewUser();
+            var page = OpenImportAccount(app);
+            Type(app, "PrivateKey_box", CarolKey.Substring(1));
+            Assert.False(app.RunOnUi(() => page.FindByName<Button>("importBtn").IsEnabled));
+
+            Type(app, "PrivateKey_box", EosSharp.Core.Helpers.CryptoHelper.GenerateKeyPair().PrivateKey);
+            Tap(app, "importBtn");
+            var alert = WaitForAlert(app);
+            Assert.Contains("Account does not exists!", alert.Message);
+            alert.SetResult(true);
+            Assert.Same(page, app.Page);
+            Assert.Empty(App.Database.GeAccountsAsync().Result);
+        }
+
+        [Fact]
+        public void ConfirmingADifferentPinGoesBackWithTheMismatchMessage()
+        {
+            var app = NewUser();
+            Tap(app, ButtonWithText(app, "CreateNewAccount"));
+            TapOption(app, "createOptions");
+            Assert.True(app.WaitFor(() => app.Page is SetaPin, AppFixture.Timeout));
+            var setaPin = app.Page;
+            TypePin(app, "12345");
+            Assert.Equal(new[] { 1.0, 1, 1, 1, 1, 0.5 }, Dots(app));
+            TypePin(app, "6");
+            Assert.True(app.WaitFor(() => app.Page is ConfirmPin, AppFixture.Timeout));
+            CrossToastPopUp.DeviceToasts.Clear();
+            TypePin(app, "654321");
+
+            Assert.True(app.WaitFor(() => app.Page == setaPin, AppFixture.Timeout), $"shown: {app.Page}");
+            Assert.Contains(SharedTranslator.GetText("PinNotMatch"), CrossToastPopUp.DeviceToasts);
+        }
+
+        [Fact]
+        public void ReturningUserUnlocksWithThePinAndReachesTheNode()
+        {
+            var app = ReturningUser(null);
+            CrossToastPopUp.DeviceToasts.Clear();
+            TypePin(app, "111111");
+            Assert.True(app.WaitFor(() => CrossToastPopUp.DeviceToasts.Contains(SharedTranslator.GetText("title_enter_pin_invalid")), AppFixture.Timeout));
+            Assert.Equal(Enumerable.Repeat(0.5, 6), Dots(app));
+
+            App.ActiveEndpoint = null;
+            TypePin(app, "123456");
+            Assert.True(app.WaitFor(() => app.Page is Home, AppFixture.Timeout), $"shown: {app.Page} {Dialogs(app)}");
+            Assert.Equal(AppFixture.Servers.Url.TrimEnd('/'), App.CurrentAPI.TrimEnd('/'));
+        }
+
+        [Fact]
+        public void FingerprintPassesThePinStepOnlyWhenTheFingerMatches()
+        {
+            var app = ReturningUser(false);
+            Assert.True(app.WaitFor(() => app.Page is SetaPin && ((ViewModels.SetPinViewModel)app.Page.BindingContext).ImageFingerprint == "timeout", AppFixture.Timeout));
+
+            app = ReturningUser(true);
+            Assert.True(app.WaitFor(() => app.Page is Home, AppFixture.Timeout), $"shown: {app.Page} {Dialogs(app)}");
+        }
+
+        // Launches as a new user and waits for the sign-in page.
+        static AppHandle NewUser()
+        {
+            var app = AppFixture.Launch();
+            Assert.True(app.WaitFor(() => app.Page is ExternalSignin, AppFixture.Timeout), $"shown: {app.Page}");
+            return app;
+        }
+
+        // Imports walletcarol1 with PIN 123456, then launches again as that returning user.
+        AppHandle ReturningUser(bool? fingerprint)
+        {
+            if (!App.Database.GeAccountsAsync().Result.Any())
+            {
+                var app = NewUser();
+                OpenImportAccount(app);
+                Type(app, "PrivateKey_box", CarolKey);
+                Tap(app, "importBtn");
+                Assert.True(app.WaitFor(() => app.Page is Home, AppFixture.Timeout), $"shown: {app.Page} {Dialogs(app)}");
+            }
+            var returning = Host.Launch(new HostOptions { Servers = AppFixture.Servers.Url, Fingerprint = fingerprint });
+            Assert.True(returning.WaitFor(() => returning.Page is SetaPin, AppFixture.Timeout), $"shown: {returning.Page}");
+            return returning;
+        }
+
+        static Page OpenCreateAccount(AppHandle app)
+        {
+            Tap(app, ButtonWithText(app, "CreateNewAccount"));
+            ChooseOptionAndSetPin(app, "createOptions");
+            Assert.True(app.WaitFor(() => app.Page is CreateAccount, AppFixture.Timeout), $"shown: {app.Page}");
+            return app.Page;
+        }
+
+        static Page OpenImportAccount(AppHandle app)
+        {
+            Tap(app, ButtonWithText(app, "ImportAccount"));
+            ChooseOptionAndSetPin(app, "createOptions");
+            Assert.True(app.WaitFor(() => app.Page is ImportAccount, AppFixture.Timeout), $"shown: {app.Page}");
+            return app.Page;
+        }
+
+        static void ChooseOptionAndSetPin(AppHandle app, string list)
+        {
+            TapOption(app, list);
+            Assert.True(app.WaitFor(() => app.Page is SetaPin, AppFixture.Timeout), $"shown: {app.Page}");
+            TypePin(app, "123456");
+            Assert.True(app.WaitFor(() => app.Page is ConfirmPin, AppFixture.Timeout), $"shown: {app.Page}");
+            TypePin(app, "123456");
+        }
+
+        static void TapOption(AppHandle app, string list)
+        {
+            Assert.True(app.WaitFor(() => app.Popups.Count > 0, AppFixture.Timeout), $"shown: {app.Screen} {Dialogs(app)}");
+            app.RunOnUi(() => app.Popups.Last().FindByName<ListView>(list).NotifyRowTapped(0, null));
+        }
+
+        static void TypePin(AppHandle app, string digits)
+        {
+            var page = app.Page;
+            foreach (var digit in digits)
+                app.RunOnUi(() => Buttons(page).First(button => button.Text == digit.ToString()).SendClicked());
+        }
+
+        static double[] Dots(AppHandle app)
+        {
+            return app.RunOnUi(() => Enumerable.Range(1, 6).Select(i => app.Page.FindByName<Frame>("point" + i).Opacity).ToArray());
+        }
+
+        static void Type(AppHandle app, string name, string text)
+        {
+            app.RunOnUi(() => ((InputView)app.Page.FindByName<View>(name)).Text = text);
+        }
+
+        static void Tap(AppHandle app, string name)
+        {
+            app.RunOnUi(() => app.Page.FindByName<Button>(name).SendClicked());
+        }
+
+        static void Tap(AppHandle app, Button button)
+        {
+            app.RunOnUi(() => button.SendClicked());
+        }
+
+        static Button ButtonWithText(AppHandle app, string key)
+        {
+            return app.RunOnUi(() => Buttons(app.Page).Single(button => button.Text == SharedTranslator.GetText(key)));
+        }
+
+        static IEnumerable<Button> Buttons(Element element)
+        {
+            return element.LogicalChildren.SelectMany(child => child is Button button ? new[] { button } : Buttons(child));
+        }
+
+        static AlertArguments WaitForAlert(AppHandle app)
+        {
+            Assert.True(app.WaitFor(() => app.Dialogs.OfType<AlertArguments>().Any(), AppFixture.Timeout), $"shown: {app.Page}");
+            return app.Dialogs.OfType<AlertArguments>().First();
+        }
+
+        static string Dialogs(AppHandle app)
+        {
+            return string.Join("; ", app.Dialogs.OfType<AlertArguments>().Select(alert => alert.Message));
+        }
+
+        static string FreeName()
+        {
+            var name = "j" + Guid.NewGuid().ToString("N").Where(char.IsLetter).Take(8).Aggregate("", (text, letter) => text + letter);
+            return (name + "abcdefghijkl").Substring(0, 12);
+        }
+
+        static void AssertStored(string name)
+        {
+            var stored = App.Database.GeAccountsAsync().Result.Single(account => account.AccountName == name);
+            var key = Xamarin.Essentials.SecureStorage.GetAsync("AccountId_" + stored.ID).Result;
+            var publicKey = EosSharp.Core.Helpers.CryptoHelper.PrivKeyStringToPubKeyString(key);
+            lock (AppFixture.Servers.State.Lock)
+                Assert.Equal(ChainState(publicKey), AppFixture.Servers.State.FindAccount(name)?.active_key);
+        }
+
+        static string ChainState(string publicKey) => Servers.ChainState.NormalizeKey(publicKey);
+    }
+}
