@@ -58,7 +58,7 @@ namespace GaldeVo.WaxWallet.Tests
             Type(app, "Username_box", name);
             Tap(app, "createAccBtn");
 
-            Assert.True(app.WaitFor(() => app.Page is Home, AppFixture.Timeout), $"shown: {app.Page} {Dialogs(app)}");
+            WaitForHome(app);
             AssertStored(name);
         }
 
@@ -67,55 +67,36 @@ namespace GaldeVo.WaxWallet.Tests
         {
             var app = NewUser();
             var page = OpenCreateAccount(app);
+            CrossToastPopUp.DeviceToasts.Clear();
             Type(app, "Username_box", "short");
             Tap(app, "createAccBtn");
+            Assert.Empty(CrossToastPopUp.DeviceToasts);
             Type(app, "Username_box", "Walletcarol6");
-            CrossToastPopUp.DeviceToasts.Clear();
             Tap(app, "createAccBtn");
             Assert.True(app.WaitFor(() => CrossToastPopUp.DeviceToasts.Contains(SharedTranslator.GetText("CreateAccountValidCharactersMessage")), AppFixture.Timeout));
 
             Type(app, "Username_box", "walletcarol1");
             Tap(app, "createAccBtn");
-            var alert = WaitForAlert(app);
-            Assert.Equal(SharedTranslator.GetText("CreateAccountResultMessageC"), alert.Message);
-            alert.SetResult(true);
-            Assert.Same(page, app.Page);
-            Assert.Empty(App.Database.GeAccountsAsync().Result);
+            Assert.Equal(SharedTranslator.GetText("CreateAccountResultMessageC"), Refusal(app, page));
         }
 
         [Fact]
         public void OneClickAccountGetsANameFromTheBackend()
         {
-            var app = NewUser();
-            Tap(app, ButtonWithText(app, "OneClickAccount"));
-            ChooseOptionAndSetPin(app, "createOptions");
-
-            Assert.True(app.WaitFor(() => app.Page is Home, AppFixture.Timeout), $"shown: {app.Page} {Dialogs(app)}");
-            AssertStored(App.CurrentAccount.AccountName);
+            CreateThrough("OneClickAccount", () => { });
+            Assert.Empty(App.SocialAccDb.GeAccountsAsync().Result);
         }
 
         [Fact]
         public void GoogleAndFacebookSigninStoreTheSocialAccountAndCreateOne()
         {
-            var app = NewUser();
-            Plugin.GoogleClient.CrossGoogleClient.DeviceUser = new Plugin.GoogleClient.Shared.GoogleUser { Id = "g1", Email = "dana@example.com", Name = "Dana" };
-            Tap(app, ButtonWithText(app, "Signin"));
-            ChooseOptionAndSetPin(app, "createOptions");
-
-            Assert.True(app.WaitFor(() => app.Page is Home, AppFixture.Timeout), $"shown: {app.Page} {Dialogs(app)}");
+            CreateThrough("Signin", () => Plugin.GoogleClient.CrossGoogleClient.DeviceUser = new Plugin.GoogleClient.Shared.GoogleUser { Id = "g1", Email = "dana@example.com", Name = "Dana" });
             Assert.Equal("dana@example.com", App.SocialAccDb.GeAccountsAsync().Result.Single().Email);
-            AssertStored(App.CurrentAccount.AccountName);
 
             App.Database.DeleteAllAccountsAsync().Wait();
-            app = NewUser();
-            Plugin.FacebookClient.CrossFacebookClient.DeviceUser = new Dictionary<string, string> { ["id"] = "f1", ["email"] = "erin@example.com", ["first_name"] = "Erin", ["last_name"] = "F" };
-            Tap(app, ButtonWithText(app, "SigninFacebook"));
-            ChooseOptionAndSetPin(app, "createOptions");
-
-            Assert.True(app.WaitFor(() => app.Page is Home, AppFixture.Timeout), $"shown: {app.Page} {Dialogs(app)}");
+            CreateThrough("SigninFacebook", () => Plugin.FacebookClient.CrossFacebookClient.DeviceUser = new Dictionary<string, string> { ["id"] = "f1", ["email"] = "erin@example.com", ["first_name"] = "Erin", ["last_name"] = "F" });
             var social = App.SocialAccDb.GeAccountsAsync().Result.Single();
             Assert.Equal(("erin@example.com", "Erin F"), (social.Email, social.Name));
-            AssertStored(App.CurrentAccount.AccountName);
         }
 
         [Fact]
@@ -125,9 +106,7 @@ namespace GaldeVo.WaxWallet.Tests
             Plugin.GoogleClient.CrossGoogleClient.DeviceUser = new Plugin.GoogleClient.Shared.GoogleUser { Id = "g2", Email = "", Name = "Nomail" };
             Tap(app, ButtonWithText(app, "Signin"));
 
-            var alert = WaitForAlert(app);
-            Assert.Equal(SharedTranslator.GetText("GmailError"), alert.Message);
-            alert.SetResult(true);
+            Assert.Equal(SharedTranslator.GetText("GmailError"), Refusal(app, app.Page));
             Assert.Empty(App.SocialAccDb.GeAccountsAsync().Result);
             Assert.Empty(app.Popups);
         }
@@ -140,7 +119,7 @@ namespace GaldeVo.WaxWallet.Tests
             Type(app, "PrivateKey_box", CarolKey);
             Tap(app, "importBtn");
 
-            Assert.True(app.WaitFor(() => app.Page is Home, AppFixture.Timeout), $"shown: {app.Page} {Dialogs(app)}");
+            WaitForHome(app);
             var stored = App.Database.GeAccountsAsync().Result.Single();
             Assert.Equal(("walletcarol1", StringHelper.StringSha256Hash("123456")), (stored.AccountName, stored.SecuredPin));
             Assert.Equal(CarolKey, Xamarin.Essentials.SecureStorage.GetAsync("AccountId_" + stored.ID).Result);
@@ -156,11 +135,7 @@ namespace GaldeVo.WaxWallet.Tests
 
             Type(app, "PrivateKey_box", EosSharp.Core.Helpers.CryptoHelper.GenerateKeyPair().PrivateKey);
             Tap(app, "importBtn");
-            var alert = WaitForAlert(app);
-            Assert.Contains("Account does not exists!", alert.Message);
-            alert.SetResult(true);
-            Assert.Same(page, app.Page);
-            Assert.Empty(App.Database.GeAccountsAsync().Result);
+            Assert.Contains("Account does not exists!", Refusal(app, page));
         }
 
         [Fact]
@@ -193,7 +168,7 @@ namespace GaldeVo.WaxWallet.Tests
 
             App.ActiveEndpoint = null;
             TypePin(app, "123456");
-            Assert.True(app.WaitFor(() => app.Page is Home, AppFixture.Timeout), $"shown: {app.Page} {Dialogs(app)}");
+            WaitForHome(app);
             Assert.Equal(AppFixture.Servers.Url.TrimEnd('/'), App.CurrentAPI.TrimEnd('/'));
         }
 
@@ -204,7 +179,19 @@ namespace GaldeVo.WaxWallet.Tests
             Assert.True(app.WaitFor(() => app.Page is SetaPin && ((ViewModels.SetPinViewModel)app.Page.BindingContext).ImageFingerprint == "timeout", AppFixture.Timeout));
 
             app = ReturningUser(true);
-            Assert.True(app.WaitFor(() => app.Page is Home, AppFixture.Timeout), $"shown: {app.Page} {Dialogs(app)}");
+            WaitForHome(app);
+        }
+
+        // A new user (with the device as presetDevice leaves it) taps the sign-in page's button and sets the PIN; the
+        // account the backend made is stored.
+        static void CreateThrough(string button, Action presetDevice)
+        {
+            var app = NewUser();
+            presetDevice();
+            Tap(app, ButtonWithText(app, button));
+            ChooseOptionAndSetPin(app, "createOptions");
+            WaitForHome(app);
+            AssertStored(App.CurrentAccount.AccountName);
         }
 
         // Launches as a new user and waits for the sign-in page.
@@ -224,7 +211,7 @@ namespace GaldeVo.WaxWallet.Tests
                 OpenImportAccount(app);
                 Type(app, "PrivateKey_box", CarolKey);
                 Tap(app, "importBtn");
-                Assert.True(app.WaitFor(() => app.Page is Home, AppFixture.Timeout), $"shown: {app.Page} {Dialogs(app)}");
+                WaitForHome(app);
             }
             var returning = Host.Launch(new HostOptions { Servers = AppFixture.Servers.Url, Fingerprint = fingerprint });
             Assert.True(returning.WaitFor(() => returning.Page is SetaPin, AppFixture.Timeout), $"shown: {returning.Page}");
@@ -299,10 +286,20 @@ namespace GaldeVo.WaxWallet.Tests
             return element.LogicalChildren.SelectMany(child => child is Button button ? new[] { button } : Buttons(child));
         }
 
-        static AlertArguments WaitForAlert(AppHandle app)
+        static void WaitForHome(AppHandle app)
+        {
+            Assert.True(app.WaitFor(() => app.Page is Home, AppFixture.Timeout), $"shown: {app.Page} {Dialogs(app)}");
+        }
+
+        // Answers the alert the app shows, checks that the page stays and nothing is stored, and returns the message.
+        static string Refusal(AppHandle app, Page page)
         {
             Assert.True(app.WaitFor(() => app.Dialogs.OfType<AlertArguments>().Any(), AppFixture.Timeout), $"shown: {app.Page}");
-            return app.Dialogs.OfType<AlertArguments>().First();
+            var alert = app.Dialogs.OfType<AlertArguments>().First();
+            alert.SetResult(true);
+            Assert.Same(page, app.Page);
+            Assert.Empty(App.Database.GeAccountsAsync().Result);
+            return alert.Message;
         }
 
         static string Dialogs(AppHandle app)
