@@ -20,12 +20,13 @@ namespace GaldeVo.WaxWallet.Tests
         const string CarolKey = "5JCRUAttVn7oyoTGTwep7PWxgffwNMo45Qw21cuy8pRa6C2xr21";
         readonly List<AccountModel> storedAccounts;
         readonly List<SocialAccount> storedSocialAccounts;
-        readonly string keysFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "SecureStorage.json");
+        readonly string keysFile;
         readonly string storedKeys;
 
         public SigninTests()
         {
             AppFixture.Launch();
+            keysFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "SecureStorage.json");
             storedAccounts = App.Database.GeAccountsAsync().Result;
             storedSocialAccounts = App.SocialAccDb.GeAccountsAsync().Result;
             storedKeys = File.Exists(keysFile) ? File.ReadAllText(keysFile) : null;
@@ -143,7 +144,7 @@ namespace GaldeVo.WaxWallet.Tests
         {
             var app = NewUser();
             Tap(app, ButtonWithText(app, "CreateNewAccount"));
-            TapOption(app, "createOptions");
+            TapOption(app);
             Assert.True(app.WaitFor(() => app.Page is SetaPin, AppFixture.Timeout));
             var setaPin = app.Page;
             TypePin(app, "12345");
@@ -189,7 +190,7 @@ namespace GaldeVo.WaxWallet.Tests
             var app = NewUser();
             presetDevice();
             Tap(app, ButtonWithText(app, button));
-            ChooseOptionAndSetPin(app, "createOptions");
+            ChooseOptionAndSetPin(app);
             WaitForHome(app);
             AssertStored(App.CurrentAccount.AccountName);
         }
@@ -202,8 +203,8 @@ namespace GaldeVo.WaxWallet.Tests
             return app;
         }
 
-        // Imports walletcarol1 with PIN 123456, then launches again as that returning user.
-        AppHandle ReturningUser(bool? fingerprint)
+        // Imports walletcarol1 with PIN 123456 (unless an account is stored), then launches again as that returning user.
+        static AppHandle ReturningUser(bool? fingerprint)
         {
             if (!App.Database.GeAccountsAsync().Result.Any())
             {
@@ -221,7 +222,7 @@ namespace GaldeVo.WaxWallet.Tests
         static Page OpenCreateAccount(AppHandle app)
         {
             Tap(app, ButtonWithText(app, "CreateNewAccount"));
-            ChooseOptionAndSetPin(app, "createOptions");
+            ChooseOptionAndSetPin(app);
             Assert.True(app.WaitFor(() => app.Page is CreateAccount, AppFixture.Timeout), $"shown: {app.Page}");
             return app.Page;
         }
@@ -229,24 +230,25 @@ namespace GaldeVo.WaxWallet.Tests
         static Page OpenImportAccount(AppHandle app)
         {
             Tap(app, ButtonWithText(app, "ImportAccount"));
-            ChooseOptionAndSetPin(app, "createOptions");
+            ChooseOptionAndSetPin(app);
             Assert.True(app.WaitFor(() => app.Page is ImportAccount, AppFixture.Timeout), $"shown: {app.Page}");
             return app.Page;
         }
 
-        static void ChooseOptionAndSetPin(AppHandle app, string list)
+        static void ChooseOptionAndSetPin(AppHandle app)
         {
-            TapOption(app, list);
+            TapOption(app);
             Assert.True(app.WaitFor(() => app.Page is SetaPin, AppFixture.Timeout), $"shown: {app.Page}");
             TypePin(app, "123456");
             Assert.True(app.WaitFor(() => app.Page is ConfirmPin, AppFixture.Timeout), $"shown: {app.Page}");
             TypePin(app, "123456");
         }
 
-        static void TapOption(AppHandle app, string list)
+        // Taps the first (only) option of the create or import list.
+        static void TapOption(AppHandle app)
         {
             Assert.True(app.WaitFor(() => app.Popups.Count > 0, AppFixture.Timeout), $"shown: {app.Screen} {Dialogs(app)}");
-            app.RunOnUi(() => app.Popups.Last().FindByName<ListView>(list).NotifyRowTapped(0, null));
+            app.RunOnUi(() => app.Popups.Last().FindByName<ListView>("createOptions").NotifyRowTapped(0, null));
         }
 
         static void TypePin(AppHandle app, string digits)
@@ -309,8 +311,7 @@ namespace GaldeVo.WaxWallet.Tests
 
         static string FreeName()
         {
-            var name = "j" + Guid.NewGuid().ToString("N").Where(char.IsLetter).Take(8).Aggregate("", (text, letter) => text + letter);
-            return (name + "abcdefghijkl").Substring(0, 12);
+            return "j" + new string(Guid.NewGuid().ToString("N").Where(char.IsLetter).Concat("abcdefghijkl").Take(11).ToArray());
         }
 
         static void AssertStored(string name)
@@ -319,9 +320,7 @@ namespace GaldeVo.WaxWallet.Tests
             var key = Xamarin.Essentials.SecureStorage.GetAsync("AccountId_" + stored.ID).Result;
             var publicKey = EosSharp.Core.Helpers.CryptoHelper.PrivKeyStringToPubKeyString(key);
             lock (AppFixture.Servers.State.Lock)
-                Assert.Equal(ChainState(publicKey), AppFixture.Servers.State.FindAccount(name)?.active_key);
+                Assert.Equal(Servers.ChainState.NormalizeKey(publicKey), AppFixture.Servers.State.FindAccount(name)?.active_key);
         }
-
-        static string ChainState(string publicKey) => Servers.ChainState.NormalizeKey(publicKey);
     }
 }
