@@ -334,7 +334,7 @@ namespace GaldeVo.WaxWallet.ViewModels
                         if (AmountText[AmountText.Length - 1] != '.')
                         {
                             Amount = double.Parse(AmountText, CultureInfo.InvariantCulture);
-                            Price = Amount * 0.08;
+                            Price = App.CryptoExchange.Convert("WAX", "USD", Amount);
                             PriceText = Price.ToString(CultureInfo.InvariantCulture);
                         }
 
@@ -356,7 +356,7 @@ namespace GaldeVo.WaxWallet.ViewModels
                             if (AmountText[AmountText.Length - 1] != '.')
                             {
                                 Amount = double.Parse(AmountText, CultureInfo.InvariantCulture);
-                                Price = Amount * 0.08;
+                                Price = App.CryptoExchange.Convert("WAX", "USD", Amount);
                                 PriceText = Price.ToString(CultureInfo.InvariantCulture);
                             }
 
@@ -380,7 +380,7 @@ namespace GaldeVo.WaxWallet.ViewModels
                         if (PriceText[PriceText.Length - 1] != '.')
                         {
                             Price = double.Parse(PriceText, CultureInfo.InvariantCulture);
-                            Amount = Price / 0.08;
+                            Amount = Price / App.CryptoExchange.Convert("WAX", "USD", 1);
                             AmountText = Amount.ToString(CultureInfo.InvariantCulture);
                         }
 
@@ -614,7 +614,7 @@ namespace GaldeVo.WaxWallet.ViewModels
 
         /// <summary>
         /// Keypad input. It appends to the active text field and keeps Amount and Price in step
-        /// through the fixed ratio.
+        /// through the price service's USD price.
         /// </summary>
         async Task NumberAction(string value)
         {
@@ -628,9 +628,9 @@ namespace GaldeVo.WaxWallet.ViewModels
                     AmountText = AmountText != "0" ? AmountText + value : value;
                     Amount = double.Parse(AmountText, CultureInfo.InvariantCulture);
 
-                    // Price follows the amount at a fixed ratio of 0.08. For example, an amount of
-                    // 25 gives a price of 2.
-                    Price = Amount * 0.08;
+                    // Price follows the amount at the price service's USD price. For example, at
+                    // 0.08 an amount of 25 gives a price of 2.
+                    Price = App.CryptoExchange.Convert("WAX", "USD", Amount);
                     PriceText = Price.ToString(CultureInfo.InvariantCulture);
 
 
@@ -657,10 +657,10 @@ namespace GaldeVo.WaxWallet.ViewModels
                     PriceText = PriceText != "0" ? PriceText + value : value;
                     Price = double.Parse(PriceText, CultureInfo.InvariantCulture);
 
-                    // The reverse of the amount-to-price ratio. For example, a price of 2 gives an
-                    // amount of 25. AmountText is rebuilt from the result, so it may carry many
+                    // The reverse of the amount-to-price ratio. For example, at 0.08 a price of 2
+                    // gives an amount of 25. AmountText is rebuilt from the result, so it may carry many
                     // decimals.
-                    Amount = Price / 0.08;
+                    Amount = Price / App.CryptoExchange.Convert("WAX", "USD", 1);
                     AmountText = Amount.ToString(CultureInfo.InvariantCulture);
 
                     UpdateDisplayedValue();

@@ -18,9 +18,9 @@ namespace GaldeVo.WaxWallet.Views
             ViewModel.TokenName = wallet.Name;
             ViewModel.TokenImage = wallet.Image;
             ViewModel.TokenAmount = wallet.Balance;
-            // Estimated price is the balance times a fixed rate of 0.08, so a balance of 100 shows
-            // 8; it is set once here and does not follow later balance changes.
-            ViewModel.TokenPrice = (wallet.Balance * 0.08);
+            // Estimated price is the balance in USD from the price service, so a balance of 100 at
+            // 0.08 shows 8; it is set once here and does not follow later balance changes.
+            ViewModel.TokenPrice = App.CryptoExchange.Convert("WAX", "USD", wallet.Balance);
             BindingContext = ViewModel;
         }
     }

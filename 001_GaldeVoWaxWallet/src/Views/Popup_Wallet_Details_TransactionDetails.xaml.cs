@@ -50,7 +50,7 @@ namespace GaldeVo.WaxWallet.Views
             // Incoming when the amount text starts with "+" or the price text equals the
             // translated "Buy"; the check compares translated text, so it depends on the current
             // language. Everything else counts as outgoing.
-            if(transaction.Score.StartsWith("+") || transaction.Price.Equals(translator.Translate("Buy")))
+            if(transaction.Score?.StartsWith("+") == true || transaction.Price?.Equals(translator.Translate("Buy")) == true)
             {
                 to = App.CurrentAccount.AccountName;
                 from = transaction.Address;
