@@ -30,15 +30,8 @@ namespace GaldeVo.WaxWallet.Tests
             WithWalletDetails((app, details) =>
             {
                 var before = (Balance(Sender), Balance(Recipient));
-                var vm = EnterRecipient(app, details, Recipient);
-                Assert.True(app.WaitFor(() => app.Page is CreateTransaction_Amount, AppFixture.Timeout), $"shown: {app.Page} {Dialogs(app)}");
-                foreach (var key in new[] { "1", ".", "5" })
-                    Press(app, app.Page, key);
-                double usd;
-                lock (AppFixture.Servers.State.Lock)
-                    usd = AppFixture.Servers.State.prices["WAX"]["USD"];
-                Assert.Equal("$" + (1.5 * usd).ToString(CultureInfo.InvariantCulture), vm.PriceTextDisplayed);
-                app.RunOnUi(() => ((IButtonController)Find<Button>(app.Page).First(b => b.Command == vm.EnterAmountCommand)).SendClicked());
+                var vm = EnterAmount(app, details, "1.5");
+                Assert.Equal("$" + (1.5 * UsdPrice()).ToString(CultureInfo.InvariantCulture), vm.PriceTextDisplayed);
                 Assert.True(app.WaitFor(() => app.Page is CreateTransaction_ConfirmAndSend, AppFixture.Timeout), $"shown: {app.Page} {Toasts()}");
                 var memo = "send test " + Guid.NewGuid().ToString("N");
                 app.RunOnUi(() => Find<Editor>(app.Page).First().Text = memo);
@@ -53,6 +46,7 @@ namespace GaldeVo.WaxWallet.Tests
 
                 app.RunOnUi(() => ((IButtonController)app.Screen.FindByName<Button>("okBtn")).SendClicked());
                 Assert.True(app.WaitFor(() => app.Popups.Count == 0 && app.Page == details, AppFixture.Timeout), $"shown: {app.Screen}");
+                Assert.True(app.WaitFor(() => details.ViewModel.Wallet.Balance == (double)(before.Item1 - 1.5m), AppFixture.Timeout));
             });
         }
 
@@ -66,6 +60,7 @@ namespace GaldeVo.WaxWallet.Tests
             memos.Reverse();
             WithWalletDetails((app, details) =>
             {
+                Assert.True(app.WaitFor(() => app.RunOnUi(() => Find<Wallet_Details_TransactionsList>(details).Any()), AppFixture.Timeout));
                 var view = app.RunOnUi(() => Find<Wallet_Details_TransactionsList>(details).Single());
                 var list = view.FindByName<ListView>("createOptions");
                 Func<List<Transaction>> shown = () => app.RunOnUi(() => ((IEnumerable<Transaction>)list.ItemsSource)?.ToList() ?? new List<Transaction>());
@@ -84,7 +79,74 @@ namespace GaldeVo.WaxWallet.Tests
 
                 app.RunOnUi(() => list.NotifyRowTapped(1, null));
                 Assert.True(app.WaitFor(() => app.Screen is Popup_Wallet_Details_TransactionDetails, AppFixture.Timeout), $"shown: {app.Screen}");
+                var rows = ((Popup_Wallet_Details_TransactionDetails)app.Screen).ViewModel.TransactionDetails.Select(d => d.Value).ToList();
+                var tapped = shown()[1];
+                DateTime sent;
+                lock (AppFixture.Servers.State.Lock)
+                    sent = AppFixture.Servers.State.history.Single(row => (string)row.act["data"]?["memo"] == tapped.Memo).block_time;
+                Assert.Contains(tapped.Memo, memos);
+                Assert.Equal((sent.ToString(CultureInfo.InvariantCulture), tapped.Memo), (rows[2], rows[3]));
+                app.RunOnUi(() => app.Screen.SendBackButtonPressed());
+
+                var about = details.FindByName<Grid>("aboutBtn");
+                app.RunOnUi(() => ((TapGestureRecognizer)about.GestureRecognizers[0]).SendTapped(about));
+                Assert.True(app.WaitFor(() => app.RunOnUi(() => Find<Wallet_Details_About>(details).Any()), AppFixture.Timeout));
+                var stats = app.RunOnUi(() => Find<Wallet_Details_About>(details).Single().FindByName<ListView>("aboutStatsList").ItemsSource.Cast<Stats>().Select(s => s.Value).ToList());
+                lock (AppFixture.Servers.State.Lock)
+                    Assert.Equal((AppFixture.Servers.State.token_stats[0].supply, AppFixture.Servers.State.token_stats[0].max_supply), (stats[0], stats[1]));
+                Assert.StartsWith(UsdPrice().ToString(CultureInfo.InvariantCulture) + " ", stats[2]);
             });
+        }
+
+        [Fact]
+        public void UnknownRecipientGetsTheAppsMessageAndNothingIsPushed()
+        {
+            WithWalletDetails((app, details) =>
+            {
+                var pushed = HistoryCount();
+                EnterRecipient(app, details, "nosuchacct11");
+                var text = DependencyService.Get<ITranslator>().Translate("This account does not exist in Blockchain");
+                Assert.True(app.WaitFor(() => app.Dialogs.OfType<AlertArguments>().Any(a => a.Message == text), AppFixture.Timeout), Dialogs(app));
+                app.RunOnUi(() => app.Dialogs.OfType<AlertArguments>().Single().SetResult(false));
+                Assert.IsType<CreateTransaction_EnterRecipient>(app.Page);
+                Assert.Equal(pushed, HistoryCount());
+            });
+        }
+
+        [Fact]
+        public void AmountAboveTheBalanceGetsTheAppsMessageAndNothingIsPushed()
+        {
+            AmountRefused("9999999", "Insufficient funds amount");
+        }
+
+        [Fact]
+        public void AmountBelowTheMinimumGetsTheAppsMessageAndNothingIsPushed()
+        {
+            AmountRefused(".00001", "Please Enter Amount");
+        }
+
+        static void AmountRefused(string keys, string message)
+        {
+            WithWalletDetails((app, details) =>
+            {
+                var pushed = HistoryCount();
+                Plugin.Toast.CrossToastPopUp.DeviceToasts.Clear();
+                EnterAmount(app, details, keys);
+                var text = DependencyService.Get<ITranslator>().Translate(message);
+                Assert.True(app.WaitFor(() => Plugin.Toast.CrossToastPopUp.DeviceToasts.Contains(text), AppFixture.Timeout), Toasts());
+                Assert.IsType<CreateTransaction_Amount>(app.Page);
+                Assert.Equal(pushed, HistoryCount());
+            });
+        }
+
+        static CreateTransactionViewModel EnterAmount(AppHandle app, Wallet_Details details, string keys)
+        {
+            var vm = EnterRecipient(app, details, Recipient);
+            Assert.True(app.WaitFor(() => app.Page is CreateTransaction_Amount, AppFixture.Timeout), $"shown: {app.Page} {Dialogs(app)}");
+            foreach (var key in keys)
+                Press(app, app.Page, key.ToString());
+            app.RunOnUi(() => ((IButtonController)Find<Button>(app.Page).First(b => b.Command == vm.EnterAmountCommand)).SendClicked());
+            return vm;
         }
 
         static CreateTransactionViewModel EnterRecipient(AppHandle app, Wallet_Details details, string recipient)
@@ -102,6 +164,18 @@ namespace GaldeVo.WaxWallet.Tests
         {
             lock (AppFixture.Servers.State.Lock)
                 return decimal.Parse(AppFixture.Servers.State.FindBalance("eosio.token", account, "WAX").quantity.Split(' ')[0], CultureInfo.InvariantCulture);
+        }
+
+        static double UsdPrice()
+        {
+            lock (AppFixture.Servers.State.Lock)
+                return AppFixture.Servers.State.prices["WAX"]["USD"];
+        }
+
+        static int HistoryCount()
+        {
+            lock (AppFixture.Servers.State.Lock)
+                return AppFixture.Servers.State.history.Count;
         }
 
         static string Dialogs(AppHandle app) => string.Join(" | ", app.Dialogs.OfType<AlertArguments>().Select(a => a.Title + ": " + a.Message));

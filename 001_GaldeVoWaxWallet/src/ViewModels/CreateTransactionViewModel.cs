@@ -469,7 +469,7 @@ namespace GaldeVo.WaxWallet.ViewModels
                     string msg = ex.Message;
                     // This one message is matched by text and replaced with a translated wording.
                     // Any other message is shown unchanged.
-                    if (ex.Message.Contains("Account does not exist in Blockchain"))
+                    if (ex.Message.Contains("Account does not exists"))
                     {
                         msg = Translator.Translate("This account does not exist in Blockchain");
                     }

@@ -86,6 +86,7 @@ namespace GaldeVo.WaxWallet.Views
             // running.
             await tabbsDetails.FadeTo(0, 0);
             await tabbsDetails.FadeTo(1, 250);
+            await SelectTab(activeTab);
         }
 
         /// <summary>
