@@ -658,8 +658,8 @@ namespace GaldeVo.WaxWallet.ViewModels
                     Price = double.Parse(PriceText, CultureInfo.InvariantCulture);
 
                     // The reverse of the amount-to-price ratio. For example, at 0.08 a price of 2
-                    // gives an amount of 25. AmountText is rebuilt from the result, so it may carry many
-                    // decimals.
+                    // gives an amount of 25. AmountText is rebuilt from the result, so it may carry
+                    // many decimals.
                     Amount = Price / App.CryptoExchange.Convert("WAX", "USD", 1);
                     AmountText = Amount.ToString(CultureInfo.InvariantCulture);
 
