@@ -71,7 +71,7 @@ namespace GaldeVo.WaxWallet.Tests
             CrossToastPopUp.DeviceToasts.Clear();
             Type(app, "Username_box", "short");
             Tap(app, "createAccBtn");
-            Assert.Empty(CrossToastPopUp.DeviceToasts);
+            Assert.True(app.WaitFor(() => CrossToastPopUp.DeviceToasts.Contains(SharedTranslator.GetText("CreateAccountAccountValidLengthMessage")), AppFixture.Timeout));
             Type(app, "Username_box", "Walletcarol6");
             Tap(app, "createAccBtn");
             Assert.True(app.WaitFor(() => CrossToastPopUp.DeviceToasts.Contains(SharedTranslator.GetText("CreateAccountValidCharactersMessage")), AppFixture.Timeout));

@@ -155,11 +155,6 @@ namespace GaldeVo.WaxWallet.ViewModels
         [MethodImpl(MethodImplOptions.NoInlining)]
         private async Task CreateAccountAction()
         {
-            // The account name starts empty, so the command does nothing until exactly 12
-            // characters are entered.
-            if (!IsCreateEnabled)
-                return;
-
             try
             {
                 if (Account.AccountName?.Length != 12)
