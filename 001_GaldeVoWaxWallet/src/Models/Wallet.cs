@@ -32,6 +32,7 @@ namespace GaldeVo.WaxWallet.Models
             {
                 balance = value;
                 RaisePropertyChanged(nameof(Wallet.Balance));
+                RaisePropertyChanged(nameof(Wallet.BalanceString));
             }
         }
 
@@ -46,6 +47,7 @@ namespace GaldeVo.WaxWallet.Models
             {
                 price = value;
                 RaisePropertyChanged(nameof(Wallet.Price));
+                RaisePropertyChanged(nameof(Wallet.PriceString));
             }
         }
 

@@ -212,11 +212,11 @@ namespace GaldeVo.WaxWallet.Views
         }
 
         /// <summary>
-        /// The manage-wallet popup is opened with a mode value of 2 and this page as its owner.
+        /// The manage popup of the wallet (its tokens) is opened against this page's height.
         /// </summary>
         async void WalletTabtap_Tapped(object sender, EventArgs e)
         {
-            var popupManageWallet = new Popup_ManageWallet(2, this);
+            var popupManageWallet = new Popup_Home_ManageTokens(Height);
             await PopupNavigation.Instance.PushAsync(popupManageWallet);
         }
 

@@ -57,10 +57,10 @@ namespace GaldeVo.WaxWallet.Views
                         {
                             try
                             {
-                                // The platform IShare service shares the logo file. If it throws
+                                // The platform IShare service shares the QR picture. If it throws
                                 // for any reason, the account name is shared as plain text
                                 // instead.
-                                await Xamarin.Forms.DependencyService.Get<IShare>().ShareImage("logowithouttext.png", ImageSource.FromFile("logowithouttext.png"));
+                                await Xamarin.Forms.DependencyService.Get<IShare>().ShareImage("logowithouttext.png", accountBarcode.Source);
                             }
                             catch
                             {
@@ -83,7 +83,7 @@ namespace GaldeVo.WaxWallet.Views
                     {
                         try
                         {
-                            await Xamarin.Forms.DependencyService.Get<IShare>().ShareImage("logowithouttext.png", ImageSource.FromFile("logowithouttext.png"));
+                            await Xamarin.Forms.DependencyService.Get<IShare>().ShareImage("logowithouttext.png", accountBarcode.Source);
                         }
                         catch
                         {

@@ -1,7 +1,9 @@
 // Stand-in for Mono.Android's Android.Graphics.Bitmap and BitmapFactory (no Android here): an ARGB picture in
-// memory. PNG pictures are read and written with the served managed codec BigGustave.
+// memory. PNG pictures are read and written with the served managed codec BigGustave; the other pictures Android
+// decodes (BMP, JPEG, GIF) are read with the served StbImageSharp.
 using System.IO;
 using BigGustave;
+using StbImageSharp;
 
 namespace Android.Graphics
 {
@@ -54,7 +56,21 @@ namespace Android.Graphics
     {
         public static Bitmap DecodeStream(Stream stream)
         {
-            var png = Png.Open(stream);
+            var bytes = new MemoryStream();
+            stream.CopyTo(bytes);
+            bytes.Position = 0;
+            // A PNG starts with 0x89; anything else is another kind of picture.
+            if (bytes.ReadByte() != 0x89)
+            {
+                bytes.Position = 0;
+                var image = ImageResult.FromStream(bytes, ColorComponents.RedGreenBlueAlpha);
+                var picture = new Bitmap(image.Width, image.Height);
+                for (int i = 0; i < image.Width * image.Height; i++)
+                    picture.SetPixel(i % image.Width, i / image.Width, new Color(image.Data[4 * i], image.Data[4 * i + 1], image.Data[4 * i + 2], image.Data[4 * i + 3]));
+                return picture;
+            }
+            bytes.Position = 0;
+            var png = Png.Open(bytes);
             var bitmap = new Bitmap(png.Width, png.Height);
             for (int y = 0; y < png.Height; y++)
             {
