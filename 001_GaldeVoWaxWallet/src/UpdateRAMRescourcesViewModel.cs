@@ -145,9 +145,9 @@ namespace GaldeVo.WaxWallet .ViewModels
                     return;
                 }
 
-                // Invariant culture with eight decimals keeps the amount string independent of the
-                // device's decimal separator.
-                var amount = RamWax.ToString("N8", CultureInfo.InvariantCulture);
+                // Invariant culture with eight decimals and the WAX symbol makes the amount a valid
+                // asset string, independent of the device's decimal separator.
+                var amount = RamWax.ToString("F8", CultureInfo.InvariantCulture) + " WAX";
                 Task.Run(async () =>
                 {
                     await EosClient.BuyRAM(App.CurrentAccount.AccountName, amount);

@@ -195,9 +195,9 @@ namespace GaldeVo.WaxWallet.ViewModels
                         return;
                     }
 
-                    // Amounts are formatted with four decimals and the invariant culture, so 2.5
-                    // becomes "2.5000" with a dot separator on every device locale.
-                    _ = await EosClient.Stake(App.CurrentAccount.AccountName, newCpu.ToString("0.0000", CultureInfo.InvariantCulture), newNetwork.ToString("0.0000", CultureInfo.InvariantCulture));
+                    // Amounts are formatted as WAX assets (eight decimals, invariant culture), so 2.5
+                    // becomes "2.50000000 WAX" with a dot separator on every device locale.
+                    _ = await EosClient.Stake(App.CurrentAccount.AccountName, newCpu.ToString("0.00000000", CultureInfo.InvariantCulture) + " WAX", newNetwork.ToString("0.00000000", CultureInfo.InvariantCulture) + " WAX");
                 }
                 catch (EosSharp.Core.Exceptions.ApiErrorException exz)
                 {
@@ -251,8 +251,8 @@ namespace GaldeVo.WaxWallet.ViewModels
                         return;
                     }
 
-                    // Amounts use the same four-decimal invariant format as Stake.
-                    _ = await EosClient.Unstake(App.CurrentAccount.AccountName, newCpu.ToString("0.0000", CultureInfo.InvariantCulture), newNetwork.ToString("0.0000", CultureInfo.InvariantCulture));
+                    // Amounts use the same WAX asset format as Stake.
+                    _ = await EosClient.Unstake(App.CurrentAccount.AccountName, newCpu.ToString("0.00000000", CultureInfo.InvariantCulture) + " WAX", newNetwork.ToString("0.00000000", CultureInfo.InvariantCulture) + " WAX");
                 }
                 catch (EosSharp.Core.Exceptions.ApiErrorException exz)
                 {

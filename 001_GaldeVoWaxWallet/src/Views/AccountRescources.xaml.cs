@@ -104,12 +104,13 @@ namespace GaldeVo.WaxWallet.Views
         {
             // Visibility and animation changes are posted to the main thread, so the returned task
             // finishes before they run.
-            Device.BeginInvokeOnMainThread(() => {
+            Device.BeginInvokeOnMainThread(async () => {
                 tabCpuSelected.IsVisible = activeTab == AccountRescourcesViewModel.ActiveTabType.Cpu;
                 // The fade-out is not awaited, so the fade back to full opacity starts
                 // immediately.
                 tabbsDetails.FadeOut(350);
                 tabbsDetails.FadeTo(1, easing: Easing.CubicIn);
+                await AnimationView(activeTab);
             });
         }
 

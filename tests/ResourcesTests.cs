@@ -1,0 +1,235 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using AndroidHost;
+using GaldeVo.WaxWallet.Helpers;
+using GaldeVo.WaxWallet.Models;
+using GaldeVo.WaxWallet.Views;
+using Servers;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+using Xunit;
+
+namespace GaldeVo.WaxWallet.Tests
+{
+    // Account resources (CPU, NET, RAM), buy RAM and stake/unstake, as walletcarol1 (see stubs/Servers/README.md).
+    public class ResourcesTests : IDisposable
+    {
+        const string Account = "walletcarol1";
+        const string PrivateKey = "5JCRUAttVn7oyoTGTwep7PWxgffwNMo45Qw21cuy8pRa6C2xr21";
+        const string Pin = "246813";
+
+        readonly List<(AccountModel Row, string Key)> storedBefore;
+        readonly AppHandle app;
+        readonly AccountRescources resources;
+
+        // A returning user: the stored account, launch, the PIN, then Home's resources entry.
+        public ResourcesTests()
+        {
+            AppFixture.Launch();
+            storedBefore = App.Database.GeAccountsAsync().Result
+                .Select(a => (a, Xamarin.Essentials.SecureStorage.GetAsync($"AccountId_{a.ID}").Result)).ToList();
+            App.Database.DeleteAllAccountsAsync().Wait();
+            var account = new AccountModel { AccountName = Account, PublicKey = EosSharp.Core.Helpers.CryptoHelper.PrivKeyStringToPubKeyString(PrivateKey), SecuredPin = StringHelper.StringSha256Hash(Pin) };
+            App.Database.SaveSaveAsync(account).Wait();
+            Xamarin.Essentials.SecureStorage.SetAsync($"AccountId_{account.ID}", PrivateKey).Wait();
+
+            app = AppFixture.Launch();
+            Assert.True(app.WaitFor(() => app.Page is SetaPin, AppFixture.Timeout), $"shown: {app.Page}");
+            foreach (var digit in Pin)
+                app.RunOnUi(() => Find<Button>(app.Page, b => b.Text == digit.ToString()).SendClicked());
+            Assert.True(app.WaitFor(() => app.Page is Home, AppFixture.Timeout), $"shown: {app.Page}");
+            app.RunOnUi(() => Find<Button>(app.Page, b => b.Command == ((ViewModels.HomeViewModel)app.Page.BindingContext).AccountRescourcesCommand).SendClicked());
+            Assert.True(app.WaitFor(() => app.Page is AccountRescources, AppFixture.Timeout), $"shown: {app.Page}");
+            resources = (AccountRescources)app.Page;
+        }
+
+        public void Dispose()
+        {
+            foreach (var account in App.Database.GeAccountsAsync().Result)
+                Xamarin.Essentials.SecureStorage.Remove($"AccountId_{account.ID}");
+            App.Database.DeleteAllAccountsAsync().Wait();
+            foreach (var (row, key) in storedBefore)
+            {
+                row.ID = 0;
+                App.Database.SaveSaveAsync(row).Wait();
+                if (key != null)
+                    Xamarin.Essentials.SecureStorage.SetAsync($"AccountId_{row.ID}", key).Wait();
+            }
+        }
+
+        [Fact]
+        public void ResourcesShowCpuNetAndRamFromTheNodeWithATabForEach()
+        {
+            string cpuTotal, netTotal, netSelf;
+            long ramQuota;
+            lock (AppFixture.Servers.State.Lock)
+            {
+                var state = AppFixture.Servers.State;
+                var incoming = state.delegations.Where(d => d.to == Account).ToList();
+                cpuTotal = Sum(incoming.Select(d => d.cpu_weight)).ToString("0.00000000", CultureInfo.InvariantCulture) + " WAX";
+                netTotal = Sum(incoming.Select(d => d.net_weight)).ToString("0.00000000", CultureInfo.InvariantCulture) + " WAX";
+                netSelf = incoming.FirstOrDefault(d => d.from == Account)?.net_weight ?? "0.0000 TLOS";
+                ramQuota = state.FindAccount(Account).ram_bytes;
+            }
+
+            var cpu = Panel<AccountRescources_CPU>();
+            Assert.Equal(cpuTotal, cpu.FindByName<Label>("total").Text);
+            Assert.EndsWith(" ms Left", cpu.FindByName<Label>("ratio").Text);
+
+            Tap("networkBtn");
+            var net = Panel<AccountRescources_NETWORK>();
+            Assert.Equal((netTotal, netSelf), (net.FindByName<Label>("total").Text, net.FindByName<Label>("staked").Text));
+
+            Tap("ramBtn");
+            var ram = Panel<AccountRescources_RAM>();
+            Assert.EndsWith(" KB of " + (ramQuota / 1024d).ToString("#.##", CultureInfo.InvariantCulture) + " KB", ram.FindByName<Label>("ratio").Text);
+        }
+
+        [Fact]
+        public void BuyRamSpendsTheWaxAndRaisesTheQuota()
+        {
+            var (balance, quota) = BalanceAndQuota();
+            Tap("ramBtn");
+            var ram = Panel<AccountRescources_RAM>();
+            app.RunOnUi(() => ram.FindByName<Button>("UpdateRAM").SendClicked());
+            Assert.True(app.WaitFor(() => app.Page is AccountRescources_BuyRAM, AppFixture.Timeout), $"shown: {app.Page}");
+            var buy = app.Page;
+
+            app.RunOnUi(() => buy.FindByName<Entry>("Amount_box").Text = "1.5");
+            app.RunOnUi(() => buy.FindByName<Button>("buyBtn").SendClicked());
+
+            Assert.True(app.WaitFor(() => app.Page is AccountRescources, AppFixture.Timeout), $"shown: {app.Page}; {Dialog()}");
+            var (balanceAfter, quotaAfter) = BalanceAndQuota();
+            Assert.Equal(balance - 1.5m, balanceAfter);
+            Assert.True(quotaAfter > quota, $"{quota} -> {quotaAfter}");
+        }
+
+        [Fact]
+        public void BuyStaysOffForAnEmptyOrNonNumericAmount()
+        {
+            Tap("ramBtn");
+            var ram = Panel<AccountRescources_RAM>();
+            app.RunOnUi(() => ram.FindByName<Button>("UpdateRAM").SendClicked());
+            Assert.True(app.WaitFor(() => app.Page is AccountRescources_BuyRAM, AppFixture.Timeout), $"shown: {app.Page}");
+            var buyButton = app.Page.FindByName<Button>("buyBtn");
+            var amount = app.Page.FindByName<Entry>("Amount_box");
+
+            app.RunOnUi(() => amount.Text = "");
+            Assert.False(buyButton.IsEnabled);
+            app.RunOnUi(() => amount.Text = "abc");
+            Assert.False(buyButton.IsEnabled);
+            app.RunOnUi(() => app.Page.Navigation.PopModalAsync());
+        }
+
+        [Fact]
+        public void UpdateStakeStakesAndUnstakesTheDifference()
+        {
+            var cpuBefore = SelfStake(d => d.cpu_weight);
+            var balance = BalanceAndQuota().Balance;
+            var refund = Refund();
+            var update = OpenUpdateStake("cpuBtn", Panel<AccountRescources_CPU>);
+            var network = update.FindByName<Entry>("Network_box").Text;
+            Update(update, (cpuBefore + 2).ToString(CultureInfo.InvariantCulture), network);
+            Assert.Equal(cpuBefore + 2, SelfStake(d => d.cpu_weight));
+            Assert.Equal(balance - 2, BalanceAndQuota().Balance);
+
+            update = OpenUpdateStake("networkBtn", Panel<AccountRescources_NETWORK>);
+            Update(update, (cpuBefore + 1).ToString(CultureInfo.InvariantCulture), network);
+            Assert.Equal(cpuBefore + 1, SelfStake(d => d.cpu_weight));
+            Assert.Equal(refund + 1, Refund());
+        }
+
+        [Fact]
+        public void UpdateStaysOffForAnEmptyFieldAndAnAmountAboveTheBalanceGetsTheNodesRefusal()
+        {
+            var cpuBefore = SelfStake(d => d.cpu_weight);
+            var update = OpenUpdateStake("cpuBtn", Panel<AccountRescources_CPU>);
+            var updateButton = update.FindByName<Button>("updateValues");
+            app.RunOnUi(() => update.FindByName<Entry>("CPU_box").Text = "");
+            Assert.False(updateButton.IsEnabled);
+
+            var tooMuch = (BalanceAndQuota().Balance + cpuBefore + 1000).ToString(CultureInfo.InvariantCulture);
+            app.RunOnUi(() => update.FindByName<Entry>("CPU_box").Text = tooMuch);
+            app.RunOnUi(() => updateButton.SendClicked());
+            Assert.True(app.WaitFor(() => Dialog() != null, AppFixture.Timeout), $"shown: {app.Page}");
+            var alert = (AlertArguments)Dialog();
+            Assert.Equal(("WAX-WALLET ERROR", "assertion failure with message: overdrawn balance"), (alert.Title, alert.Message));
+            alert.SetResult(true);
+            Assert.Equal(cpuBefore, SelfStake(d => d.cpu_weight));
+        }
+
+        static T Find<T>(Element root, Func<T, bool> match) where T : Element =>
+            Walk(root).OfType<T>().First(match);
+
+        static IEnumerable<Element> Walk(Element element) =>
+            new[] { element }.Concat(((IElementController)element).LogicalChildren.SelectMany(Walk));
+
+        static decimal Sum(IEnumerable<string> assets) =>
+            assets.Sum(a => decimal.Parse(a.Split(' ')[0], CultureInfo.InvariantCulture));
+
+        object Dialog() => app.Dialogs.FirstOrDefault();
+
+        // Taps a tab header the way a finger does.
+        void Tap(string tab) => app.RunOnUi(() =>
+        {
+            foreach (var gesture in resources.FindByName<Grid>(tab).GestureRecognizers.OfType<TapGestureRecognizer>())
+                gesture.SendTapped(resources.FindByName<Grid>(tab));
+        });
+
+        // The panel the page shows, once it shows the node's figures (the first panel is added before the refresh).
+        T Panel<T>() where T : View
+        {
+            T panel = null;
+            Assert.True(app.WaitFor(() => (panel = app.RunOnUi(() => resources.FindByName<Grid>("tabbsDetails").Children.OfType<T>().FirstOrDefault())) != null
+                && !resources.ViewModel.IsRefreshing && panel.FindByName<Label>("ratio").Text != "0 / 0 ms Left" && panel.FindByName<Label>("ratio").Text != " / ", AppFixture.Timeout),
+                $"panels: {string.Join(", ", resources.FindByName<Grid>("tabbsDetails").Children)}; {Dialog()}");
+            return panel;
+        }
+
+        Page OpenUpdateStake<T>(string tab, Func<T> panel) where T : View
+        {
+            Panel<AccountRescources_CPU>();
+            Tap(tab);
+            var shown = panel();
+            app.RunOnUi(() => shown.FindByName<Button>("UpdateStake").SendClicked());
+            Assert.True(app.WaitFor(() => app.Page is AccountRescources_UpdateStake, AppFixture.Timeout), $"shown: {app.Page}");
+            var update = app.Page;
+            Assert.True(app.WaitFor(() => update.FindByName<Label>("available").Text != "...", AppFixture.Timeout));
+            return update;
+        }
+
+        void Update(Page update, string cpu, string network)
+        {
+            app.RunOnUi(() => update.FindByName<Entry>("CPU_box").Text = cpu);
+            app.RunOnUi(() => update.FindByName<Entry>("Network_box").Text = network);
+            app.RunOnUi(() => update.FindByName<Button>("updateValues").SendClicked());
+            Assert.True(app.WaitFor(() => app.Page is AccountRescources, AppFixture.Timeout), $"shown: {app.Page}; {Dialog()}");
+        }
+
+        static decimal SelfStake(Func<DelegationState, string> weight)
+        {
+            lock (AppFixture.Servers.State.Lock)
+            {
+                var self = AppFixture.Servers.State.delegations.FirstOrDefault(d => d.from == Account && d.to == Account);
+                return self == null ? 0 : Sum(new[] { weight(self) });
+            }
+        }
+
+        static decimal Refund()
+        {
+            lock (AppFixture.Servers.State.Lock)
+                return Sum(new[] { AppFixture.Servers.State.FindAccount(Account).refund_request?.cpu_amount ?? "0 WAX" });
+        }
+
+        static (decimal Balance, long Quota) BalanceAndQuota()
+        {
+            lock (AppFixture.Servers.State.Lock)
+            {
+                var state = AppFixture.Servers.State;
+                return (Sum(new[] { state.FindBalance("eosio.token", Account, "WAX")?.quantity ?? "0 WAX" }), state.FindAccount(Account).ram_bytes);
+            }
+        }
+    }
+}
