@@ -62,29 +62,32 @@ namespace GaldeVo.WaxWallet.Tests
         [Fact]
         public void ResourcesShowCpuNetAndRamFromTheNodeWithATabForEach()
         {
-            string cpuTotal, netTotal, netSelf;
-            long ramQuota;
+            string[] cpu, net;
+            string ram;
             lock (AppFixture.Servers.State.Lock)
             {
                 var state = AppFixture.Servers.State;
+                var account = state.FindAccount(Account);
                 var incoming = state.delegations.Where(d => d.to == Account).ToList();
-                cpuTotal = Sum(incoming.Select(d => d.cpu_weight)).ToString("0.00000000", CultureInfo.InvariantCulture) + " WAX";
-                netTotal = Sum(incoming.Select(d => d.net_weight)).ToString("0.00000000", CultureInfo.InvariantCulture) + " WAX";
-                netSelf = incoming.FirstOrDefault(d => d.from == Account)?.net_weight ?? "0.0000 TLOS";
-                ramQuota = state.FindAccount(Account).ram_bytes;
+                var self = incoming.FirstOrDefault(d => d.from == Account);
+                var others = incoming.Where(d => d.from != Account).ToList();
+                var cpuMax = (long)(Sum(incoming.Select(d => d.cpu_weight)) * state.resource_rates.cpu_us_per_token);
+                cpu = new[] { $"{(decimal)(account.cpu_used / 1000D)} / {(decimal)(cpuMax / 1000D)} ms Left", Asset(incoming.Select(d => d.cpu_weight)),
+                    self?.cpu_weight ?? "0.00000000 WAX", Math.Round(Sum(others.Select(d => d.cpu_weight)), 2).ToString("0.0000", CultureInfo.InvariantCulture) };
+                net = new[] { Asset(incoming.Select(d => d.net_weight)), self?.net_weight ?? "0.00000000 WAX",
+                    Math.Round(Sum(others.Select(d => d.net_weight)), 2).ToString("0.0000", CultureInfo.InvariantCulture) };
+                ram = (account.ram_usage / 1024d).ToString("#.##", CultureInfo.InvariantCulture) + " KB of " + (account.ram_bytes / 1024d).ToString("#.##", CultureInfo.InvariantCulture) + " KB";
             }
 
-            var cpu = Panel<AccountRescources_CPU>();
-            Assert.Equal(cpuTotal, cpu.FindByName<Label>("total").Text);
-            Assert.EndsWith(" ms Left", cpu.FindByName<Label>("ratio").Text);
+            var cpuPanel = Panel<AccountRescources_CPU>();
+            Assert.Equal(cpu, new[] { "ratio", "total", "staked", "delegated" }.Select(name => cpuPanel.FindByName<Label>(name).Text));
 
             Tap("networkBtn");
-            var net = Panel<AccountRescources_NETWORK>();
-            Assert.Equal((netTotal, netSelf), (net.FindByName<Label>("total").Text, net.FindByName<Label>("staked").Text));
+            var netPanel = Panel<AccountRescources_NETWORK>();
+            Assert.Equal(net, new[] { "total", "staked", "delegated" }.Select(name => netPanel.FindByName<Label>(name).Text));
 
             Tap("ramBtn");
-            var ram = Panel<AccountRescources_RAM>();
-            Assert.EndsWith(" KB of " + (ramQuota / 1024d).ToString("#.##", CultureInfo.InvariantCulture) + " KB", ram.FindByName<Label>("ratio").Text);
+            Assert.Equal(ram, Panel<AccountRescources_RAM>().FindByName<Label>("ratio").Text);
         }
 
         [Fact]
@@ -165,6 +168,8 @@ namespace GaldeVo.WaxWallet.Tests
 
         static IEnumerable<Element> Walk(Element element) =>
             new[] { element }.Concat(((IElementController)element).LogicalChildren.SelectMany(Walk));
+
+        static string Asset(IEnumerable<string> assets) => Sum(assets).ToString("0.00000000", CultureInfo.InvariantCulture) + " WAX";
 
         static decimal Sum(IEnumerable<string> assets) =>
             assets.Sum(a => decimal.Parse(a.Split(' ')[0], CultureInfo.InvariantCulture));

@@ -147,15 +147,15 @@ namespace GaldeVo.WaxWallet.ViewModels
                     var response = await EosClient.GetAccount(App.CurrentAccount.AccountName);
                     // A missing staked value falls back to a zero balance string so the
                     // subtraction below always gets a value.
-                    CPU.TotalStaked = response.CpuTotalStaked ?? "0.0000 TLOS";
-                    CPU.SelfStaked = response.CpuSelfStaked ?? "0.0000 TLOS";
+                    CPU.TotalStaked = response.CpuTotalStaked ?? "0.00000000 WAX";
+                    CPU.SelfStaked = response.CpuSelfStaked ?? "0.00000000 WAX";
                     // Delegated amount is derived from the two strings above, so they must be
                     // assigned first and never be null.
                     CPU.DelegatedStacked = BalanceHelper.Sub(CPU.TotalStaked, CPU.SelfStaked);
                     CPU.Used = response.CpuUsed;
                     CPU.Max = response.CpuMax;
-                    Network.TotalStaked = response.NetTotalStaked ?? "0.0000 TLOS";
-                    Network.SelfStaked = response.NetSelfStaked ?? "0.0000 TLOS";
+                    Network.TotalStaked = response.NetTotalStaked ?? "0.00000000 WAX";
+                    Network.SelfStaked = response.NetSelfStaked ?? "0.00000000 WAX";
                     Network.DelegatedStacked = BalanceHelper.Sub(Network.TotalStaked, Network.SelfStaked);
                     Network.Used = response.NetUsed;
                     Network.Max = response.NetMax;
