@@ -145,14 +145,20 @@ namespace GaldeVo.WaxWallet.Tests
         }
 
         [Fact]
-        public void UpdateStaysOffForAnEmptyFieldAndAnAmountAboveTheBalanceGetsTheNodesRefusal()
+        public void UpdateStaysOffForAnEmptyField()
+        {
+            var update = OpenUpdateStake("networkBtn", Panel<AccountRescources_NETWORK>);
+            app.RunOnUi(() => update.FindByName<Entry>("Network_box").Text = "");
+            Assert.False(update.FindByName<Button>("updateValues").IsEnabled);
+            app.RunOnUi(() => update.Navigation.PopModalAsync());
+        }
+
+        [Fact]
+        public void AStakeAboveTheBalanceGetsTheNodesRefusal()
         {
             var cpuBefore = SelfStake(d => d.cpu_weight);
             var update = OpenUpdateStake("cpuBtn", Panel<AccountRescources_CPU>);
             var updateButton = update.FindByName<Button>("updateValues");
-            app.RunOnUi(() => update.FindByName<Entry>("CPU_box").Text = "");
-            Assert.False(updateButton.IsEnabled);
-
             var tooMuch = (BalanceAndQuota().Balance + cpuBefore + 1000).ToString(CultureInfo.InvariantCulture);
             app.RunOnUi(() => update.FindByName<Entry>("CPU_box").Text = tooMuch);
             app.RunOnUi(() => updateButton.SendClicked());
