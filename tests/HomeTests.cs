@@ -180,7 +180,7 @@ namespace GaldeVo.WaxWallet.Tests
         }
 
         static void Tap(ReturningUser user, View view) =>
-            user.App.RunOnUi(() => view.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(view));
+            user.App.RunOnUi(() => view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList().ForEach(tap => tap.SendTapped(view)));
 
         static string DecodeQr(Stream picture)
         {
