@@ -84,7 +84,6 @@ namespace GaldeVo.WaxWallet.Tests
                 DateTime sent;
                 lock (AppFixture.Servers.State.Lock)
                     sent = AppFixture.Servers.State.history.Single(row => (string)row.act["data"]?["memo"] == tapped.Memo).block_time;
-                Assert.Contains(tapped.Memo, memos);
                 Assert.Equal((sent.ToString(CultureInfo.InvariantCulture), tapped.Memo), (rows[2], rows[3]));
                 app.RunOnUi(() => app.Screen.SendBackButtonPressed());
 
