@@ -42,13 +42,13 @@ namespace GaldeVo.WaxWallet.ViewModels
 
             // Both key-management lists keep three entries in the same order, differing only in
             // the middle one, so a position means the same action in either list.
-            KeyManagementPrivateHiden.Add(translator.Translate("Clean_Storage"));
-            KeyManagementPrivateHiden.Add(translator.Translate("Change_Fingerprint"));
-            KeyManagementPrivateHiden.Add(translator.Translate("Logout"));
+            KeyManagementPrivateHiden.Add(translator.Translate("GaldeVo"));
+            KeyManagementPrivateHiden.Add(translator.Translate("delete"));
+            KeyManagementPrivateHiden.Add(translator.Translate("removeAccountQuestion"));
 
-            KeyManagementPrivateVisible.Add(translator.Translate("Clean_Storage"));
-            KeyManagementPrivateVisible.Add(translator.Translate("Hide_Private_Key"));
-            KeyManagementPrivateVisible.Add(translator.Translate("Logout"));
+            KeyManagementPrivateVisible.Add(translator.Translate("GaldeVo"));
+            KeyManagementPrivateVisible.Add(translator.Translate("HideKey"));
+            KeyManagementPrivateVisible.Add(translator.Translate("removeAccountQuestion"));
 
             // Each language list holds only the other language, so the popup offers just the
             // switch away from the current one.

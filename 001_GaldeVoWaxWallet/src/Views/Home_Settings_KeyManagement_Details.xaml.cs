@@ -91,7 +91,7 @@ namespace GaldeVo.WaxWallet.Views
 
             var button = new Button {
                 FontFamily = StaticString("RobotoRegular"),
-                Text = "Generate",
+                Text = "Back",
                 Margin = new Thickness(0, 0, 0, 10),
                 Padding = new Thickness(10, 0, 10, 0),
                 FontSize = 12,
