@@ -94,6 +94,7 @@ namespace GaldeVo.WaxWallet.Tests
         public void BuyRamSpendsTheWaxAndRaisesTheQuota()
         {
             var (balance, quota) = BalanceAndQuota();
+            Panel<AccountRescources_CPU>();
             Tap("ramBtn");
             var ram = Panel<AccountRescources_RAM>();
             app.RunOnUi(() => ram.FindByName<Button>("UpdateRAM").SendClicked());
@@ -112,6 +113,7 @@ namespace GaldeVo.WaxWallet.Tests
         [Fact]
         public void BuyStaysOffForAnEmptyOrNonNumericAmount()
         {
+            Panel<AccountRescources_CPU>();
             Tap("ramBtn");
             var ram = Panel<AccountRescources_RAM>();
             app.RunOnUi(() => ram.FindByName<Button>("UpdateRAM").SendClicked());

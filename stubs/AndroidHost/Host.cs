@@ -76,6 +76,9 @@ namespace AndroidHost
                 var handle = new AppHandle();
                 handle.RunOnUi(() =>
                 {
+                    // A launch starts the app anew: the popups of the one before go with it.
+                    if (Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Count > 0)
+                        Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAllAsync(false);
                     var activity = (Activity)Activator.CreateInstance(activityType);
                     handle.Activity = activity;
                     try
