@@ -1,7 +1,14 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using AndroidHost;
+using GaldeVo.WaxWallet.Helpers;
+using GaldeVo.WaxWallet.Models;
+using GaldeVo.WaxWallet.Views;
 using Servers;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
 using Xunit;
 
 // The app's statics (Application.Current, App's databases, EosClient) live for the process: tests run one at a time.
@@ -24,6 +31,71 @@ namespace GaldeVo.WaxWallet.Tests
         public static AppHandle Launch()
         {
             return Host.Launch(new HostOptions { DataFolder = DataFolder, Servers = Servers.Url });
+        }
+    }
+
+    // A returning user whose stored accounts (the first is the active one) are those given, stored as the app's import
+    // stores them, unlocks with the PIN on SetaPin and lands on Home. The accounts stored before are put aside meanwhile
+    // and stored back on Dispose.
+    public sealed class ReturningUser : IDisposable
+    {
+        public const string Pin = "123456";
+
+        readonly List<AccountModel> before;
+
+        public List<AccountModel> Accounts { get; } = new List<AccountModel>();
+
+        public AppHandle App { get; private set; }
+
+        public Home Home => (Home)App.Page;
+
+        public ReturningUser(params (string Name, string Key)[] accounts)
+        {
+            AppFixture.Launch();
+            before = WaxWallet.App.Database.GeAccountsAsync().Result;
+            WaxWallet.App.Database.DeleteAllAccountsAsync().Wait();
+            try
+            {
+                foreach (var (name, key) in accounts)
+                {
+                    var account = new AccountModel { AccountName = name, BlockChainType = Enums.BlockChainType.Wax, PrivateKey = key, PublicKey = EosSharp.Core.Helpers.CryptoHelper.PrivKeyStringToPubKeyString(key), SecuredPin = StringHelper.StringSha256Hash(Pin) };
+                    WaxWallet.App.Database.SaveSaveAsync(account).Wait();
+                    account.SavePrivateKey().Wait();
+                    Accounts.Add(account);
+                }
+                Unlock();
+            }
+            catch
+            {
+                Dispose();
+                throw;
+            }
+        }
+
+        // Launches the app again, as the user reopens it, and types the PIN.
+        public Home Unlock()
+        {
+            App = AppFixture.Launch();
+            Assert.True(App.WaitFor(() => App.Page is SetaPin, AppFixture.Timeout), $"shown: {App.Page}");
+            foreach (var digit in Pin)
+                App.RunOnUi(() => App.Page.Descendants().OfType<Button>().First(key => key.Text == digit.ToString()).SendClicked());
+            Assert.True(App.WaitFor(() => App.Page is Home, AppFixture.Timeout), $"shown: {App.Page}");
+            return Home;
+        }
+
+        // A finger's tap on a view: each of its tap recognizers fires.
+        public static void Tap(AppHandle app, View view) =>
+            app.RunOnUi(() => view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList().ForEach(tap => tap.SendTapped(view)));
+
+        public void Dispose()
+        {
+            foreach (var account in Accounts)
+                Xamarin.Essentials.SecureStorage.Remove($"AccountId_{account.ID}");
+            WaxWallet.App.Database.DeleteAllAccountsAsync().Wait();
+            // The rows go back under their IDs, which name their keys in SecureStorage.
+            using (var database = new SQLite.SQLiteConnection(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "GaldeVo_AccountDB.db3")))
+                foreach (var account in before)
+                    database.InsertOrReplace(account);
         }
     }
 }

@@ -23,7 +23,7 @@ namespace GaldeVo.WaxWallet.Tests
         [Fact]
         public void ExploreTabShowsTheDAppsAndBannersAndItsMenuOpensTheAddUrlPopup()
         {
-            using (var user = new ReturningUser("walletalice1", NftTests.AliceKey))
+            using (var user = new ReturningUser(("walletalice1", NftTests.AliceKey)))
             {
                 var app = user.App;
                 var home = (Home)app.Page;
@@ -51,7 +51,7 @@ namespace GaldeVo.WaxWallet.Tests
         [Fact]
         public void ScannedSigningRequestIsListedAndConfirmPushesItsActionsCancelDiscardsIt()
         {
-            using (var user = new ReturningUser("walletalice1", NftTests.AliceKey))
+            using (var user = new ReturningUser(("walletalice1", NftTests.AliceKey)))
             {
                 var app = user.App;
                 var sign = OpenSignTab(app);
@@ -88,7 +88,7 @@ namespace GaldeVo.WaxWallet.Tests
         [Fact]
         public void CancelledScanShowsTheCancelMessageAndParsesNothing()
         {
-            using (var user = new ReturningUser("walletalice1", NftTests.AliceKey))
+            using (var user = new ReturningUser(("walletalice1", NftTests.AliceKey)))
             {
                 var app = user.App;
                 var sign = OpenSignTab(app);

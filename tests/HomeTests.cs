@@ -21,7 +21,6 @@ namespace GaldeVo.WaxWallet.Tests
     // Home after unlocking, as seed account walletbob111 (walletalice1 as the second account).
     public class HomeTests
     {
-        const string Pin = "135790";
         const string BobKey = "5JZrdZw4yYBhThins4zPbNQ1yaTrc6bBkz8Jz6S8h9Lu1GsiKJa";
         const string AliceKey = "5JuKLEAcJsiVEynMKpPF6uFA9sStBrxTX4Mhia8dnThoTgpghR8";
         const string CreatorKey = "5Jmnvd1WSBwEr4uhur3YNmg3pXQoP4icZsf6Wgrc2NaBLSLHPVQ";
@@ -62,7 +61,7 @@ namespace GaldeVo.WaxWallet.Tests
                 Assert.Equal(("walletalice1", AliceKey), (App.CurrentAccount.AccountName, App.CurrentAccount.PrivateKey));
 
                 popup = OpenAccountPopup(user);
-                Tap(user, popup.FindByName<View>("importBtn"));
+                ReturningUser.Tap(user.App, popup.FindByName<View>("importBtn"));
                 Assert.True(user.App.WaitFor(() => user.App.Popups.SingleOrDefault() is Popup_ImportAccountList, AppFixture.Timeout));
                 user.App.RunOnUiAsync(() => Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAllAsync()).Wait();
             }
@@ -146,7 +145,7 @@ namespace GaldeVo.WaxWallet.Tests
         {
             using (var user = new ReturningUser(("walletbob111", BobKey)))
             {
-                Tap(user, user.Home.FindByName<View>("walletTab"));
+                ReturningUser.Tap(user.App, user.Home.FindByName<View>("walletTab"));
                 Assert.True(user.App.WaitFor(() => user.App.Popups.SingleOrDefault() is Popup_Home_ManageTokens, AppFixture.Timeout));
 
                 var tokens = user.App.Popups.Single().FindByName<ListView>("tokensList");
@@ -174,13 +173,10 @@ namespace GaldeVo.WaxWallet.Tests
 
         static Popup_Home_SelectAccount OpenAccountPopup(ReturningUser user)
         {
-            Tap(user, user.Home.FindByName<View>("accountFram"));
+            ReturningUser.Tap(user.App, user.Home.FindByName<View>("accountFram"));
             Assert.True(user.App.WaitFor(() => user.App.Popups.SingleOrDefault() is Popup_Home_SelectAccount, AppFixture.Timeout));
             return (Popup_Home_SelectAccount)user.App.Popups.Single();
         }
-
-        static void Tap(ReturningUser user, View view) =>
-            user.App.RunOnUi(() => view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList().ForEach(tap => tap.SendTapped(view)));
 
         static string DecodeQr(Stream picture)
         {
@@ -193,57 +189,5 @@ namespace GaldeVo.WaxWallet.Tests
 
         static IEnumerable<Element> Walk(Element element) =>
             new[] { element }.Concat(((IElementController)element).LogicalChildren.SelectMany(Walk));
-
-        // A returning user whose stored accounts (the first is the active one) are those given, stored as the app's
-        // import stores them, unlocks with the PIN on SetaPin and lands on Home. The accounts stored before are put
-        // aside meanwhile and stored back on Dispose.
-        sealed class ReturningUser : IDisposable
-        {
-            readonly List<AccountModel> before;
-            readonly List<AccountModel> mine = new List<AccountModel>();
-
-            public AndroidHost.AppHandle App { get; }
-
-            public Home Home => (Home)App.Page;
-
-            public ReturningUser(params (string Name, string Key)[] accounts)
-            {
-                AppFixture.Launch();
-                before = WaxWallet.App.Database.GeAccountsAsync().Result;
-                WaxWallet.App.Database.DeleteAllAccountsAsync().Wait();
-                try
-                {
-                    foreach (var (name, key) in accounts)
-                    {
-                        var account = new AccountModel { AccountName = name, BlockChainType = Enums.BlockChainType.Wax, PrivateKey = key, PublicKey = EosSharp.Core.Helpers.CryptoHelper.PrivKeyStringToPubKeyString(key), SecuredPin = StringHelper.StringSha256Hash(Pin) };
-                        WaxWallet.App.Database.SaveSaveAsync(account).Wait();
-                        account.SavePrivateKey().Wait();
-                        mine.Add(account);
-                    }
-                    App = AppFixture.Launch();
-                    Assert.True(App.WaitFor(() => App.Page is SetaPin, AppFixture.Timeout), $"shown: {App.Page}");
-                    var keys = Walk(App.Page).OfType<Button>().ToList();
-                    foreach (var digit in Pin)
-                        App.RunOnUi(() => keys.First(key => key.Text == digit.ToString()).SendClicked());
-                    Assert.True(App.WaitFor(() => App.Page is Home, AppFixture.Timeout), $"shown: {App.Page}");
-                }
-                catch
-                {
-                    Dispose();
-                    throw;
-                }
-            }
-
-            public void Dispose()
-            {
-                foreach (var account in mine)
-                    Essentials.SecureStorage.Remove($"AccountId_{account.ID}");
-                WaxWallet.App.Database.DeleteAllAccountsAsync().Wait();
-                // The rows go back under their IDs, which name their keys in SecureStorage.
-                using (var database = new SQLite.SQLiteConnection(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "GaldeVo_AccountDB.db3")))
-                    foreach (var account in before)
-                        database.InsertOrReplace(account);
-            }
-        }
     }
 }

@@ -19,7 +19,7 @@ namespace GaldeVo.WaxWallet.Tests
         [Fact]
         public void NftTabListsTheAccountsAssetsWithImagesReloadsOnPullAndShowsTheEmptyState()
         {
-            using (var user = new ReturningUser("walletalice1", AliceKey))
+            using (var user = new ReturningUser(("walletalice1", AliceKey)))
             {
                 var nft = OpenNftTab(user.App);
                 Assert.Equal(OwnedAssets("walletalice1").Select(n => n.name), nft.ViewModel.Assets.Select(a => a.Name));
@@ -29,7 +29,7 @@ namespace GaldeVo.WaxWallet.Tests
                 user.App.RunOnUi(() => ((IListViewController)nft.FindByName<ListView>("assetsList")).SendRefreshing());
                 Assert.True(user.App.WaitFor(() => nft.ViewModel.Assets != loaded && !nft.ViewModel.IsRefreshing, AppFixture.Timeout));
             }
-            using (var user = new ReturningUser("walletcarol1", "5JCRUAttVn7oyoTGTwep7PWxgffwNMo45Qw21cuy8pRa6C2xr21"))
+            using (var user = new ReturningUser(("walletcarol1", "5JCRUAttVn7oyoTGTwep7PWxgffwNMo45Qw21cuy8pRa6C2xr21")))
             {
                 var nft = OpenNftTab(user.App);
                 Assert.True(user.App.RunOnUi(() => nft.FindByName<Image>("noItemsImage").IsVisible && !nft.FindByName<ListView>("assetsList").IsVisible));
@@ -39,7 +39,7 @@ namespace GaldeVo.WaxWallet.Tests
         [Fact]
         public void TappedAssetShowsItsDetailsAndViewOnExplorerOpensItsAddress()
         {
-            using (var user = new ReturningUser("walletalice1", AliceKey))
+            using (var user = new ReturningUser(("walletalice1", AliceKey)))
             {
                 var app = user.App;
                 var details = OpenDetails(app, OpenNftTab(app), out var asset);
@@ -55,7 +55,7 @@ namespace GaldeVo.WaxWallet.Tests
         [Fact]
         public void TransferredAssetGoesToTheRecipientAndLeavesTheListOnRefresh()
         {
-            using (var user = new ReturningUser("walletalice1", AliceKey))
+            using (var user = new ReturningUser(("walletalice1", AliceKey)))
             {
                 var app = user.App;
                 var nft = OpenNftTab(app);
@@ -74,7 +74,7 @@ namespace GaldeVo.WaxWallet.Tests
         [Fact]
         public void TransferToAnUnknownAccountShowsTheMessageAndKeepsTheAsset()
         {
-            using (var user = new ReturningUser("walletalice1", AliceKey))
+            using (var user = new ReturningUser(("walletalice1", AliceKey)))
             {
                 var app = user.App;
                 OpenTransfer(app, OpenDetails(app, OpenNftTab(app), out var asset), "nosuchacct1");
@@ -127,54 +127,6 @@ namespace GaldeVo.WaxWallet.Tests
         {
             lock (AppFixture.Servers.State.Lock)
                 return AppFixture.Servers.State.nfts.Single(n => n.asset_id == asset.Asset_Id.ToString()).owner;
-        }
-    }
-
-    // A returning user on Home: the account is stored (its PIN's hash, its private key in SecureStorage), the app
-    // launched and the PIN typed. The accounts stored before are put back on Dispose.
-    internal sealed class ReturningUser : IDisposable
-    {
-        const string Pin = "123456";
-        readonly List<AccountModel> stored;
-        readonly AccountModel account;
-
-        public AppHandle App { get; }
-
-        public ReturningUser(string accountName, string privateKey)
-        {
-            AppFixture.Launch();
-            stored = WaxWallet.App.Database.GeAccountsAsync().Result;
-            foreach (var other in stored)
-                WaxWallet.App.Database.DeleteAccountAsync(other).Wait();
-            account = new AccountModel { AccountName = accountName, Pin = Pin, PrivateKey = privateKey, PublicKey = EosSharp.Core.Helpers.CryptoHelper.PrivKeyStringToPubKeyString(privateKey) };
-            account.SecurePin();
-            WaxWallet.App.Database.SaveSaveAsync(account).Wait();
-            account.SavePrivateKey().Wait();
-
-            App = AppFixture.Launch();
-            Assert.True(App.WaitFor(() => App.Page is SetaPin, AppFixture.Timeout), $"shown: {App.Page}");
-            foreach (var digit in Pin)
-                App.RunOnUi(() => App.Page.Descendants().OfType<Button>().First(b => b.Text == digit.ToString()).SendClicked());
-            Assert.True(App.WaitFor(() => App.Page is Home, AppFixture.Timeout), $"shown: {App.Page}");
-        }
-
-        // A finger's tap on a view: each of its tap recognizers fires.
-        public static void Tap(AppHandle app, View view)
-        {
-            app.RunOnUi(() =>
-            {
-                foreach (var tap in view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList())
-                    tap.SendTapped(view);
-            });
-        }
-
-        public void Dispose()
-        {
-            WaxWallet.App.Database.DeleteAccountAsync(account).Wait();
-            Xamarin.Essentials.SecureStorage.Remove($"AccountId_{account.ID}");
-            using (var database = new SQLite.SQLiteConnection(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "GaldeVo_AccountDB.db3")))
-                foreach (var other in stored)
-                    database.InsertOrReplace(other);
         }
     }
 }

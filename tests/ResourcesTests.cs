@@ -18,46 +18,22 @@ namespace GaldeVo.WaxWallet.Tests
     {
         const string Account = "walletcarol1";
         const string PrivateKey = "5JCRUAttVn7oyoTGTwep7PWxgffwNMo45Qw21cuy8pRa6C2xr21";
-        const string Pin = "246813";
 
-        readonly List<(AccountModel Row, string Key)> storedBefore;
+        readonly ReturningUser user;
         readonly AppHandle app;
         readonly AccountRescources resources;
 
-        // A returning user: the stored account, launch, the PIN, then Home's resources entry.
+        // A returning user, then Home's resources entry.
         public ResourcesTests()
         {
-            AppFixture.Launch();
-            storedBefore = App.Database.GeAccountsAsync().Result
-                .Select(a => (a, Xamarin.Essentials.SecureStorage.GetAsync($"AccountId_{a.ID}").Result)).ToList();
-            App.Database.DeleteAllAccountsAsync().Wait();
-            var account = new AccountModel { AccountName = Account, PublicKey = EosSharp.Core.Helpers.CryptoHelper.PrivKeyStringToPubKeyString(PrivateKey), SecuredPin = StringHelper.StringSha256Hash(Pin) };
-            App.Database.SaveSaveAsync(account).Wait();
-            Xamarin.Essentials.SecureStorage.SetAsync($"AccountId_{account.ID}", PrivateKey).Wait();
-
-            app = AppFixture.Launch();
-            Assert.True(app.WaitFor(() => app.Page is SetaPin, AppFixture.Timeout), $"shown: {app.Page}");
-            foreach (var digit in Pin)
-                app.RunOnUi(() => Find<Button>(app.Page, b => b.Text == digit.ToString()).SendClicked());
-            Assert.True(app.WaitFor(() => app.Page is Home, AppFixture.Timeout), $"shown: {app.Page}");
+            user = new ReturningUser((Account, PrivateKey));
+            app = user.App;
             app.RunOnUi(() => Find<Button>(app.Page, b => b.Command == ((ViewModels.HomeViewModel)app.Page.BindingContext).AccountRescourcesCommand).SendClicked());
             Assert.True(app.WaitFor(() => app.Page is AccountRescources, AppFixture.Timeout), $"shown: {app.Page}");
             resources = (AccountRescources)app.Page;
         }
 
-        public void Dispose()
-        {
-            foreach (var account in App.Database.GeAccountsAsync().Result)
-                Xamarin.Essentials.SecureStorage.Remove($"AccountId_{account.ID}");
-            App.Database.DeleteAllAccountsAsync().Wait();
-            foreach (var (row, key) in storedBefore)
-            {
-                row.ID = 0;
-                App.Database.SaveSaveAsync(row).Wait();
-                if (key != null)
-                    Xamarin.Essentials.SecureStorage.SetAsync($"AccountId_{row.ID}", key).Wait();
-            }
-        }
+        public void Dispose() => user.Dispose();
 
         [Fact]
         public void ResourcesShowCpuNetAndRamFromTheNodeWithATabForEach()
@@ -185,11 +161,7 @@ namespace GaldeVo.WaxWallet.Tests
         object Dialog() => app.Dialogs.FirstOrDefault();
 
         // Taps a tab header the way a finger does.
-        void Tap(string tab) => app.RunOnUi(() =>
-        {
-            foreach (var gesture in resources.FindByName<Grid>(tab).GestureRecognizers.OfType<TapGestureRecognizer>())
-                gesture.SendTapped(resources.FindByName<Grid>(tab));
-        });
+        void Tap(string tab) => ReturningUser.Tap(app, resources.FindByName<Grid>(tab));
 
         // The panel the page shows, once it shows the node's figures (the first panel is added before the refresh).
         T Panel<T>() where T : View

@@ -181,37 +181,18 @@ namespace GaldeVo.WaxWallet.Tests
 
         static string Toasts() => string.Join(" | ", Plugin.Toast.CrossToastPopUp.DeviceToasts);
 
-        // Stores the sender as a returning user (PIN 123456), unlocks, opens the WAX wallet from Home's list, runs the
-        // test, then removes what it stored.
+        // Stores the sender as a returning user, unlocks, opens the WAX wallet from Home's list, runs the test, then
+        // removes what it stored.
         static void WithWalletDetails(Action<AppHandle, Wallet_Details> test)
         {
-            AppFixture.Launch();
-            var stored = App.Database.GeAccountsAsync().Result;
-            App.Database.DeleteAllAccountsAsync().Wait();
-            var account = new AccountModel { AccountName = Sender, Pin = "123456", PrivateKey = SenderKey };
-            account.SecurePin();
-            App.Database.SaveSaveAsync(account).Wait();
-            account.SavePrivateKey().Wait();
-            try
+            using (var user = new ReturningUser((Sender, SenderKey)))
             {
-                var app = AppFixture.Launch();
-                Assert.True(app.WaitFor(() => app.Page is SetaPin, AppFixture.Timeout), $"shown: {app.Page}");
-                var pin = app.Page;
-                foreach (var digit in "123456")
-                    Press(app, pin, digit.ToString());
-                Assert.True(app.WaitFor(() => app.Page is Home, AppFixture.Timeout), $"shown: {app.Page}");
+                var app = user.App;
                 var list = app.RunOnUi(() => Find<ListView>(app.Page).First(l => l.Parent?.Parent is Home_WallteList));
                 Assert.True(app.WaitFor(() => app.RunOnUi(() => ((List<Wallet>)list.ItemsSource)[0].Balance > 0), AppFixture.Timeout));
                 app.RunOnUi(() => list.NotifyRowTapped(0, null));
                 Assert.True(app.WaitFor(() => app.Page is Wallet_Details, AppFixture.Timeout), $"shown: {app.Page}");
                 test(app, (Wallet_Details)app.Page);
-            }
-            finally
-            {
-                App.Database.DeleteAccountAsync(account).Wait();
-                Xamarin.Essentials.SecureStorage.Remove(string.Format(Settings.UserPasscodeKey, account.ID));
-                using (var database = new SQLite.SQLiteConnection(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "GaldeVo_AccountDB.db3")))
-                    database.InsertAll(stored, "OR REPLACE");
             }
         }
 

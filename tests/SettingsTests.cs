@@ -13,10 +13,9 @@ using Xunit;
 namespace GaldeVo.WaxWallet.Tests
 {
     // Home's settings tab (key management and export, language, invite, support links), driven as a returning user
-    // of the seed account walletcarol1 whose PIN is 135790.
+    // of the seed account walletcarol1.
     public class SettingsTests
     {
-        const string Pin = "135790";
         const string PrivateKey = "5JCRUAttVn7oyoTGTwep7PWxgffwNMo45Qw21cuy8pRa6C2xr21";
 
         [Fact]
@@ -40,10 +39,10 @@ namespace GaldeVo.WaxWallet.Tests
                 var menu = ((Home_Settings_KeyManagement_Details_ViewModel)details.BindingContext).Popup;
                 SelectMenuItem(app, details, menu, 1);
                 Assert.True(app.WaitFor(() => app.Page is SetaPin, AppFixture.Timeout), $"shown: {app.Page}");
-                TypePin(app, Pin);
+                TypePin(app, ReturningUser.Pin);
                 Assert.True(app.WaitFor(() => app.Page == details && ShownTexts(app, details).Contains(PrivateKey), AppFixture.Timeout), $"shown: {app.Page}");
                 var toasts = Plugin.Toast.CrossToastPopUp.DeviceToasts.Count;
-                TapView(app, app.RunOnUi(() => details.Descendants().OfType<Label>().Last()));
+                ReturningUser.Tap(app, app.RunOnUi(() => details.Descendants().OfType<Label>().Last()));
                 Assert.True(app.WaitFor(() => Plugin.Toast.CrossToastPopUp.DeviceToasts.Count > toasts, AppFixture.Timeout));
                 Assert.Equal(PrivateKey, Xamarin.Essentials.Clipboard.DeviceText);
 
@@ -80,16 +79,16 @@ namespace GaldeVo.WaxWallet.Tests
         [Fact]
         public void ArabicRestartsRightToLeftAndEnglishReturnsLeftToRight()
         {
-            WithStoredAccount((app, home, account) =>
+            WithStoredAccount(user =>
             {
-                ChooseLanguage(app, home);
+                ChooseLanguage(user.App, user.Home);
                 Assert.Equal("ar-EG", Settings.Language);
-                (app, home) = LaunchToHome();
+                var home = user.Unlock();
                 Assert.Equal(FlowDirection.RightToLeft, home.FlowDirection);
-                Assert.Equal("الإعدادات", SettingsTab(app, home).Descendants().OfType<Label>().First().Text);
-                ChooseLanguage(app, home);
+                Assert.Equal("الإعدادات", SettingsTab(user.App, home).Descendants().OfType<Label>().First().Text);
+                ChooseLanguage(user.App, home);
                 Assert.Equal("en", Settings.Language);
-                Assert.Equal(FlowDirection.LeftToRight, LaunchToHome().Item2.FlowDirection);
+                Assert.Equal(FlowDirection.LeftToRight, user.Unlock().FlowDirection);
             });
         }
 
@@ -128,41 +127,23 @@ namespace GaldeVo.WaxWallet.Tests
 
         // Stores walletcarol1 as the only account (the others are set aside and put back afterwards), launches, types the
         // PIN, and runs the steps on Home; then the account is deleted and the language set back.
-        static void WithStoredAccount(System.Action<AppHandle, Home, AccountModel> steps)
+        static void WithStoredAccount(System.Action<AppHandle, Home, AccountModel> steps) =>
+            WithStoredAccount(user => steps(user.App, user.Home, user.Accounts[0]));
+
+        static void WithStoredAccount(System.Action<ReturningUser> steps)
         {
-            AppFixture.Launch();
-            var others = App.Database.GeAccountsAsync().Result;
             var language = Settings.Language;
             var rightToLeft = Settings.IsRTL;
-            App.Database.DeleteAllAccountsAsync().Wait();
-            var account = new AccountModel { AccountName = "walletcarol1", PublicKey = CryptoHelper.PrivKeyStringToPubKeyString(PrivateKey), SecuredPin = StringHelper.StringSha256Hash(Pin), PrivateKey = PrivateKey };
-            App.Database.SaveSaveAsync(account).Wait();
-            account.SavePrivateKey().Wait();
             try
             {
-                var (app, home) = LaunchToHome();
-                steps(app, home, account);
+                using (var user = new ReturningUser(("walletcarol1", PrivateKey)))
+                    steps(user);
             }
             finally
             {
                 Settings.Language = language;
                 Settings.IsRTL = rightToLeft;
-                App.Database.DeleteAccountAsync(account).Wait();
-                Xamarin.Essentials.SecureStorage.Remove(string.Format(Settings.UserPasscodeKey, account.ID));
-                var connection = new SQLite.SQLiteConnection(Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), "GaldeVo_AccountDB.db3"));
-                foreach (var other in others)
-                    connection.InsertOrReplace(other);
-                connection.Close();
             }
-        }
-
-        static (AppHandle, Home) LaunchToHome()
-        {
-            var app = AppFixture.Launch();
-            Assert.True(app.WaitFor(() => app.Page is SetaPin, AppFixture.Timeout), $"shown: {app.Page}");
-            TypePin(app, Pin);
-            Assert.True(app.WaitFor(() => app.Page is Home, AppFixture.Timeout), $"shown: {app.Page}");
-            return (app, (Home)app.Page);
         }
 
         static void TypePin(AppHandle app, string pin)
@@ -209,9 +190,6 @@ namespace GaldeVo.WaxWallet.Tests
         }
 
         static void Tap(AppHandle app, Element scope, string name) =>
-            TapView(app, app.RunOnUi(() => scope.FindByName<View>(name)));
-
-        static void TapView(AppHandle app, View view) =>
-            app.RunOnUi(() => { foreach (var tap in view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList()) tap.SendTapped(view); });
+            ReturningUser.Tap(app, app.RunOnUi(() => scope.FindByName<View>(name)));
     }
 }
