@@ -117,7 +117,7 @@ namespace GaldeVo.WaxWallet.Tests
 
         // An EOSIO signing request (version 2, deflated) for WAX (chain alias 10) with one eosio.token transfer from
         // the signer (placeholder name 1 at permission placeholder 2).
-        static string TransferRequest(string to, string quantity, string memo)
+        internal static string TransferRequest(string to, string quantity, string memo)
         {
             var tokenAbi = JsonConvert.DeserializeObject<Abi>(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "abi", "eosio.token.json")));
             var signer = AbiSerializer.UInt64ToName(1);

@@ -1,17 +1,14 @@
 // Issue 5: the app's own clients of the wallet backend, AtomicAssets, the price service and the signing request
 // parser, on the launched app (its settings point them at the replacement servers).
 using System;
-using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using EosSharp.Core.Providers;
 using GaldeVo.WaxWallet.ApiClient;
 using GaldeVo.WaxWallet.ESR;
 using GaldeVo.WaxWallet.Helpers;
 using GaldeVo.WaxWallet.NFT.AtomicAssets;
 using GaldeVo.WaxWallet.Security;
 using GaldeVo.WaxWallet.Utilities;
-using Newtonsoft.Json.Linq;
 using Servers;
 using Xamarin.Forms;
 using Xunit;
@@ -90,15 +87,7 @@ namespace GaldeVo.WaxWallet.Tests
         [Fact]
         public void EsrParserFillsTheSignerIntoTheRequestedAction()
         {
-            var abis = AbiStore.Load(Path.Combine(AppContext.BaseDirectory, "abi")).Abis;
-            var signer = new JArray { new JObject { ["actor"] = AbiSerializer.UInt64ToName(1), ["permission"] = AbiSerializer.UInt64ToName(2) } };
-            var data = new AbiSerializer(abis["eosio.token"]).SerializeActionData("transfer",
-                new JObject { ["from"] = AbiSerializer.UInt64ToName(1), ["to"] = "walletalice1", ["quantity"] = "1.50000000 WAX", ["memo"] = "esr" });
-            var action = new AbiSerializer(AbiSerializer.TransactionAbi).Serialize("action",
-                new JObject { ["account"] = "eosio.token", ["name"] = "transfer", ["authorization"] = signer, ["data"] = BitConverter.ToString(data).Replace("-", "") });
-            // version 2, chain alias 10 (WAX), one action, then no flags, callback or info
-            var request = new byte[] { 2, 0, 10, 0 }.Concat(action).Concat(new byte[] { 0, 0, 0 }).ToArray();
-            var esr = "esr:" + Convert.ToBase64String(request).TrimEnd('=').Replace('+', '-').Replace('/', '_');
+            var esr = ExploreSignTests.TransferRequest("walletalice1", "1.50000000 WAX", "esr");
 
             var parsed = EsrParser.ParseEsr(esr, "walletbob111", "active").actions.Single();
             Assert.Equal(("walletbob111", "active"), (parsed.authorization[0].actor, parsed.authorization[0].permission));
