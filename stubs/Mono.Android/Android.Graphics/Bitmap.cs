@@ -1,6 +1,6 @@
 // Stand-in for Mono.Android's Android.Graphics.Bitmap and BitmapFactory (no Android here): an ARGB picture in
-// memory. PNG pictures are read and written with the served managed codec BigGustave; the other pictures Android
-// decodes (BMP, JPEG, GIF) are read with the served StbImageSharp.
+// memory. Pictures (PNG, BMP, JPEG, GIF) are read with the served StbImageSharp and written as PNG with the served
+// managed codec BigGustave.
 using System.IO;
 using BigGustave;
 using StbImageSharp;
@@ -56,31 +56,11 @@ namespace Android.Graphics
     {
         public static Bitmap DecodeStream(Stream stream)
         {
-            var bytes = new MemoryStream();
-            stream.CopyTo(bytes);
-            bytes.Position = 0;
-            // A PNG starts with 0x89; anything else is another kind of picture.
-            if (bytes.ReadByte() != 0x89)
-            {
-                bytes.Position = 0;
-                var image = ImageResult.FromStream(bytes, ColorComponents.RedGreenBlueAlpha);
-                var picture = new Bitmap(image.Width, image.Height);
-                for (int i = 0; i < image.Width * image.Height; i++)
-                    picture.SetPixel(i % image.Width, i / image.Width, new Color(image.Data[4 * i], image.Data[4 * i + 1], image.Data[4 * i + 2], image.Data[4 * i + 3]));
-                return picture;
-            }
-            bytes.Position = 0;
-            var png = Png.Open(bytes);
-            var bitmap = new Bitmap(png.Width, png.Height);
-            for (int y = 0; y < png.Height; y++)
-            {
-                for (int x = 0; x < png.Width; x++)
-                {
-                    var pixel = png.GetPixel(x, y);
-                    bitmap.SetPixel(x, y, new Color(pixel.R, pixel.G, pixel.B, pixel.A));
-                }
-            }
-            return bitmap;
+            var image = ImageResult.FromStream(stream, ColorComponents.RedGreenBlueAlpha);
+            var picture = new Bitmap(image.Width, image.Height);
+            for (int i = 0; i < image.Width * image.Height; i++)
+                picture.SetPixel(i % image.Width, i / image.Width, new Color(image.Data[4 * i], image.Data[4 * i + 1], image.Data[4 * i + 2], image.Data[4 * i + 3]));
+            return picture;
         }
     }
 }
