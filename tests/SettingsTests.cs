@@ -63,6 +63,32 @@ namespace GaldeVo.WaxWallet.Tests
         }
 
         [Fact]
+        public void KeyListAddImportsAFurtherAccountOnceOnly()
+        {
+            const string BobKey = "5JZrdZw4yYBhThins4zPbNQ1yaTrc6bBkz8Jz6S8h9Lu1GsiKJa";
+            WithStoredAccount(user =>
+            {
+                var app = user.App;
+                ImportFromKeyList(app, OpenKeyList(app, user.Home), BobKey);
+                Assert.True(app.WaitFor(() => app.Page is Home, AppFixture.Timeout), $"shown: {app.Page}");
+                var stored = App.Database.GeAccountsAsync().Result;
+                user.Accounts.AddRange(stored.Where(account => account.AccountName == "walletbob111"));
+                Assert.Equal(new[] { "walletbob111", "walletcarol1" }, stored.Select(account => account.AccountName).OrderBy(name => name));
+
+                var list = OpenKeyList(app, (Home)app.Page);
+                var model = (Home_Settings_KeyManagement_ViewModel)list.BindingContext;
+                Assert.Equal(new[] { "walletbob111", "walletcarol1" }, model.AccountsList.Select(account => account.AccountName).OrderBy(name => name));
+                var import = ImportFromKeyList(app, list, BobKey);
+                AlertArguments alert = null;
+                Assert.True(app.WaitFor(() => (alert = app.Dialogs.OfType<AlertArguments>().LastOrDefault()) != null, AppFixture.Timeout), $"shown: {app.Page}");
+                Assert.Equal(SharedTranslator.GetText("ExistingAccount"), alert.Message);
+                app.RunOnUi(() => alert.SetResult(true));
+                Assert.Same(import, app.Page);
+                Assert.Equal(2, App.Database.GeAccountsAsync().Result.Count);
+            });
+        }
+
+        [Fact]
         public void WrongPinKeepsKeysClosed()
         {
             WithStoredAccount((app, home, account) =>
@@ -151,6 +177,29 @@ namespace GaldeVo.WaxWallet.Tests
             var model = (SetPinViewModel)app.RunOnUi(() => app.Page.BindingContext);
             foreach (var digit in pin)
                 app.RunOnUi(() => ((System.Windows.Input.ICommand)typeof(PinViewModel).GetProperty($"Number{digit}Command").GetValue(model)).Execute(null));
+        }
+
+        // Settings tab, "Key management", the PIN: the key list.
+        static Home_Settings_KeyManagement OpenKeyList(AppHandle app, Home home)
+        {
+            Tap(app, SettingsTab(app, home), "KeyManagementBtn");
+            Assert.True(app.WaitFor(() => app.Page is SetaPin, AppFixture.Timeout), $"shown: {app.Page}");
+            TypePin(app, ReturningUser.Pin);
+            Assert.True(app.WaitFor(() => app.Page is Home_Settings_KeyManagement, AppFixture.Timeout), $"shown: {app.Page}");
+            return (Home_Settings_KeyManagement)app.Page;
+        }
+
+        // The key list's Add, the import list's option, then the key typed and imported; returns the import page.
+        static Page ImportFromKeyList(AppHandle app, Home_Settings_KeyManagement list, string key)
+        {
+            app.RunOnUi(() => list.Descendants().OfType<Button>().Single(button => button.Text == "Add").SendClicked());
+            Assert.True(app.WaitFor(() => app.Popups.LastOrDefault() is Popup_ImportAccountList, AppFixture.Timeout), $"shown: {app.Screen}");
+            app.RunOnUi(() => app.Popups.Last().FindByName<ListView>("createOptions").NotifyRowTapped(0, null));
+            Assert.True(app.WaitFor(() => app.Page is ImportAccount, AppFixture.Timeout), $"shown: {app.Page}");
+            var import = app.Page;
+            app.RunOnUi(() => import.FindByName<Editor>("PrivateKey_box").Text = key);
+            app.RunOnUi(() => import.FindByName<Button>("importBtn").SendClicked());
+            return import;
         }
 
         static Home_Settings SettingsTab(AppHandle app, Home home)

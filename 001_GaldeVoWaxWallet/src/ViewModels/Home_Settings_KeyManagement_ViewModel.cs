@@ -3,6 +3,7 @@ using GaldeVo.WaxWallet.Models;
 using GaldeVo.WaxWallet.ViewModels.Core;
 using GaldeVo.WaxWallet.Views;
 using Plugin.Fingerprint;
+using Rg.Plugins.Popup.Services;
 using System;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
@@ -24,6 +25,7 @@ namespace GaldeVo.WaxWallet.ViewModels
             backCommand = new Command(BackCommandExecute);
             refreshCommand = new Command(RefreshCommandExecute);
             deleteCommand = new Command(DeleteCommandExecute);
+            addCommand = new Command(AddCommandExecute);
             // Blocks the constructor on the database read via .Result; it replaces the empty
             // collection created above, so bindings see only this instance.
             AccountsList = new ObservableCollection<AccountModel>(App.Database.GeAccountsAsync().Result);
@@ -54,6 +56,7 @@ namespace GaldeVo.WaxWallet.ViewModels
         readonly Command backCommand;
         readonly Command refreshCommand;
         readonly Command deleteCommand;
+        readonly Command addCommand;
 
         public Command OpenDetailsCommand => openDetailsCommand;
 
@@ -63,12 +66,19 @@ namespace GaldeVo.WaxWallet.ViewModels
 
         public Command DeleteCommand => deleteCommand;
 
+        public Command AddCommand => addCommand;
+
         async Task OpenDetails(AccountModel acc) => await _page.Navigation.PushModalAsync(new Home_Settings_KeyManagement_Details(acc));
         /// <summary>
         /// Back pushes a new Home page onto the stack instead of popping, so each use deepens
         /// navigation.
         /// </summary>
         async Task Back() => await _page.Navigation.PushAsync(new Home("Settings"));
+
+        /// <summary>
+        /// Opens the import list for one more account in this wallet, as Home's account popup does.
+        /// </summary>
+        async Task Add() => await PopupNavigation.Instance.PushAsync(new Popup_ImportAccountList(_page.Height, Enums.ImportType.Existing), true);
 
         async Task Resync()
         {
@@ -128,6 +138,11 @@ namespace GaldeVo.WaxWallet.ViewModels
         async void DeleteCommandExecute(object sender)
         {
             await Remove();
+        }
+
+        async void AddCommandExecute(object sender)
+        {
+            await Add();
         }
     }
 }
