@@ -113,6 +113,23 @@ namespace GaldeVo.WaxWallet.Tests
         }
 
         [Fact]
+        public void SigninWithoutSocialForgetsTheSocialAccountAndCreatesANamedOne()
+        {
+            var app = NewUser();
+            Plugin.GoogleClient.CrossGoogleClient.DeviceUser = new Plugin.GoogleClient.Shared.GoogleUser { Id = "g3", Email = "fay@example.com", Name = "Fay" };
+            Tap(app, ButtonWithText(app, "Signin"));
+            Assert.True(app.WaitFor(() => app.Popups.Count > 0, AppFixture.Timeout), $"shown: {app.Screen} {Dialogs(app)}");
+            Assert.Single(App.SocialAccDb.GeAccountsAsync().Result);
+            app.RunOnUi(() => app.Popups.Last().SendBackgroundClick());
+            Assert.True(app.WaitFor(() => app.Popups.Count == 0, AppFixture.Timeout));
+
+            Tap(app, ButtonWithText(app, "SigninWithoutSocial"));
+            Assert.True(app.WaitFor(() => app.Page is ImportRegister, AppFixture.Timeout), $"shown: {app.Page}");
+            Assert.Empty(App.SocialAccDb.GeAccountsAsync().Result);
+            OpenCreateAccount(app);
+        }
+
+        [Fact]
         public void ImportByPrivateKeyStoresTheAccountWithItsPin()
         {
             var app = NewUser();
