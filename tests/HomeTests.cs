@@ -21,7 +21,7 @@ namespace GaldeVo.WaxWallet.Tests
     // Home after unlocking, as seed account walletbob111 (walletalice1 as the second account).
     public class HomeTests
     {
-        const string BobKey = "5JZrdZw4yYBhThins4zPbNQ1yaTrc6bBkz8Jz6S8h9Lu1GsiKJa";
+        internal const string BobKey = "5JZrdZw4yYBhThins4zPbNQ1yaTrc6bBkz8Jz6S8h9Lu1GsiKJa";
         const string AliceKey = "5JuKLEAcJsiVEynMKpPF6uFA9sStBrxTX4Mhia8dnThoTgpghR8";
         const string CreatorKey = "5Jmnvd1WSBwEr4uhur3YNmg3pXQoP4icZsf6Wgrc2NaBLSLHPVQ";
 

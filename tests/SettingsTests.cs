@@ -65,11 +65,10 @@ namespace GaldeVo.WaxWallet.Tests
         [Fact]
         public void KeyListAddImportsAFurtherAccountOnceOnly()
         {
-            const string BobKey = "5JZrdZw4yYBhThins4zPbNQ1yaTrc6bBkz8Jz6S8h9Lu1GsiKJa";
             WithStoredAccount(user =>
             {
                 var app = user.App;
-                ImportFromKeyList(app, OpenKeyList(app, user.Home), BobKey);
+                ImportFromKeyList(app, OpenKeyList(app, user.Home), HomeTests.BobKey);
                 Assert.True(app.WaitFor(() => app.Page is Home, AppFixture.Timeout), $"shown: {app.Page}");
                 var stored = App.Database.GeAccountsAsync().Result;
                 user.Accounts.AddRange(stored.Where(account => account.AccountName == "walletbob111"));
@@ -78,7 +77,7 @@ namespace GaldeVo.WaxWallet.Tests
                 var list = OpenKeyList(app, (Home)app.Page);
                 var model = (Home_Settings_KeyManagement_ViewModel)list.BindingContext;
                 Assert.Equal(new[] { "walletbob111", "walletcarol1" }, model.AccountsList.Select(account => account.AccountName).OrderBy(name => name));
-                var import = ImportFromKeyList(app, list, BobKey);
+                var import = ImportFromKeyList(app, list, HomeTests.BobKey);
                 AlertArguments alert = null;
                 Assert.True(app.WaitFor(() => (alert = app.Dialogs.OfType<AlertArguments>().LastOrDefault()) != null, AppFixture.Timeout), $"shown: {app.Page}");
                 Assert.Equal(SharedTranslator.GetText("ExistingAccount"), alert.Message);
