@@ -62,6 +62,17 @@ namespace GaldeVo.WaxWallet.Tests
         }
 
         [Fact]
+        public async Task AnErrorAnswerWithAnEmptyBodyKeepsItsStatus()
+        {
+            using (var node = new FailingNode("/v1/history/get_actions", 502, " "))
+            {
+                Assert.True(EosClient.Init(AliceKey, node.Url, ConstantsManager.MAIN_CHAIN_ID));
+                var error = await Assert.ThrowsAsync<ApiException>(() => EosClient.GetTransactionsHybirion("walletalice1", 0, 500));
+                Assert.Equal((502, " "), (error.StatusCode, error.Content));
+            }
+        }
+
+        [Fact]
         public async Task StakeThenUnstake()
         {
             InitWith(AliceKey);

@@ -111,7 +111,9 @@ namespace RendaNo.Wallet.EosSdk.EosSharpEx
                 };
             }
 
-            throw apiError;
+            // An empty or whitespace-only body parses to null: then the generic exception carries the status code
+            // and raw text too.
+            throw (System.Exception)apiError ?? new ApiException() { StatusCode = (int)response.StatusCode, Content = content };
         }
 
         public async Task<string> StreamToStringAsync(Stream stream)
