@@ -155,6 +155,28 @@ namespace GaldeVo.WaxWallet.Tests
             }
         }
 
+        [Fact]
+        public void BalanceErrorsWithoutDetailsOrAJsonBodyShowAnAlertAndEndTheRefresh()
+        {
+            using (var user = new ReturningUser(("walletbob111", BobKey)))
+            {
+                var home = user.Home;
+                var wallets = home.FindByName<Grid>("tabs").Children.OfType<Home_WallteList>().Single();
+                Assert.True(user.App.WaitFor(() => ShowsBalanceOf("walletbob111", home, null) && !home.ViewModel.IsBusy && !wallets.ViewModel.IsRefreshing, AppFixture.Timeout));
+                foreach (var (status, body, message) in new[] { (500, "{\"error\":{\"code\":1,\"what\":\"no tokens\",\"details\":[]}}", "no tokens"),
+                    (500, "{\"error\":{\"code\":1,\"what\":\"no tokens\"}}", "no tokens"), (502, "Bad Gateway", "Query Balance failed with: 502 - Bad Gateway.") })
+                    using (new FailingNode("/v2/state/get_tokens", status, body))
+                    {
+                        user.App.RunOnUi(() => wallets.FindByName<ListView>("createOptions").SendRefreshing());
+                        // Home's header and the wallet list each query the balance and each show an alert.
+                        Assert.True(user.App.WaitFor(() => user.App.Dialogs.OfType<AlertArguments>().Count() == 2 && !home.ViewModel.IsBusy && !home.ViewModel.IsRefreshing
+                            && !wallets.ViewModel.IsRefreshing, AppFixture.Timeout), string.Join(" | ", user.App.Dialogs.OfType<AlertArguments>().Select(a => a.Message)));
+                        Assert.Contains(user.App.Dialogs.OfType<AlertArguments>(), alert => alert.Title == "OK" && alert.Message == message);
+                        user.App.Dialogs.OfType<AlertArguments>().ToList().ForEach(alert => alert.SetResult(true));
+                    }
+            }
+        }
+
         // The header shows the account's WAX balance from the node in USD at the price service's rate; the wallet list
         // row (when given) shows the balance and that price.
         static bool ShowsBalanceOf(string account, Home home, List<Element> row)

@@ -87,6 +87,32 @@ namespace GaldeVo.WaxWallet.Tests
             }
         }
 
+        [Fact]
+        public void TransferErrorsWithoutDetailsOrAJsonBodyShowAnAlertAndEndTheBusyState()
+        {
+            using (var user = new ReturningUser(("walletalice1", AliceKey)))
+            {
+                var app = user.App;
+                var details = OpenDetails(app, OpenNftTab(app), out var asset);
+                TransferNFT transfer = null;
+                foreach (var (status, body, message) in new[] { (500, "{\"error\":{\"code\":1,\"what\":\"transfer refused\",\"details\":[]}}", "transfer refused"),
+                    (500, "{\"error\":{\"code\":1,\"what\":\"transfer refused\"}}", "transfer refused"), (502, "Bad Gateway", "Error messsage Code: 502\nMessage: Bad Gateway") })
+                    using (new FailingNode("/v1/chain/push_transaction", status, body))
+                    {
+                        if (transfer == null)
+                            OpenTransfer(app, details, "walletbob111");
+                        else
+                            app.RunOnUi(() => transfer.FindByName<Button>("TransferBtn").SendClicked());
+                        transfer = (TransferNFT)app.Page;
+                        AlertArguments alert = null;
+                        Assert.True(app.WaitFor(() => (alert = app.Dialogs.OfType<AlertArguments>().FirstOrDefault()) != null && !transfer.ViewModel.IsBusy, AppFixture.Timeout));
+                        Assert.Equal(message, alert.Message);
+                        alert.SetResult(true);
+                    }
+                Assert.Equal("walletalice1", OwnerOf(asset));
+            }
+        }
+
         static Home_NFT OpenNftTab(AppHandle app)
         {
             var home = (Home)app.Page;

@@ -1,4 +1,5 @@
 using GaldeVo.WaxWallet.Database;
+using GaldeVo.WaxWallet.Dependencies;
 using GaldeVo.WaxWallet.Models;
 using GaldeVo.WaxWallet.Utilities;
 using GaldeVo.WaxWallet.Views;
@@ -256,8 +257,8 @@ namespace GaldeVo.WaxWallet
             try
             {
                 // The constructor blocks on this task with .Result, so startup waits for the
-                // database read; if the query or the Database getter fails (null), the empty catch
-                // below leaves MainPage unset.
+                // database read; if the query or the Database getter fails (null), the catch below
+                // reports it and opens sign-in.
                 var accounts = Database.GeAccountsAsync().Result;
 
                 // No stored account means a new user, who is sent to sign-in without a PIN step.
@@ -279,8 +280,10 @@ namespace GaldeVo.WaxWallet
                     Xamarin.Forms.Application.Current.MainPage = new Xamarin.Forms.NavigationPage(new SetaPin(false, null, false, false, RedirectTo.Splash, null));
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                DependencyService.Get<ICrashLogger>().Report(ex);
+                Xamarin.Forms.Application.Current.MainPage = new Xamarin.Forms.NavigationPage(new ExternalSignin());
             }
         }
 

@@ -1,3 +1,4 @@
+using GaldeVo.WaxWallet.Extensions;
 using GaldeVo.WaxWallet.Helpers;
 using GaldeVo.WaxWallet.Models;
 using GaldeVo.WaxWallet.ViewModels.Core;
@@ -175,20 +176,20 @@ namespace GaldeVo.WaxWallet.ViewModels
                     CrashLogger.SetCustomKey("API Error Error What", ex.error?.what);
                     // Detail keys are numbered from 1, one custom key per detail entry.
                     int i = 0;
-                    foreach (var item in ex.error?.details)
+                    foreach (var item in ex.Details())
                     {
                         i++;
                         CrashLogger.SetCustomKey($"API Error Error Detail {i}", string.Format("File: {0}, Number: {1} Message: {2}", item?.file, item?.line_number, item?.message));
                     }
                     CrashLogger.Report(ex);
-                    await ShowAlert(ex.error.details[0]?.message, "Ok");
+                    await ShowAlert(ex.FirstMessage(), "Ok");
                 }
                 catch (ApiException ex)
                 {
                     CrashLogger.Report(ex);
                     // The body is parsed as loose JSON, and code and message are cast to object so
                     // string.Format binds statically instead of through dynamic dispatch.
-                    dynamic data = JsonConvert.DeserializeObject(ex.Content);
+                    dynamic data = ex.ContentJson();
                     await ShowAlert(string.Format("Server Error {0}:{1}", (object)data.code, (object)data.message), "Ok");
                 }
                 catch (Exception ex)

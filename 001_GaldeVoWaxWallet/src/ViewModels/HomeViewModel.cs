@@ -1,4 +1,5 @@
 using GaldeVo.WaxWallet.Enums;
+using GaldeVo.WaxWallet.Extensions;
 using GaldeVo.WaxWallet.Helpers;
 using GaldeVo.WaxWallet.ViewModels.Core;
 using GaldeVo.WaxWallet.Views;
@@ -150,7 +151,7 @@ namespace GaldeVo.WaxWallet.ViewModels
 
                     // Each detail is written under its own numbered key, starting at "Detail 1",
                     // so several details are all kept in the crash report.
-                    foreach (var detail in ex.error?.details)
+                    foreach (var detail in ex.Details())
                     {
                         count++;
 
@@ -159,16 +160,16 @@ namespace GaldeVo.WaxWallet.ViewModels
 
                     CrashLogger.Report(ex);
 
-                    // The alert shows the message of the first detail only.
-                    await ShowAlert(ex.error.details[0]?.message, "OK");
+                    // The alert shows the message of the first detail, else the error's description.
+                    await ShowAlert(ex.FirstMessage(), "OK");
                 }
                 catch (ApiException ex)
                 {
                     CrashLogger.Report(ex);
 
-                    // The error body is parsed as JSON, and its code and message fields are put
-                    // into the alert text.
-                    dynamic content = JsonConvert.DeserializeObject<dynamic>(ex.Content);
+                    // The error body is read as JSON, and its code and message fields are put into
+                    // the alert text; a body that is not JSON gives the HTTP status and the raw text.
+                    dynamic content = ex.ContentJson();
 
                     await ShowAlert(string.Format("Query Balance failed with: {0} - {1}.", content.code, content.message), "OK");
                 }

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
+using GaldeVo.WaxWallet.Extensions;
 using GaldeVo.WaxWallet.Helpers;
 using GaldeVo.WaxWallet.NFT.AtomicAssets.Dtos;
 using GaldeVo.WaxWallet.ViewModels.Core;
@@ -137,7 +138,7 @@ namespace GaldeVo.WaxWallet.ViewModels
                     var count = 0;
                     // Each detail goes under its own numbered key starting at 1, e.g.
                     // API_ERROR_DETAIL_1 and API_ERROR_DETAIL_2.
-                    foreach (var eosErrorMessage in apiErrorException.error?.details)
+                    foreach (var eosErrorMessage in apiErrorException.Details())
                     {
                         count++;
                         CrashLogger.SetCustomKey($"API_ERROR_DETAIL_{count}",
@@ -145,17 +146,18 @@ namespace GaldeVo.WaxWallet.ViewModels
                     }
                     CrashLogger.Report(apiErrorException);
 
-                    // Only the first detail message is shown to the user; the rest go to the crash
-                    // report.
-                    await ShowAlert(apiErrorException.error.details[0]?.message, "Alert");
+                    // Only the first detail message (else the error's description) is shown to the
+                    // user; the rest go to the crash report.
+                    await ShowAlert(apiErrorException.FirstMessage(), "Alert");
                 }
                 catch (EosSharp.Core.Exceptions.ApiException ex)
                 {
                     CrashLogger.Report(ex);
 
                     // The response body is read as loose JSON, so the code and message fields are
-                    // looked up by name at runtime.
-                    dynamic reviewer = JsonConvert.DeserializeObject(ex.Content);
+                    // looked up by name at runtime; a body that is not JSON gives the HTTP status
+                    // and the raw text.
+                    dynamic reviewer = ex.ContentJson();
 
                     await ShowAlert(string.Format("Error messsage Code: {0}\nMessage: {1}", (object)reviewer.code, (object)reviewer.message), "Alert");
                 }

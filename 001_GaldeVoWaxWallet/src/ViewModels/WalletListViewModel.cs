@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
+using GaldeVo.WaxWallet.Extensions;
 using GaldeVo.WaxWallet.Helpers;
 using GaldeVo.WaxWallet.Models;
 using GaldeVo.WaxWallet.ViewModels.Core;
@@ -38,11 +39,10 @@ namespace GaldeVo.WaxWallet.ViewModels
                 new Wallet(){Name="WAX", Image="wax.png" }
             };
 
-            // The refresh starts before Translator is assigned below, so an early failure path
-            // that calls Translate can meet a null Translator.
-            RefreshCommand.Execute(null);
-
+            // Translator is assigned before the refresh starts, so an early failure path finds it.
             Translator = DependencyService.Get<ITranslator>();
+
+            RefreshCommand.Execute(null);
         }
 
         async Task RefreshAction()
@@ -84,24 +84,20 @@ namespace GaldeVo.WaxWallet.ViewModels
                     CrashLogger.SetCustomKey("Exception Type", apiErrorEx.error?.name);
                     CrashLogger.SetCustomKey("Again", apiErrorEx.error?.what);
                     var detailCount = 0;
-                    // Iterating null details throws inside the catch block; the later handlers do
-                    // not catch it, and the finally still clears IsRefreshing.
-                    foreach (var errorDetail in apiErrorEx.error?.details)
+                    foreach (var errorDetail in apiErrorEx.Details())
                     {
                         detailCount++;
                         CrashLogger.SetCustomKey($"Detail {detailCount}", $"File_{errorDetail?.file}_Line_{errorDetail?.line_number}_Message_{errorDetail?.message}");
                     }
                     CrashLogger.Report(apiErrorEx);
-                    // Shows only the first detail message; an empty details list throws here.
-                    await ShowAlert(apiErrorEx.error.details[0]?.message, "generic_error_title");
+                    // Shows only the first detail message, else the error's description.
+                    await ShowAlert(apiErrorEx.FirstMessage(), "generic_error_title");
                 }
                 catch (ApiException apiEx)
                 {
                     CrashLogger.Report(apiEx);
-                    var errorContents = JsonConvert.DeserializeObject<dynamic>(apiEx.Content);
-                    // The format string has no placeholders, so the code and error are not
-                    // inserted and the key text is shown as is.
-                    await ShowAlert(string.Format("exception_eos_api_exception", errorContents.code, errorContents.error), "generic_error_title");
+                    var errorContents = apiEx.ContentJson();
+                    await ShowAlert(string.Format("Query Balance failed with: {0} - {1}.", errorContents.code, errorContents.error ?? errorContents.message), "generic_error_title");
                 }
                 catch (Exception ex)
                 {
