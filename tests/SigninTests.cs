@@ -82,6 +82,23 @@ namespace GaldeVo.WaxWallet.Tests
         }
 
         [Fact]
+        public void CreateAccountShowsTheFailureWhenTheBackendGivesNoVerdictAndTheChainHasNoAccount()
+        {
+            var app = NewUser();
+            var page = OpenCreateAccount(app);
+            // No answer from the backend, then an unlisted code whose message the create page knows.
+            foreach (var (status, body, text) in new[] { (500, "", "CreateAccountFailedMessage"), (200, "{\"ResultCode\":3010002,\"ResultMessage\":\"Invalid setting. Private key is not valid.\"}", "CreateAccountResultMessageH") })
+                using (var node = new FailingNode("/creator", status, body))
+                {
+                    Plugin.Settings.CrossSettings.Current.AddOrUpdateValue("AccountCreatorApi", node.Url + "/creator/");
+                    Type(app, "Username_box", FreeName());
+                    Tap(app, "createAccBtn");
+                    Assert.Equal(SharedTranslator.GetText(text), Refusal(app, page));
+                    Assert.True(app.WaitFor(() => app.RunOnUi(() => page.FindByName<View>("createAccBtn").IsEnabled), AppFixture.Timeout));
+                }
+        }
+
+        [Fact]
         public void OneClickAccountGetsANameFromTheBackend()
         {
             CreateThrough("OneClickAccount", () => { });

@@ -307,15 +307,15 @@ namespace GaldeVo.WaxWallet.ViewModels
         {
             try
             {
-                // Init runs on a worker thread and is waited on synchronously, so a failed init
-                // surfaces before the account read.
-                Task.Run(() => {
+                // Init runs on a worker thread and is awaited, so a failed init surfaces before the
+                // account read without blocking the UI thread.
+                await Task.Run(() => {
 
                     if (!EosClient.Init(account.PrivateKey, App.CurrentAPI, App.CurrentChainId))
                     {
                         throw new InvalidOperationException("already added");
                     }
-                }).Wait();
+                });
 
                 if (!string.IsNullOrEmpty(account.AccountName))
                 {
@@ -334,7 +334,7 @@ namespace GaldeVo.WaxWallet.ViewModels
 
                 // Detail keys are numbered from 1: error_detail_1, error_detail_2, and so on.
                 var index = 0;
-                foreach (var detail in ex.error?.details)
+                foreach (var detail in ex.Details())
                 {
                     index++;
                     CrashLogger.SetCustomKey(string.Format("error_detail_{0}", index), string.Format("{0}:{1} {2}", detail?.file, detail?.line_number, detail?.message));
@@ -342,17 +342,18 @@ namespace GaldeVo.WaxWallet.ViewModels
 
                 CrashLogger.Report(ex);
                 // Only the first detail's message is shown to the user.
-                await ShowAlert(ex.error.details[0]?.message, "Error");
+                await ShowAlert(ex.FirstMessage(), "Error");
                 return;
             }
             catch (EosSharp.Core.Exceptions.ApiException ex)
             {
                 CrashLogger.Report(ex);
 
-                dynamic jsonObj = JsonConvert.DeserializeObject<object>(ex.Content);
+                dynamic jsonObj = ex.ContentJson();
 
-                // The raw API response body is parsed to show its what and details fields.
-                await ShowAlert(string.Format("Error: {0}\r\nErrorDetail: {1}", (object)jsonObj.what, (object)jsonObj.details), "Error");
+                // The raw API response body is parsed to show its what and details fields; a body
+                // without them shows its message and code.
+                await ShowAlert(string.Format("Error: {0}\r\nErrorDetail: {1}", (object)(jsonObj.what ?? jsonObj.message), (object)(jsonObj.details ?? jsonObj.code)), "Error");
                 return;
             }
             catch (Exception ex)

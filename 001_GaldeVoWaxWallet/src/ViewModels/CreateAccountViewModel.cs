@@ -13,6 +13,7 @@ using Xamarin.Forms;
 using GaldeVo.WaxWallet.ApiClient;
 using GaldeVo.WaxWallet.Dependencies;
 using GaldeVo.WaxWallet.Enums;
+using GaldeVo.WaxWallet.Extensions;
 using GaldeVo.WaxWallet.Helpers;
 using GaldeVo.WaxWallet.Security;
 using GaldeVo.WaxWallet.Utilities;
@@ -328,7 +329,7 @@ namespace GaldeVo.WaxWallet.ViewModels
 
                 var detailCount = 0;
 
-                foreach (var detail in ex.error?.details)
+                foreach (var detail in ex.Details())
                 {
                     detailCount++;
                     CrashLogger.SetCustomKey($"apiError.details[{detailCount}]", $"{detail?.file} ({detail?.line_number}): {detail?.message}");
@@ -336,7 +337,7 @@ namespace GaldeVo.WaxWallet.ViewModels
 
                 CrashLogger.Report(ex);
 
-                await ShowAlert(ex.error.details[0]?.message);
+                await ShowAlert(ex.FirstMessage());
                 return;
             }
             catch (ApiException ex)
@@ -344,8 +345,9 @@ namespace GaldeVo.WaxWallet.ViewModels
                 CrashLogger.Report(ex);
 
                 // The body of an ApiException is read as JSON with code and message fields, and
-                // both are shown to the user.
-                dynamic content = JsonConvert.DeserializeObject<dynamic>(ex.Content);
+                // both are shown to the user; a body that is not JSON gives the HTTP status and the
+                // raw body.
+                dynamic content = ex.ContentJson();
 
                 await ShowAlert(string.Format("Error Code: {0}; {1}\r\n", (object)content.code, (object)content.message));
                 return;
@@ -354,10 +356,10 @@ namespace GaldeVo.WaxWallet.ViewModels
             {
                 CrashLogger.Report(ex);
 
-                // The account may or may not exist at this point, so the user is warned not to
-                // create it again or send funds to the address.
-                await ShowAlert("There was an error creating your account. Do not recreate or fund your address.\r\n\r\n" + ex.Message);
-                return;
+                // The account may or may not exist at this point, so the message warns the user not
+                // to create it again or send funds to the address. Thrown as
+                // InvalidOperationException, so the caller picks the alert from the backend's answer.
+                throw new InvalidOperationException("There was an error creating your account. Do not recreate or fund your address.\r\n\r\n" + ex.Message);
             }
 
             // The import is reached only after the account was found on chain. It receives the

@@ -205,8 +205,9 @@ namespace GaldeVo.WaxWallet.ViewModels
             catch (Exception ex)
             {
                 CrashLogger.Report(ex);
-                // Errors from the store or popup are only reported here, not shown, and never
-                // reach the callers' alert handlers.
+                // Errors from the store or popup are reported and shown here; they never reach
+                // the callers' alert handlers.
+                await Application.Current.MainPage.DisplayAlert(CommonMessage.Error, ex.Message, CommonMessage.Ok);
                 IsBusy = false;
             }
         }
@@ -222,6 +223,7 @@ namespace GaldeVo.WaxWallet.ViewModels
             catch (Exception ex)
             {
                 CrashLogger.Report(ex);
+                await Application.Current.MainPage.DisplayAlert(CommonMessage.Error, ex.Message, CommonMessage.Ok);
                 IsBusy = false;
             }
         }

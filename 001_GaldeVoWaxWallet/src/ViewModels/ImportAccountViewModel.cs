@@ -204,9 +204,9 @@ namespace GaldeVo.WaxWallet.ViewModels
                     }
 
                     var account = new AccountModel() { PrivateKey = PrivateKey, BlockChainType = AccountOption.BlockChainType };
-                    // Blocks until the account details are loaded, so the AccountName checks below
+                    // Waits until the account details are loaded, so the AccountName checks below
                     // see the loaded name.
-                    account.LoadInfoByPrivateKey().Wait();
+                    await account.LoadInfoByPrivateKey();
 
                     // A new import hashes the PIN entered earlier; any other import type must not
                     // duplicate an existing account name and reuses the current account's secured
@@ -216,7 +216,7 @@ namespace GaldeVo.WaxWallet.ViewModels
                         account.Pin = Pin;
                         account.SecurePin();
                     }
-                    else if (App.Database.GeAccountsAsync().Result.Where(acc => acc.AccountName == account.AccountName).Any())
+                    else if ((await App.Database.GeAccountsAsync()).Where(acc => acc.AccountName == account.AccountName).Any())
                     {
                         await this.ShowAlert(Translator.Translate(I18NKeys.ExistingAccount));
                         return;
@@ -231,10 +231,10 @@ namespace GaldeVo.WaxWallet.ViewModels
 
                     // The account row is saved before its key, and the current account is then
                     // re-read by name so it reflects what was stored.
-                    var result = App.Database.SaveSaveAsync(account).Result;
+                    var result = await App.Database.SaveSaveAsync(account);
 
                     await account.SavePrivateKey();
-                    App.CurrentAccount = App.Database.GeAccountsAsync().Result.Where(acc => acc.AccountName == account.AccountName).FirstOrDefault();
+                    App.CurrentAccount = (await App.Database.GeAccountsAsync()).Where(acc => acc.AccountName == account.AccountName).FirstOrDefault();
 
                     // No row with this name after saving means the save did not take; the user
                     // stays on this screen.
@@ -261,7 +261,7 @@ namespace GaldeVo.WaxWallet.ViewModels
                     // Each detail gets a numbered crash key starting at 1, for example
                     // error_detail_1 and error_detail_2 for two details.
                     var counter = 0;
-                    foreach (var itmDetails in ex.error?.details)
+                    foreach (var itmDetails in ex.Details())
                     {
                         counter = counter + 1;
                         CrashLogger.SetCustomKey($"error_detail_{counter}", string.Format("FILE: {0}, Line: {1}, Message: {2}", itmDetails?.file, itmDetails?.line_number, itmDetails?.message));
@@ -271,15 +271,16 @@ namespace GaldeVo.WaxWallet.ViewModels
 
                     // The first detail's message is shown to the user, while all details were
                     // logged above.
-                    await this.ShowAlert(ex.error.details[0]?.message);
+                    await this.ShowAlert(ex.FirstMessage());
                 }
                 catch (ApiException ex)
                 {
                     CrashLogger.Report(ex);
 
-                    // The response body is read as dynamic JSON and shown as "title (detail)".
-                    var content = JsonConvert.DeserializeObject<dynamic>(ex.Content);
-                    await this.ShowAlert(string.Format("{0} ({1})", content.title, content.detail));
+                    // The response body is read as dynamic JSON and shown as "title (detail)"; a body
+                    // without them shows its message and code.
+                    var content = ex.ContentJson();
+                    await this.ShowAlert(string.Format("{0} ({1})", content.title ?? content.message, content.detail ?? content.code));
                 }
                 catch (Exception ex)
                 {
