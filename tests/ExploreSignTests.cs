@@ -104,6 +104,60 @@ namespace GaldeVo.WaxWallet.Tests
             }
         }
 
+        [Fact]
+        public void ConfirmErrorsWithoutDetailsOrJsonGetTheirAlertAndPushNothing()
+        {
+            using (var user = new ReturningUser(("walletalice1", NftTests.AliceKey)))
+            {
+                var app = user.App;
+                var sign = OpenSignTab(app);
+                var viewModel = (Home_Sign_ViewModel)sign.BindingContext;
+                var bobBefore = WaxBalance("walletbob111");
+                try
+                {
+                    ZXing.Mobile.MobileBarcodeScanner.DevicePicture = QrPicture(TransferRequest("walletbob111", "0.10000000 WAX", "esr error test"));
+                    app.RunOnUi(() => Button(sign, viewModel.ScanQrCommand).SendClicked());
+                    Assert.True(app.WaitFor(() => viewModel.TrxReady && !viewModel.IsBusy, AppFixture.Timeout));
+                    foreach (var (status, body, message) in new[] { (500, "{\"error\":{\"code\":1,\"what\":\"node failed\",\"details\":[]}}", "node failed"), (502, "bad gateway", "[502] bad gateway") })
+                        using (new FailingNode("/v1/chain/push_transaction", status, body))
+                        {
+                            app.RunOnUi(() => Button(sign, viewModel.ConfirmCommand).SendClicked());
+                            AlertArguments alert = null;
+                            Assert.True(app.WaitFor(() => (alert = app.Dialogs.OfType<AlertArguments>().FirstOrDefault(a => a.Message == message)) != null && !viewModel.IsBusy, AppFixture.Timeout), message);
+                            alert.SetResult(false);
+                        }
+                    Assert.Equal(bobBefore, WaxBalance("walletbob111"));
+                }
+                finally
+                {
+                    ZXing.Mobile.MobileBarcodeScanner.DevicePicture = null;
+                }
+            }
+        }
+
+        [Fact]
+        public void ScannedCodeThatDoesNotParseLeavesNothingToConfirm()
+        {
+            using (var user = new ReturningUser(("walletalice1", NftTests.AliceKey)))
+            {
+                var app = user.App;
+                var sign = OpenSignTab(app);
+                var viewModel = (Home_Sign_ViewModel)sign.BindingContext;
+                try
+                {
+                    ZXing.Mobile.MobileBarcodeScanner.DevicePicture = QrPicture("esr:not-a-request");
+                    app.RunOnUi(() => Button(sign, viewModel.ScanQrCommand).SendClicked());
+                    Assert.True(app.WaitFor(() => app.Dialogs.OfType<AlertArguments>().Any() && !viewModel.IsBusy, AppFixture.Timeout));
+                    Assert.False(viewModel.TrxReady);
+                    Assert.Empty(viewModel.SignTrxs);
+                }
+                finally
+                {
+                    ZXing.Mobile.MobileBarcodeScanner.DevicePicture = null;
+                }
+            }
+        }
+
         static Home_Sign OpenSignTab(AppHandle app)
         {
             var home = (Home)app.Page;

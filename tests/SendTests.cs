@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using GaldeVo.WaxWallet.Helpers;
 using GaldeVo.WaxWallet.Models;
 using GaldeVo.WaxWallet.ViewModels;
@@ -98,6 +99,98 @@ namespace GaldeVo.WaxWallet.Tests
         }
 
         [Fact]
+        public void SendErrorsWithoutDetailsOrJsonGetTheirAlertAndNothingIsPushed()
+        {
+            WithWalletDetails((app, details) =>
+            {
+                var pushed = HistoryCount();
+                var vm = EnterAmount(app, details, "1");
+                Assert.True(app.WaitFor(() => app.Page is CreateTransaction_ConfirmAndSend, AppFixture.Timeout), $"shown: {app.Page} {Toasts()}");
+                foreach (var (status, body, message) in NodeErrors)
+                    using (new FailingNode("/v1/chain/push_transaction", status, body))
+                    {
+                        app.RunOnUi(() => ((IButtonController)Find<Button>(app.Page).First(b => b.Command == vm.ConfirmCommand)).SendClicked());
+                        AlertShown(app, vm, message);
+                    }
+                Assert.IsType<CreateTransaction_ConfirmAndSend>(app.Page);
+                Assert.Equal(pushed, HistoryCount());
+            });
+        }
+
+        [Fact]
+        public void BackspaceAfterADecimalLeavesTheWholeAmountAndTheFeeRowShowsNoMemo()
+        {
+            WithWalletDetails((app, details) =>
+            {
+                var vm = EnterAmount(app, details, "1.5<");
+                Assert.True(app.WaitFor(() => app.Page is CreateTransaction_ConfirmAndSend, AppFixture.Timeout), $"shown: {app.Page} {Toasts()}");
+                app.RunOnUi(() => Find<Editor>(app.Page).First().Text = "a memo");
+                // The scroll area's labels: fee value, "Fee" and its value, "Amount" and its value.
+                var labels = app.RunOnUi(() => Find<Label>(Find<ScrollView>(app.Page).Single()).Select(l => l.Text).ToList());
+                Assert.Equal((1.0, "Fee", labels[0], "1"), (vm.Amount, labels[1], labels[2], labels[4]));
+            });
+        }
+
+        [Fact]
+        public void HistoryLoadMoreFiredTwiceLoadsTheNextTwoPagesInOrder()
+        {
+            Assert.True(EosClient.Init(SenderKey, AppFixture.Servers.Url, ConstantsManager.MAIN_CHAIN_ID));
+            for (var i = 0; i < 60; i++)
+                EosClient.CreateTransaction(Sender, Recipient, "0.00010000 WAX", $"paging test {i}").Wait();
+            var newest = EosClient.GetTransactionsHybirionV2(Sender, 60, 0).Result.Select(t => t.Hash).ToList();
+            WithWalletDetails((app, details) =>
+            {
+                var list = HistoryList(app, details);
+                Func<List<Transaction>> shown = () => app.RunOnUi(() => ((IEnumerable<Transaction>)list.ItemsSource)?.ToList() ?? new List<Transaction>());
+                Assert.True(app.WaitFor(() => shown().Count == 20, AppFixture.Timeout));
+                app.RunOnUi(() => { ((IListViewController)list).SendCellAppearing(list.TemplatedItems[19]); ((IListViewController)list).SendCellAppearing(list.TemplatedItems[19]); });
+                Assert.True(app.WaitFor(() => shown().Count >= 60, AppFixture.Timeout), $"shown: {shown().Count}");
+                Assert.Equal(newest, shown().Take(60).Select(t => t.Hash));
+            });
+        }
+
+        [Fact]
+        public void HistoryErrorsWithoutErrorDetailsOrJsonReachTheListsAlert()
+        {
+            Assert.True(EosClient.Init(SenderKey, AppFixture.Servers.Url, ConstantsManager.MAIN_CHAIN_ID));
+            EosClient.CreateTransaction(Sender, Recipient, "0.00010000 WAX", "history error test").Wait();
+            WithWalletDetails((app, details) =>
+            {
+                var list = HistoryList(app, details);
+                Assert.True(app.WaitFor(() => app.RunOnUi(() => list.TemplatedItems.Count) > 0, AppFixture.Timeout));
+                var loadMore = (Action)(() => ((IListViewController)list).SendCellAppearing(list.TemplatedItems[list.TemplatedItems.Count - 1]));
+                var refresh = (Action)(() => ((IListViewController)list).SendRefreshing());
+                foreach (var (path, step, status, body) in new[] { ("/v2/history/get_actions", loadMore, 500, "{\"code\":500}"),
+                    ("/v2/history/get_actions", loadMore, NodeErrors[0].Item1, NodeErrors[0].Item2), ("/v2/history/get_actions", loadMore, NodeErrors[1].Item1, NodeErrors[1].Item2),
+                    ("/v1/history/get_actions", refresh, NodeErrors[0].Item1, NodeErrors[0].Item2), ("/v1/history/get_actions", refresh, NodeErrors[1].Item1, NodeErrors[1].Item2) })
+                    using (new FailingNode(path, status, body))
+                    {
+                        var crashes = Host.Crashes.Count;
+                        app.RunOnUi(step);
+                        // The list's alert has its title and button from the hidden string table, empty here, and
+                        // DisplayAlert refuses an empty button: that refusal is the alert being asked for.
+                        Assert.True(SpinWait.SpinUntil(() => Host.Crashes.Count > crashes, AppFixture.Timeout), path + " " + body);
+                        Assert.Equal("cancel", Assert.IsType<ArgumentNullException>(Host.Crashes.Last()).ParamName);
+                    }
+            });
+        }
+
+        static readonly (int, string, string)[] NodeErrors =
+            { (500, "{\"error\":{\"code\":1,\"what\":\"node failed\",\"details\":[]}}", "node failed"), (502, "bad gateway", "502: bad gateway") };
+
+        static void AlertShown(AppHandle app, GaldeVo.WaxWallet.ViewModels.Core.BaseViewModel vm, string message)
+        {
+            Assert.True(app.WaitFor(() => app.Dialogs.OfType<AlertArguments>().Any(a => a.Message == message) && !vm.IsBusy, AppFixture.Timeout), Dialogs(app));
+            app.RunOnUi(() => app.Dialogs.OfType<AlertArguments>().ToList().ForEach(a => a.SetResult(false)));
+        }
+
+        static ListView HistoryList(AppHandle app, Wallet_Details details)
+        {
+            Assert.True(app.WaitFor(() => app.RunOnUi(() => Find<Wallet_Details_TransactionsList>(details).Any()), AppFixture.Timeout));
+            return app.RunOnUi(() => Find<Wallet_Details_TransactionsList>(details).Single().FindByName<ListView>("createOptions"));
+        }
+
+        [Fact]
         public void UnknownRecipientGetsTheAppsMessageAndNothingIsPushed()
         {
             WithWalletDetails((app, details) =>
@@ -143,7 +236,7 @@ namespace GaldeVo.WaxWallet.Tests
             var vm = EnterRecipient(app, details, Recipient);
             Assert.True(app.WaitFor(() => app.Page is CreateTransaction_Amount, AppFixture.Timeout), $"shown: {app.Page} {Dialogs(app)}");
             foreach (var key in keys)
-                Press(app, app.Page, key.ToString());
+                Press(app, app.Page, key == '<' ? "<x" : key.ToString());
             app.RunOnUi(() => ((IButtonController)Find<Button>(app.Page).First(b => b.Command == vm.EnterAmountCommand)).SendClicked());
             return vm;
         }

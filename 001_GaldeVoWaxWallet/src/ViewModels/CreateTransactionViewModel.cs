@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Globalization;
 using System.Threading.Tasks;
+using GaldeVo.WaxWallet.Extensions;
 using GaldeVo.WaxWallet.Helpers;
 using GaldeVo.WaxWallet.Views;
 using Newtonsoft.Json;
@@ -324,19 +325,15 @@ namespace GaldeVo.WaxWallet.ViewModels
                         AmountText = AmountText.Remove(AmountText.Length - 1);
 
                         // Removing the last character can leave an empty string, and it is reset
-                        // to "0". This keeps the index check below in range and keeps double.Parse
-                        // working.
+                        // to "0". This keeps double.Parse working.
                         AmountText = AmountText != "" ? AmountText : "0";
 
-                        // Numbers are parsed again only when the text does not end in '.'. A
-                        // trailing dot stays in the text as typed and Amount and Price keep their
-                        // values. For example, "1.5" becomes "1." after one key press.
-                        if (AmountText[AmountText.Length - 1] != '.')
-                        {
-                            Amount = double.Parse(AmountText, CultureInfo.InvariantCulture);
-                            Price = App.CryptoExchange.Convert("WAX", "USD", Amount);
-                            PriceText = Price.ToString(CultureInfo.InvariantCulture);
-                        }
+                        // Numbers are parsed again from the text as it stands. A trailing dot
+                        // stays in the text as typed and parses as the number before it. For
+                        // example, "1.5" becomes "1." after one key press, and Amount becomes 1.
+                        Amount = double.Parse(AmountText, CultureInfo.InvariantCulture);
+                        Price = App.CryptoExchange.Convert("WAX", "USD", Amount);
+                        PriceText = Price.ToString(CultureInfo.InvariantCulture);
 
                         UpdateDisplayedValue();
                     }
@@ -377,12 +374,9 @@ namespace GaldeVo.WaxWallet.ViewModels
 
                         PriceText = PriceText != "" ? PriceText : "0";
 
-                        if (PriceText[PriceText.Length - 1] != '.')
-                        {
-                            Price = double.Parse(PriceText, CultureInfo.InvariantCulture);
-                            Amount = Price / App.CryptoExchange.Convert("WAX", "USD", 1);
-                            AmountText = Amount.ToString(CultureInfo.InvariantCulture);
-                        }
+                        Price = double.Parse(PriceText, CultureInfo.InvariantCulture);
+                        Amount = Price / App.CryptoExchange.Convert("WAX", "USD", 1);
+                        AmountText = Amount.ToString(CultureInfo.InvariantCulture);
 
                         UpdateDisplayedValue();
                     }
@@ -397,10 +391,11 @@ namespace GaldeVo.WaxWallet.ViewModels
 
 
         /// <summary>
-        /// The recipient name must be 5 to 12 characters long. A null name gives a null length, and
-        /// both comparisons are then false, so the command stays disabled.
+        /// The recipient name must be 5 to 12 characters long, and no lookup may be running. A null
+        /// name gives a null length, and both comparisons are then false, so the command stays
+        /// disabled.
         /// </summary>
-        private bool CanEnterReceipientAccount() => RecipientAccount?.Length >= 5 && RecipientAccount?.Length <= 12;
+        private bool CanEnterReceipientAccount() => !IsBusy && RecipientAccount?.Length >= 5 && RecipientAccount?.Length <= 12;
 
 
         async Task EnterRecipientAccountAction()
@@ -442,7 +437,7 @@ namespace GaldeVo.WaxWallet.ViewModels
                     int index = 0;
                     // Every error detail is recorded as a numbered custom key, "Detail 1", "Detail
                     // 2" and so on, before the report is sent. The report then carries them.
-                    foreach (var item in ex.error?.details)
+                    foreach (var item in ex.Details())
                     {
                         index++;
                         CrashLogger.SetCustomKey($"Detail {index}", $"File: {item?.file}, Line {item?.line_number}, Msg: {item?.message}");
@@ -450,15 +445,17 @@ namespace GaldeVo.WaxWallet.ViewModels
 
                     CrashLogger.Report(ex);
 
-                    // Only the first detail message is shown to the user.
-                    await ShowAlert(ex.error.details[0]?.message, "Warning");
+                    // Only the first detail message, else the error's description, is shown to the
+                    // user.
+                    await ShowAlert(ex.FirstMessage(), "Warning");
                 }
                 catch (EosSharp.Core.Exceptions.ApiException ex)
                 {
                     CrashLogger.Report(ex);
 
-                    // The raw response body is read as JSON to build a "code: message" alert.
-                    var response = JsonConvert.DeserializeObject<dynamic>(ex.Content);
+                    // The raw response body is read as JSON to build a "code: message" alert; a body
+                    // that is not JSON gives the HTTP status and the body.
+                    var response = ex.ContentJson();
 
                     await ShowAlert($"{response.code}: {response.message}", "Warning");
                 }
@@ -518,7 +515,7 @@ namespace GaldeVo.WaxWallet.ViewModels
                     CrashLogger.SetCustomKey("description", ex.error?.what);
 
                     int index = 0;
-                    foreach (var item in ex.error?.details)
+                    foreach (var item in ex.Details())
                     {
                         index++;
                         CrashLogger.SetCustomKey($"Detail {index}", $"File: {item?.file}, Line {item?.line_number}, Msg: {item?.message}");
@@ -527,21 +524,21 @@ namespace GaldeVo.WaxWallet.ViewModels
                     CrashLogger.Report(ex);
 
                     // This error code gets a generic translated message. All other API errors show
-                    // the first detail message.
-                    if (ex.error.code == 3050003)
+                    // the first detail message, else the error's description.
+                    if (ex.error?.code == 3050003)
                     {
                         await ShowAlert(Translator.Translate("Transaction could not be completed"), "Warning");
                     }
                     else
                     {
-                        await ShowAlert(ex.error.details[0]?.message, "Warning");
+                        await ShowAlert(ex.FirstMessage(), "Warning");
                     }
                 }
                 catch (EosSharp.Core.Exceptions.ApiException ex)
                 {
                     CrashLogger.Report(ex);
 
-                    var response = JsonConvert.DeserializeObject<dynamic>(ex.Content);
+                    var response = ex.ContentJson();
 
                     await ShowAlert($"{response.code}: {response.message}", "Warning");
                 }

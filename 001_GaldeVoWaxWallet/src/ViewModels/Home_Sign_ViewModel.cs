@@ -1,6 +1,7 @@
 using GaldeVo.WaxWallet.Dependencies;
 using GaldeVo.WaxWallet.ESR;
 using GaldeVo.WaxWallet.ESR.Models;
+using GaldeVo.WaxWallet.Extensions;
 using GaldeVo.WaxWallet.Helpers;
 using GaldeVo.WaxWallet.Models;
 using GaldeVo.WaxWallet.ViewModels.Core;
@@ -95,22 +96,21 @@ namespace GaldeVo.WaxWallet.ViewModels
                     int cnt = 0;
                     // Each detail is logged under its own numbered key, starting at 1, so several
                     // details from one failure do not overwrite each other in the crash report.
-                    foreach (var detail in aee.error?.details)
+                    foreach (var detail in aee.Details())
                     {
                         cnt++;
                         CrashLogger.SetCustomKey($"AEE error details content {cnt}", $"File={detail?.file} : Line={detail?.line_number} : {detail?.message}");
                     }
                     CrashLogger.Report(aee);
                     // Code 3050003 gets a translated message; any other node error shows the first
-                    // detail's message, so that detail list is read twice, once to log every entry
-                    // and once for entry zero.
-                    if (aee.error.code == 3050003)
+                    // detail's message, or the error's description where there is no detail.
+                    if (aee.error?.code == 3050003)
                     {
                         await ShowAlert(Translator.Translate("ERROR_MISSING_UTILITY_TOKEN_PERMISSION"), Resource.ErrorTitle);
                     }
                     else
                     {
-                        await ShowAlert(aee.error.details[0]?.message, Resource.ErrorTitle);
+                        await ShowAlert(aee.FirstMessage(), Resource.ErrorTitle);
                     }
                     // After a node or general failure the same request stays on screen so the user
                     // can confirm again or cancel.
@@ -120,8 +120,9 @@ namespace GaldeVo.WaxWallet.ViewModels
                 {
                     CrashLogger.Report(api);
                     // The response body is read as loose JSON and only its code and message fields
-                    // are shown, in the form "[code] message".
-                    dynamic apiJobj = JsonConvert.DeserializeObject(api.Content);
+                    // are shown, in the form "[code] message"; a body that is not JSON shows the HTTP
+                    // status and the body.
+                    dynamic apiJobj = api.ContentJson();
                     await ShowAlert($"[{apiJobj.code}] {apiJobj.message}", Resource.ErrorTitle);
                 }
                 catch (System.Exception ex)
@@ -153,27 +154,33 @@ namespace GaldeVo.WaxWallet.ViewModels
                         return;
                     }
                     IsBusy = true;
+                    bool parsed = false;
                     await Task.Run(async () =>
                     {
                         try
                         {
                             // The current account name is passed to the parser along with the
                             // scanned text; the list is cleared only after parsing succeeds, so a
-                            // bad code leaves the previous actions in place.
+                            // bad code leaves the previous actions in place. The bound list is
+                            // changed on the main thread.
                             Transaction = EsrParser.ParseEsr(result, App.CurrentAccount.AccountName, "");
-                            SignTrxs.Clear();
-                            foreach (AlAction action in Transaction.actions)
+                            await Device.InvokeOnMainThreadAsync(() =>
                             {
-                                SignTrx sTrx = new SignTrx()
+                                SignTrxs.Clear();
+                                foreach (AlAction action in Transaction.actions)
                                 {
-                                    Account = action.account,
-                                    Name = action.name,
-                                    Actor = action.authorization[0]?.actor,
-                                    Permission = action.authorization[0]?.permission,
-                                    Data = action.data
-                                };
-                                SignTrxs.Add(sTrx);
-                            }
+                                    SignTrx sTrx = new SignTrx()
+                                    {
+                                        Account = action.account,
+                                        Name = action.name,
+                                        Actor = action.authorization[0]?.actor,
+                                        Permission = action.authorization[0]?.permission,
+                                        Data = action.data
+                                    };
+                                    SignTrxs.Add(sTrx);
+                                }
+                            });
+                            parsed = true;
                         }
                         catch (System.Exception ex)
                         {
@@ -182,9 +189,9 @@ namespace GaldeVo.WaxWallet.ViewModels
                         }
                     });
                     IsBusy = false;
-                    // Set even when parsing failed inside the task, since that failure is handled
-                    // there and not rethrown.
-                    TrxReady = true;
+                    // Set only when parsing succeeded; a failure is handled inside the task and
+                    // leaves nothing to confirm.
+                    TrxReady = parsed;
                 }
                 else
                 {

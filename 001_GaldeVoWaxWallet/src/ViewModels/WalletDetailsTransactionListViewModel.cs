@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Globalization;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using GaldeVo.WaxWallet.Dependencies;
@@ -87,6 +88,8 @@ namespace GaldeVo.WaxWallet.ViewModels {
         }
         int _currentSkip;
         int _pageSize;
+        // One load or refresh at a time, so the offset and the accumulated list are not changed by two at once.
+        readonly SemaphoreSlim _loading = new SemaphoreSlim(1, 1);
         GaldeVo.WaxWallet.Helpers.ITranslator _translator;
         public GaldeVo.WaxWallet.Helpers.ITranslator Translator
         {
@@ -109,11 +112,10 @@ namespace GaldeVo.WaxWallet.ViewModels {
             // the second uses offset 20, and so on.
             _currentSkip = 0;
             _pageSize = 20;
-            // Runs before Translator is assigned on the next line and is not awaited. The work
-            // starts inside Task.Run, so it usually finds Translator set, but the init-failure
-            // alert would throw if it got there first.
-            LoadMoreAction();
+            // Translator is assigned first, since the first load is not awaited and its
+            // init-failure alert translates its message.
             Translator = DependencyService.Get<GaldeVo.WaxWallet.Helpers.ITranslator>();
+            LoadMoreAction();
         }
         /// <summary>
         /// Empties only the accumulated list; Transactions and _currentSkip keep their values, so
@@ -126,6 +128,7 @@ namespace GaldeVo.WaxWallet.ViewModels {
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         async Task LoadMoreAction() {
+            await _loading.WaitAsync();
             try {
                 IsRefreshing = true;
                 await Task.Run(async () => {
@@ -221,31 +224,32 @@ namespace GaldeVo.WaxWallet.ViewModels {
                 CrashLogger.SetCustomKey(LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(24042), ex.error?.name);
                 CrashLogger.SetCustomKey(LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(24078), ex.error?.what);
                 int label = 0;
-                // If ex.error is null, the ?. gives null and the foreach throws. Details are
-                // numbered from 1 as separate crash keys.
-                foreach (var error in ex.error?.details) {
+                // Details are numbered from 1 as separate crash keys.
+                foreach (var error in ex.Details()) {
                     label++;
                     CrashLogger.SetCustomKey(String.Format(LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(24114), label), String.Format(LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(24162), error?.file, error?.line_number, error?.message));
                 }
                 CrashLogger.Report(ex);
-                // Shows only the first detail message, which requires details to have at least one
-                // entry.
-                await ShowAlert(ex.error.details[0]?.message, LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(23992));
+                // Shows only the first detail message, else the error's description.
+                await ShowAlert(ex.FirstMessage(), LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(23992));
             } catch (ApiException ex) {
                 CrashLogger.Report(ex);
-                // Reads the error body as dynamic JSON and expects error and error_description
-                // fields in it.
-                dynamic eResponse = JsonConvert.DeserializeObject(ex.Content);
-                await ShowAlert(string.Format(LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(23560), eResponse.error, eResponse.error_description), LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(23992));
+                // Reads the error body as dynamic JSON and shows its error and error_description
+                // fields, else its code and message (a body that is not JSON gives the HTTP status
+                // and the body).
+                dynamic eResponse = ex.ContentJson();
+                await ShowAlert(string.Format(LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(23560), eResponse.error ?? eResponse.code, eResponse.error_description ?? eResponse.message), LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(23992));
             } catch (Exception ex) {
                 CrashLogger.Report(ex);
                 await ShowAlert(ex.Message, LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(23992));
             } finally {
                 IsRefreshing = false;
+                _loading.Release();
             }
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         async Task RefreshAction() {
+            await _loading.WaitAsync();
             try {
                 IsRefreshing = true;
                 await Task.Run(async () => {
@@ -327,21 +331,22 @@ namespace GaldeVo.WaxWallet.ViewModels {
                 CrashLogger.SetCustomKey(LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(24042), ex.error?.name);
                 CrashLogger.SetCustomKey(LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(24078), ex.error?.what);
                 int label = 0;
-                foreach (var error in ex.error?.details) {
+                foreach (var error in ex.Details()) {
                     label++;
                     CrashLogger.SetCustomKey(String.Format(LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(24114), label), String.Format(LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(24162), error?.file, error?.line_number, error?.message));
                 }
                 CrashLogger.Report(ex);
-                await ShowAlert(ex.error.details[0]?.message, LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(23992));
+                await ShowAlert(ex.FirstMessage(), LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(23992));
             } catch (ApiException ex) {
                 CrashLogger.Report(ex);
-                dynamic eResponse = JsonConvert.DeserializeObject(ex.Content);
-                await ShowAlert(string.Format(LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(23560), eResponse.error, eResponse.error_description), LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(23992));
+                dynamic eResponse = ex.ContentJson();
+                await ShowAlert(string.Format(LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(23560), eResponse.error ?? eResponse.code, eResponse.error_description ?? eResponse.message), LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(23992));
             } catch (Exception ex) {
                 CrashLogger.Report(ex);
                 await ShowAlert(ex.Message, LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(23992));
             } finally {
                 IsRefreshing = false;
+                _loading.Release();
             }
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

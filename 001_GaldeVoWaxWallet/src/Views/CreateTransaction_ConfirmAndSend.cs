@@ -180,7 +180,7 @@ namespace GaldeVo.WaxWallet.Views
             };
             feeDetailLabel.TextColor = (Color)Application.Current.Resources["PrimaryDarkContrast"];
             feeDetailLabel.Margin = new Thickness(10.0, 0.0, 20.0, 0.0);
-            feeDetailLabel.SetBinding(Label.TextProperty, "Memo");
+            feeDetailLabel.SetBinding(Label.TextProperty, "FeeValue");
             feeDetailLabel.FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label));
             Grid.SetRow(feeDetailLabel, 0);
             Grid.SetColumn(feeDetailLabel, 1);
