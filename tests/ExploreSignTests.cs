@@ -147,7 +147,9 @@ namespace GaldeVo.WaxWallet.Tests
                 {
                     ZXing.Mobile.MobileBarcodeScanner.DevicePicture = QrPicture("esr:not-a-request");
                     app.RunOnUi(() => Button(sign, viewModel.ScanQrCommand).SendClicked());
-                    Assert.True(app.WaitFor(() => app.Dialogs.OfType<AlertArguments>().Any() && !viewModel.IsBusy, AppFixture.Timeout));
+                    AlertArguments alert = null;
+                    Assert.True(app.WaitFor(() => (alert = app.Dialogs.OfType<AlertArguments>().FirstOrDefault()) != null && !viewModel.IsBusy, AppFixture.Timeout));
+                    alert.SetResult(false);
                     Assert.False(viewModel.TrxReady);
                     Assert.Empty(viewModel.SignTrxs);
                 }

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using GaldeVo.WaxWallet.Extensions;
 using GaldeVo.WaxWallet.Helpers;
 using GaldeVo.WaxWallet.Views;
-using Newtonsoft.Json;
 using Rg.Plugins.Popup.Services;
 using RendaNo.Wallet.EosSdk;
 using Xamarin.Forms;

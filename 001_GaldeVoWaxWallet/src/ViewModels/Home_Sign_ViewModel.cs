@@ -8,7 +8,6 @@ using GaldeVo.WaxWallet.ViewModels.Core;
 using GaldeVo.WaxWallet.Views;
 using EosSharp.Core.Exceptions;
 using GalaSoft.MvvmLight.Command;
-using Newtonsoft.Json;
 using Rg.Plugins.Popup.Services;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;

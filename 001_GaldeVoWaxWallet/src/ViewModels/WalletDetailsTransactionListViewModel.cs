@@ -11,7 +11,6 @@ using GaldeVo.WaxWallet.Extensions;
 using GaldeVo.WaxWallet.Helpers;
 using GaldeVo.WaxWallet.Models;
 using EosSharp.Core.Exceptions;
-using Newtonsoft.Json;
 using RendaNo.Wallet.EosSdk;
 using Plugin.Toast;
 using Plugin.Toast.Abstractions;
