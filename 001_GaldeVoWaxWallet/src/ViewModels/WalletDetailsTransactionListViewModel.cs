@@ -87,7 +87,8 @@ namespace GaldeVo.WaxWallet.ViewModels {
         }
         int _currentSkip;
         int _pageSize;
-        // One load or refresh at a time, so the offset and the accumulated list are not changed by two at once.
+        // One load or refresh at a time; a later one waits, so the offset and the accumulated list
+        // are never changed by two at once.
         readonly SemaphoreSlim _loading = new SemaphoreSlim(1, 1);
         GaldeVo.WaxWallet.Helpers.ITranslator _translator;
         public GaldeVo.WaxWallet.Helpers.ITranslator Translator
