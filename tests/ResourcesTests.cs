@@ -147,6 +147,62 @@ namespace GaldeVo.WaxWallet.Tests
             Assert.Equal(cpuBefore, SelfStake(d => d.cpu_weight));
         }
 
+        [Fact]
+        public void ARefusedStakeLeavesTheMainThreadFreeAndIsNotToastedAsUpdated()
+        {
+            var cpuBefore = SelfStake(d => d.cpu_weight);
+            var update = OpenUpdateStake("cpuBtn", Panel<AccountRescources_CPU>);
+            var tooMuch = (BalanceAndQuota().Balance + cpuBefore + 1000).ToString(CultureInfo.InvariantCulture);
+            app.RunOnUi(() => update.FindByName<Entry>("CPU_box").Text = tooMuch);
+            Plugin.Toast.CrossToastPopUp.DeviceToasts.Clear();
+            Assert.True(MainThreadFreeWhileTheNodeWaits(() => update.FindByName<Button>("updateValues").SendClicked()));
+            Assert.True(app.WaitFor(() => Dialog() != null, AppFixture.Timeout), $"shown: {app.Page}");
+            Assert.Equal("assertion failure with message: overdrawn balance", ((AlertArguments)Dialog()).Message);
+            var updated = DependencyService.Get<ITranslator>().Translate("STAKE_UPDATED");
+            Assert.False(app.WaitFor(() => Plugin.Toast.CrossToastPopUp.DeviceToasts.Contains(updated), TimeSpan.FromSeconds(1)));
+            Assert.Same(update, app.Page);
+            ((AlertArguments)Dialog()).SetResult(true);
+            app.RunOnUi(() => update.Navigation.PopModalAsync());
+        }
+
+        [Fact]
+        public void ABalanceErrorWithoutDetailsOnTheStakePageGetsAnAlert()
+        {
+            var cpu = Panel<AccountRescources_CPU>();
+            using (new FailingNode("/v2/state/get_tokens", 500, "{\"error\":{\"code\":1,\"what\":\"unspecified\",\"details\":[]}}"))
+            {
+                app.RunOnUi(() => cpu.FindByName<Button>("UpdateStake").SendClicked());
+                Assert.True(app.WaitFor(() => Dialog() != null, AppFixture.Timeout), $"shown: {app.Page}");
+            }
+            var alert = (AlertArguments)Dialog();
+            Assert.Equal(("WAX-WALLET ERROR", "unspecified"), (alert.Title, alert.Message));
+            alert.SetResult(true);
+            app.RunOnUi(() => app.Page.Navigation.PopModalAsync());
+        }
+
+        [Fact]
+        public void RamPriceAndPurchaseErrorsGetTheAppsAlerts()
+        {
+            Panel<AccountRescources_CPU>();
+            Tap("ramBtn");
+            var ram = Panel<AccountRescources_RAM>();
+            using (new FailingNode("/v1/chain/get_table_rows", 500, "{\"error\":{\"code\":3010001,\"details\":[{\"message\":\"rammarket unreadable\"}]}}"))
+            {
+                Assert.True(MainThreadFreeWhileTheNodeWaits(() => ram.FindByName<Button>("UpdateRAM").SendClicked()));
+                Assert.True(app.WaitFor(() => Dialog() != null, AppFixture.Timeout), $"shown: {app.Page}");
+            }
+            Assert.Equal("rammarket unreadable", ((AlertArguments)Dialog()).Message);
+            ((AlertArguments)Dialog()).SetResult(true);
+
+            var buy = app.Page;
+            app.RunOnUi(() => buy.FindByName<Entry>("Amount_box").Text = (BalanceAndQuota().Balance + 1000).ToString(CultureInfo.InvariantCulture));
+            app.RunOnUi(() => buy.FindByName<Button>("buyBtn").SendClicked());
+            Assert.True(app.WaitFor(() => Dialog() != null, AppFixture.Timeout), $"shown: {app.Page}");
+            Assert.Equal(DependencyService.Get<ITranslator>().Translate("PriceHasChange"), ((AlertArguments)Dialog()).Message);
+            ((AlertArguments)Dialog()).SetResult(true);
+            app.RunOnUi(() => buy.Navigation.PopModalAsync());
+        }
+
         static T Find<T>(Element root, Func<T, bool> match) where T : Element =>
             Walk(root).OfType<T>().First(match);
 
@@ -171,6 +227,17 @@ namespace GaldeVo.WaxWallet.Tests
                 && !resources.ViewModel.IsRefreshing && panel.FindByName<Label>("ratio").Text != "0 / 0 ms Left" && panel.FindByName<Label>("ratio").Text != " / ", AppFixture.Timeout),
                 $"panels: {string.Join(", ", resources.FindByName<Grid>("tabbsDetails").Children)}; {Dialog()}");
             return panel;
+        }
+
+        // Taps while the node holds its answers (the test holds the servers' state): the main thread must still answer.
+        bool MainThreadFreeWhileTheNodeWaits(Action tap)
+        {
+            lock (AppFixture.Servers.State.Lock)
+            {
+                app.RunOnUiAsync(() => { tap(); return System.Threading.Tasks.Task.CompletedTask; });
+                System.Threading.Thread.Sleep(1000);
+                return app.RunOnUiAsync(() => System.Threading.Tasks.Task.CompletedTask).Wait(TimeSpan.FromSeconds(2));
+            }
         }
 
         Page OpenUpdateStake<T>(string tab, Func<T> panel) where T : View

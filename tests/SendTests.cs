@@ -90,10 +90,38 @@ namespace GaldeVo.WaxWallet.Tests
                 var about = details.FindByName<Grid>("aboutBtn");
                 app.RunOnUi(() => ((TapGestureRecognizer)about.GestureRecognizers[0]).SendTapped(about));
                 Assert.True(app.WaitFor(() => app.RunOnUi(() => Find<Wallet_Details_About>(details).Any()), AppFixture.Timeout));
+                Assert.True(app.WaitFor(() => app.RunOnUi(() => Find<Wallet_Details_About>(details).Single().FindByName<ListView>("aboutStatsList").ItemsSource != null), AppFixture.Timeout));
                 var stats = app.RunOnUi(() => Find<Wallet_Details_About>(details).Single().FindByName<ListView>("aboutStatsList").ItemsSource.Cast<Stats>().Select(s => s.Value).ToList());
                 lock (AppFixture.Servers.State.Lock)
                     Assert.Equal((AppFixture.Servers.State.token_stats[0].supply, AppFixture.Servers.State.token_stats[0].max_supply), (stats[0], stats[1]));
                 Assert.StartsWith(UsdPrice().ToString(CultureInfo.InvariantCulture) + " ", stats[2]);
+            });
+        }
+
+        [Fact]
+        public void AboutWaitsForTheNodeOffTheMainThreadAndToastsItsErrors()
+        {
+            WithWalletDetails((app, details) =>
+            {
+                Action<string> tap = tab => ReturningUser.Tap(app, details.FindByName<Grid>(tab));
+                Plugin.Toast.CrossToastPopUp.DeviceToasts.Clear();
+                using (new FailingNode("/v1/chain/get_table_rows", 500, "{\"error\":{\"code\":1,\"what\":\"unspecified\",\"details\":[]}}"))
+                {
+                    // The node holds its answers while the test holds the servers' state: the main thread must still answer.
+                    lock (AppFixture.Servers.State.Lock)
+                    {
+                        app.RunOnUiAsync(() => { tap("aboutBtn"); return System.Threading.Tasks.Task.CompletedTask; });
+                        System.Threading.Thread.Sleep(1000);
+                        Assert.True(app.RunOnUiAsync(() => System.Threading.Tasks.Task.CompletedTask).Wait(TimeSpan.FromSeconds(2)), "the main thread waits for the node");
+                    }
+                    Assert.True(app.WaitFor(() => Plugin.Toast.CrossToastPopUp.DeviceToasts.Contains("unspecified"), AppFixture.Timeout), Toasts());
+                }
+                tap("transactionsBtn");
+                using (new FailingNode("/v1/chain/get_table_rows", 502, "bad gateway"))
+                {
+                    tap("aboutBtn");
+                    Assert.True(app.WaitFor(() => Plugin.Toast.CrossToastPopUp.DeviceToasts.Contains("Transaction Bailed! message: 502, message: bad gateway"), AppFixture.Timeout), Toasts());
+                }
             });
         }
 

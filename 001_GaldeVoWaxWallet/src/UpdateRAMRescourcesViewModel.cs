@@ -10,6 +10,7 @@ using RendaNo.Wallet.EosSdk;
 using GaldeVo.WaxWallet;
 using GaldeVo.WaxWallet.Helpers;
 using GaldeVo.WaxWallet.Dependencies;
+using GaldeVo.WaxWallet.Extensions;
 using GaldeVo.WaxWallet.ViewModels.Core;
 using Xamarin.Forms;
 
@@ -76,10 +77,9 @@ namespace GaldeVo.WaxWallet .ViewModels
             try
             {
 
-                // The fetch blocks the caller with Wait(), so the constructor returns only after
-                // the price is known or the fetch fails; exceptions surface wrapped in an
-                // AggregateException.
-                Task.Run(async () =>
+                // The fetch is awaited, so the constructor returns at once and the hint and the
+                // kilobytes are told to show the price once it is known.
+                await Task.Run(async () =>
                 {
                     if (!await EosClient.InitAsync(App.CurrentAccount.PrivateKey, App.CurrentAPI, App.CurrentChainId))
                     {
@@ -92,7 +92,9 @@ namespace GaldeVo.WaxWallet .ViewModels
                     // The chain price is per byte; multiplying by 1024 gives the per-kilobyte
                     // price that RamHint and RamKB both use.
                     _ramPrice = ramPrice * 1024;
-                }).Wait();
+                });
+                RaisePropertyChanged(nameof(RamHint));
+                RaisePropertyChanged(nameof(RamKB));
             }
             catch (ApiErrorException apiEx)
             {
@@ -100,24 +102,22 @@ namespace GaldeVo.WaxWallet .ViewModels
                 CrashLogger.SetCustomKey("Error Description", apiEx.error?.what);
 
                 int i = 0;
-                // foreach on a null details collection throws, even though error is null-checked
-                // above.
-                foreach (var detail in apiEx.error?.details)
+                foreach (var detail in apiEx.Details())
                 {
                     i++;
                     CrashLogger.SetCustomKey($"Error detail{i}", $"{detail?.file}:{detail?.line_number}: {detail?.message}");
                 }
                 CrashLogger.Report(apiEx);
-                await ShowAlert(apiEx.error.details[0]?.message, "Wax Wallet");
+                await ShowAlert(apiEx.FirstMessage(), "Wax Wallet");
             }
             catch (ApiException ex)
             {
                 CrashLogger.Report(ex);
-                // The response body is read as loose JSON and must carry error.code and
-                // error.details[0].message, or building the alert throws.
-                var c = JsonConvert.DeserializeObject<dynamic>(ex.Content);
+                // The response body is read as JSON; without error.code and error.details the
+                // body's code and message are shown.
+                var c = ex.ContentJson();
 
-                await ShowAlert($"{c.error.code}\n{c.error.details[0].message}", "Wax Wallet");
+                await ShowAlert($"{c.error?.code ?? c.code}\n{c.error?.details?[0]?.message ?? c.message}", "Wax Wallet");
             }
             catch (Exception ex)
             {
@@ -139,7 +139,7 @@ namespace GaldeVo.WaxWallet .ViewModels
         {
             try
             {
-                if (!EosClient.Init(App.CurrentAccount.PrivateKey, App.CurrentAPI, App.CurrentChainId))
+                if (!await EosClient.InitAsync(App.CurrentAccount.PrivateKey, App.CurrentAPI, App.CurrentChainId))
                 {
                     await ShowAlert(Translator.Translate("InitError"), "Wax Wallet");
                     return;
@@ -148,14 +148,13 @@ namespace GaldeVo.WaxWallet .ViewModels
                 // Invariant culture with eight decimals and the WAX symbol makes the amount a valid
                 // asset string, independent of the device's decimal separator.
                 var amount = RamWax.ToString("F8", CultureInfo.InvariantCulture) + " WAX";
-                Task.Run(async () =>
+                await Task.Run(async () =>
                 {
                     await EosClient.BuyRAM(App.CurrentAccount.AccountName, amount);
-                }).Wait();
+                });
 
-                // Blocks the calling thread for half a second before the success toast and the
-                // screen closing.
-                Thread.Sleep(500);
+                // Waits half a second before the success toast and the screen closing.
+                await Task.Delay(500);
 
                 await Toast(Translator.Translate("TransactionSuccessLabel"));
                 await  Application.Current.MainPage.Navigation.PopModalAsync();
@@ -166,7 +165,7 @@ namespace GaldeVo.WaxWallet .ViewModels
                 CrashLogger.SetCustomKey("Error Description", apiEx.error?.what);
 
                 int i = 0;
-                foreach (var detail in apiEx.error?.details)
+                foreach (var detail in apiEx.Details())
                 {
                     i++;
                     CrashLogger.SetCustomKey($"Error detail{i}", $"{detail?.file}:{detail?.line_number}: {detail?.message}");
@@ -175,17 +174,17 @@ namespace GaldeVo.WaxWallet .ViewModels
 
                 // Code 3050003 is shown as a price-changed message rather than the raw chain
                 // detail.
-                if(apiEx.error.code == 3050003)
+                if(apiEx.error?.code == 3050003)
                     await ShowAlert(Translator.Translate("PriceHasChange"), "Wax Wallet");
                 else
-                    await ShowAlert(apiEx.error.details[0]?.message, "Wax Wallet");
+                    await ShowAlert(apiEx.FirstMessage(), "Wax Wallet");
             }
             catch (ApiException ex)
             {
                 CrashLogger.Report(ex);
-                var c = JsonConvert.DeserializeObject<dynamic>(ex.Content);
+                var c = ex.ContentJson();
 
-                await ShowAlert($"{c.error.code}\n{c.error.details[0].message}", "Wax Wallet");
+                await ShowAlert($"{c.error?.code ?? c.code}\n{c.error?.details?[0]?.message ?? c.message}", "Wax Wallet");
             }
             catch (Exception ex)
             {

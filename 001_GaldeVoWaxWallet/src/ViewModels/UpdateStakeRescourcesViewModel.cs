@@ -6,6 +6,7 @@ namespace GaldeVo.WaxWallet.ViewModels
     using System.Threading.Tasks;
     using System.Windows.Input;
     using GaldeVo.WaxWallet.Dependencies;
+    using GaldeVo.WaxWallet.Extensions;
     using GaldeVo.WaxWallet.Helpers;
     using GaldeVo.WaxWallet.ViewModels.Core;
     using GaldeVo.WaxWallet.Views;
@@ -131,10 +132,11 @@ namespace GaldeVo.WaxWallet.ViewModels
 
                 // Each sign combination maps to at most one stake and one unstake call, and a zero
                 // side is sent as 0.0 rather than skipped. When both differences are zero, a stake
-                // of 0.0 and 0.0 is still sent.
+                // of 0.0 and 0.0 is still sent. Updated stays true only if every call succeeded.
+                var updated = true;
                 if (cpu >= 0 && network >= 0)
                 {
-                    Stake((double)cpu, (double)network);
+                    updated = await Stake((double)cpu, (double)network);
                 }
                 else if (cpu >= 0 && network < 0)
                 {
@@ -142,28 +144,30 @@ namespace GaldeVo.WaxWallet.ViewModels
                     // network does not also send an empty stake.
                     if (cpu > 0)
                     {
-                        Stake((double)cpu, 0.0);
+                        updated = await Stake((double)cpu, 0.0);
                     }
                     // The stake runs before the unstake here, and in the next branch the unstake
-                    // runs first; each call blocks until its transaction finishes.
-                    Unstake(0.0, Math.Abs((double)network));
+                    // runs first; each call is awaited until its transaction finishes.
+                    updated &= await Unstake(0.0, Math.Abs((double)network));
                 }
                 else if (cpu < 0 && network >= 0)
                 {
-                    Unstake(Math.Abs((double)cpu), 0.0);
+                    updated = await Unstake(Math.Abs((double)cpu), 0.0);
                     if (network > 0)
                     {
-                        Stake(0.0, (double)network);
+                        updated &= await Stake(0.0, (double)network);
                     }
                 }
                 else if (cpu < 0 && network < 0)
                 {
-                    Unstake(Math.Abs((double)cpu), Math.Abs((double)network));
+                    updated = await Unstake(Math.Abs((double)cpu), Math.Abs((double)network));
                 }
 
-                // The toast and the page close run even if Stake or Unstake showed an error,
-                // because those methods catch their own exceptions and never rethrow.
-                Thread.Sleep(500);
+                // Stake and Unstake show their own errors; after one, the page stays open without
+                // the success toast.
+                if (!updated)
+                    return;
+                await Task.Delay(500);
                 Toast(Translator.Translate("STAKE_UPDATED"));
                 Application.Current.MainPage.Navigation.PopModalAsync();
             } catch (Exception ex)
@@ -177,12 +181,12 @@ namespace GaldeVo.WaxWallet.ViewModels
         /// </summary>
         /// <param name="newCpu">New cpu.</param>
         /// <param name="newNetwork">New network.</param>
-        private void Stake(double newCpu, double newNetwork)
+        /// <returns>True when the transaction was sent.</returns>
+        private Task<bool> Stake(double newCpu, double newNetwork)
         {
-            // The work runs on a pool thread and Wait() blocks the caller until the transaction
-            // and any alert have finished. This keeps the stake ordered before a following
-            // unstake.
-            Task.Run(async () =>
+            // The work runs on a pool thread; the caller awaits it, which keeps the stake ordered
+            // before a following unstake without blocking the main thread.
+            return Task.Run(async () =>
             {
                 try
                 {
@@ -192,12 +196,13 @@ namespace GaldeVo.WaxWallet.ViewModels
                     if (!EosClient.Init(App.CurrentAccount.PrivateKey, App.CurrentAPI, App.CurrentChainId))
                     {
                         await ShowAlert(Translator.Translate("CONFIG_ERROR"), "WAX-WALLET ERROR");
-                        return;
+                        return false;
                     }
 
                     // Amounts are formatted as WAX assets (eight decimals, invariant culture), so 2.5
                     // becomes "2.50000000 WAX" with a dot separator on every device locale.
                     _ = await EosClient.Stake(App.CurrentAccount.AccountName, newCpu.ToString("0.00000000", CultureInfo.InvariantCulture) + " WAX", newNetwork.ToString("0.00000000", CultureInfo.InvariantCulture) + " WAX");
+                    return true;
                 }
                 catch (EosSharp.Core.Exceptions.ApiErrorException exz)
                 {
@@ -207,31 +212,29 @@ namespace GaldeVo.WaxWallet.ViewModels
                     CrashLogger.SetCustomKey("TransactionErrorName", exz.error?.name);
                     CrashLogger.SetCustomKey("TransactionErrorWhat", exz.error?.what);
                     var detailIndex = 0;
-                    // This loop throws if the error or its details list is null, because the
-                    // null-conditional still hands null to foreach.
-                    foreach(var item in exz.error?.details)
+                    foreach(var item in exz.Details())
                     {
                         detailIndex++;
                         CrashLogger.SetCustomKey(string.Format("TransactionErrorDetail{0}", detailIndex), string.Format("{0} ({1}) -> {2}", item?.file, item?.line_number, item?.message));
                     }
                     CrashLogger.Report(exz);
                     // The first detail message is used as the user-facing alert text.
-                    await ShowAlert(exz.error.details[0]?.message, "WAX-WALLET ERROR");
+                    await ShowAlert(exz.FirstMessage(), "WAX-WALLET ERROR");
                 }
                 catch (EosSharp.Core.Exceptions.ApiException exx)
                 {
                     CrashLogger.Report(exx);
-                    // Content is parsed as dynamic JSON to read the code and message fields for
-                    // the alert.
-                    dynamic push = JsonConvert.DeserializeObject<dynamic>(exx.Content);
-                    await ShowAlert(string.Format("TRANSACTION_FAILURE", push.code, push.message), "WAX-WALLET ERROR");
+                    // Content is read as JSON for the code and message fields of the alert.
+                    dynamic push = exx.ContentJson();
+                    await ShowAlert(string.Format(Translator.Translate("TRANSACTION_FAILURE"), (object)push.code, (object)push.message), "WAX-WALLET ERROR");
                 }
                 catch (Exception ex)
                 {
                     CrashLogger.Report(ex);
                     await ShowAlert(ex.Message, "WAX-WALLET ERROR");
                 }
-            }).Wait();
+                return false;
+            });
         }
 
         /// <summary>
@@ -239,47 +242,49 @@ namespace GaldeVo.WaxWallet.ViewModels
         /// </summary>
         /// <param name="newCpu">New cpu.</param>
         /// <param name="newNetwork">New network.</param>
-        private void Unstake(double newCpu, double newNetwork)
+        /// <returns>True when the transaction was sent.</returns>
+        private Task<bool> Unstake(double newCpu, double newNetwork)
         {
-            Task.Run(async () =>
+            return Task.Run(async () =>
             {
                 try
                 {
                     if (!EosClient.Init(App.CurrentAccount.PrivateKey, App.CurrentAPI, App.CurrentChainId))
                     {
                         await ShowAlert(Translator.Translate("CONFIG_ERROR"), "WAX-WALLET ERROR");
-                        return;
+                        return false;
                     }
 
                     // Amounts use the same WAX asset format as Stake.
                     _ = await EosClient.Unstake(App.CurrentAccount.AccountName, newCpu.ToString("0.00000000", CultureInfo.InvariantCulture) + " WAX", newNetwork.ToString("0.00000000", CultureInfo.InvariantCulture) + " WAX");
+                    return true;
                 }
                 catch (EosSharp.Core.Exceptions.ApiErrorException exz)
                 {
                     CrashLogger.SetCustomKey("TransactionErrorName", exz.error?.name);
                     CrashLogger.SetCustomKey("TransactionErrorWhat", exz.error?.what);
                     var detailIndex = 0;
-                    foreach(var item in exz.error?.details)
+                    foreach(var item in exz.Details())
                     {
                         detailIndex++;
                         CrashLogger.SetCustomKey(string.Format("TransactionErrorDetail{0}", detailIndex), string.Format("{0} ({1}) -> {2}", item?.file, item?.line_number, item?.message));
                     }
                     CrashLogger.Report(exz);
-                    await ShowAlert(exz.error.details[0]?.message, "WAX-WALLET ERROR");
+                    await ShowAlert(exz.FirstMessage(), "WAX-WALLET ERROR");
                 }
                 catch (EosSharp.Core.Exceptions.ApiException exx)
                 {
                     CrashLogger.Report(exx);
-                    dynamic push = JsonConvert.DeserializeObject<dynamic>(exx.Content);
-                    await ShowAlert(string.Format("TRANSACTION_FAILURE", push.code, push.message), "WAX-WALLET ERROR");
+                    dynamic push = exx.ContentJson();
+                    await ShowAlert(string.Format(Translator.Translate("TRANSACTION_FAILURE"), (object)push.code, (object)push.message), "WAX-WALLET ERROR");
                 }
                 catch (Exception ex)
                 {
                     CrashLogger.Report(ex);
                     await ShowAlert(ex.Message, "WAX-WALLET ERROR");
                 }
-            }).Wait();
-                
+                return false;
+            });
         }
 
         /// <summary>
@@ -319,19 +324,19 @@ namespace GaldeVo.WaxWallet.ViewModels
                     CrashLogger.SetCustomKey("TransactionErrorName", exz.error?.name);
                     CrashLogger.SetCustomKey("TransactionErrorWhat", exz.error?.what);
                     var detailIndex = 0;
-                    foreach(var item in exz.error?.details)
+                    foreach(var item in exz.Details())
                     {
                         detailIndex++;
                         CrashLogger.SetCustomKey(string.Format("TransactionErrorDetail{0}", detailIndex), string.Format("{0} ({1}) -> {2}", item?.file, item?.line_number, item?.message));
                     }
                     CrashLogger.Report(exz);
-                    await ShowAlert(exz.error.details[0]?.message, "WAX-WALLET ERROR");
+                    await ShowAlert(exz.FirstMessage(), "WAX-WALLET ERROR");
                 }
                 catch (EosSharp.Core.Exceptions.ApiException exx)
                 {
                     CrashLogger.Report(exx);
-                    dynamic push = JsonConvert.DeserializeObject<dynamic>(exx.Content);
-                    await ShowAlert(string.Format("TRANSACTION_FAILURE", push.code, push.message), "WAX-WALLET ERROR");
+                    dynamic push = exx.ContentJson();
+                    await ShowAlert(string.Format(Translator.Translate("TRANSACTION_FAILURE"), (object)push.code, (object)push.message), "WAX-WALLET ERROR");
                 }
                 catch (Exception ex)
                 {

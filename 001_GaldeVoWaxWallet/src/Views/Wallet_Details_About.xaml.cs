@@ -14,6 +14,7 @@ using System.Globalization;
 using Plugin.Toast;
 using EosSharp.Core.Exceptions;
 using Newtonsoft.Json;
+using GaldeVo.WaxWallet.Extensions;
 
 namespace GaldeVo.WaxWallet.Views
 {
@@ -29,19 +30,23 @@ namespace GaldeVo.WaxWallet.Views
 
             detail_desc.Text = "WAX is a blockchain for trading digital assets.";
 
-            // The constructor blocks on GetStat until the chain call finishes, so the view is not
-            // built until then. On any failure the returned Stat is the default one, and its
-            // Supply and Max_Supply are shown as they are.
-            var stat = GetStat().Result;
-            
-            aboutStatsList.ItemsSource = new List<Stats>
+            // The stats are listed once GetStat's chain call and the price call finish; the view is
+            // built without waiting for the network. On any failure the returned Stat is the
+            // default one, and its Supply and Max_Supply are shown as they are.
+            Device.BeginInvokeOnMainThread(async () =>
             {
-                new Stats { Name = translator.Translate("tokenBalance"), Value = stat.Supply },
-                new Stats { Name = translator.Translate("publicSupply"), Value = stat.Max_Supply },
-                new Stats { Name = translator.Translate("tokenValue"), Value = $"{ App.CryptoExchange.Convert("WAX", "USD", 1).ToString(CultureInfo.InvariantCulture)} $USD" },
-                new Stats { Name = translator.Translate("tokenIssue"), Value = "Wax token is an issued cryptocurrency on the WAX blockchain and is powered by WAX hash token." },
-                new Stats { Name = translator.Translate("totalHolders"), Value = "TBA" },
-            };
+                var stat = await GetStat();
+                var price = await Task.Run(() => App.CryptoExchange.Convert("WAX", "USD", 1));
+
+                aboutStatsList.ItemsSource = new List<Stats>
+                {
+                    new Stats { Name = translator.Translate("tokenBalance"), Value = stat.Supply },
+                    new Stats { Name = translator.Translate("publicSupply"), Value = stat.Max_Supply },
+                    new Stats { Name = translator.Translate("tokenValue"), Value = $"{ price.ToString(CultureInfo.InvariantCulture)} $USD" },
+                    new Stats { Name = translator.Translate("tokenIssue"), Value = "Wax token is an issued cryptocurrency on the WAX blockchain and is powered by WAX hash token." },
+                    new Stats { Name = translator.Translate("totalHolders"), Value = "TBA" },
+                };
+            });
 
             var gestureRecognizer = new TapGestureRecognizer();
             gestureRecognizer.Tapped += (s, e) =>
@@ -55,9 +60,8 @@ namespace GaldeVo.WaxWallet.Views
         private async Task< Stat> GetStat()
         {
             Stat stat = new Stat();
-            // The work runs on a pool thread and is waited on synchronously. The awaits inside do
-            // not resume on the caller's context, so the Wait does not deadlock against them.
-            Task.Run(async () =>
+            // The work runs on a pool thread and is awaited, so the caller's thread is not blocked.
+            await Task.Run(async () =>
             {
                 try
                 {
@@ -74,23 +78,23 @@ namespace GaldeVo.WaxWallet.Views
                 }
                 catch (EosSharp.Core.Exceptions.ApiErrorException ex)
                 {
-                    // The first detail's message is shown. The null-conditional only covers a null
-                    // entry, not an empty details list.
-                    CrossToastPopUp.Current.ShowToastMessage(ex.error.details[0]?.message);
+                    // The first detail's message is shown, else the error's description.
+                    CrossToastPopUp.Current.ShowToastMessage(ex.FirstMessage());
                 }
                 catch (ApiException ex)
                 {
 
-                    // The response body is read dynamically for its "name" and "what" fields.
-                    var objResponse2 = JsonConvert.DeserializeObject<dynamic>(ex.Content);
-                    CrossToastPopUp.Current.ShowToastMessage($"Transaction Bailed! message: {objResponse2.name}, message: {objResponse2.what}");
+                    // The response body is read for its "name" and "what" fields, else its code and
+                    // message.
+                    var objResponse2 = ex.ContentJson();
+                    CrossToastPopUp.Current.ShowToastMessage($"Transaction Bailed! message: {objResponse2.name ?? objResponse2.code}, message: {objResponse2.what ?? objResponse2.message}");
                 }
                 catch (Exception ex)
                 {
                     CrossToastPopUp.Current.ShowToastMessage(ex.Message);
                 }
 
-            }).Wait();
+            });
 
             // This is still the fresh Stat unless GetStat succeeded.
             return stat;
