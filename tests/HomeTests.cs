@@ -155,6 +155,51 @@ namespace GaldeVo.WaxWallet.Tests
             }
         }
 
+        [Fact]
+        public void BackOnTheWalletTabLeavesTheAppAfterTheWalletTabWasOpenedByItsTap()
+        {
+            using (var user = new ReturningUser(("walletbob111", BobKey)))
+            {
+                var app = user.App;
+                var tabs = user.Home.FindByName<Grid>("tabs");
+                foreach (var tab in new[] { "nft", "wallet" })
+                {
+                    ReturningUser.Tap(app, user.Home.FindByName<View>(tab + "Tab"));
+                    Assert.True(app.WaitFor(() => string.Equals(user.Home.ActiveTab, tab, StringComparison.OrdinalIgnoreCase), AppFixture.Timeout));
+                    app.RunOnUiAsync(() => Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAllAsync()).Wait();
+                }
+                var shown = tabs.Children.Single();
+                Assert.False(app.RunOnUi(() => app.MainPage.SendBackButtonPressed()));
+                Assert.Same(shown, tabs.Children.Single());
+            }
+        }
+
+        [Fact]
+        public void TheBalancePanelReadsTheStoredBalanceAlikeInACommaDecimalLocale()
+        {
+            using (var user = new ReturningUser(("walletbob111", BobKey)))
+            {
+                var app = user.App;
+                Essentials.SecureStorage.SetAsync("TLOS_PRICE_USD", "0.2").Wait();
+                Essentials.SecureStorage.SetAsync("ACTIVE_WALLET_TELOS_BALANCE", "{TelosMain:'12.5000 TLOS',TelosStaked:'0.0000 TLOS',TelosUnStaked:'0.0000 TLOS',TelosVoteStaked:'0.0000 TLOS'}").Wait();
+                var culture = app.RunOnUi(() => CultureInfo.CurrentCulture);
+                var comma = new CultureInfo("de-DE");
+                try
+                {
+                    app.RunOnUi(() => { CultureInfo.CurrentCulture = comma; ReturningUser.Tap(app, user.Home.FindByName<View>("valuesPanel")); });
+                    Assert.True(app.WaitFor(() => app.Popups.SingleOrDefault() is Popup_Home_WalletDetails, AppFixture.Timeout));
+                }
+                finally
+                {
+                    app.RunOnUi(() => CultureInfo.CurrentCulture = culture);
+                    Essentials.SecureStorage.Remove("TLOS_PRICE_USD");
+                    Essentials.SecureStorage.Remove("ACTIVE_WALLET_TELOS_BALANCE");
+                }
+                Assert.Contains(2.5m.ToString("0.######", comma), app.RunOnUi(() => app.Popups.Single().Descendants().OfType<Label>().Select(label => label.Text).ToList()));
+                app.RunOnUiAsync(() => Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAllAsync()).Wait();
+            }
+        }
+
         // The header shows the account's WAX balance from the node in USD at the price service's rate; the wallet list
         // row (when given) shows the balance and that price.
         static bool ShowsBalanceOf(string account, Home home, List<Element> row)

@@ -200,6 +200,19 @@ namespace GaldeVo.WaxWallet.Tests
             WaitForHome(app);
         }
 
+        [Fact]
+        public void BackOnCreateOrImportGoesBackToThePinPageAndStaysThere()
+        {
+            foreach (var open in new Func<AppHandle, Page>[] { OpenCreateAccount, OpenImportAccount })
+            {
+                var app = NewUser();
+                open(app);
+                app.RunOnUi(() => app.MainPage.SendBackButtonPressed());
+                Assert.True(app.WaitFor(() => app.Page is SetaPin, AppFixture.Timeout), $"shown: {app.Page}");
+                Assert.False(app.WaitFor(() => !(app.Page is SetaPin), TimeSpan.FromSeconds(1)), $"shown: {app.Page}");
+            }
+        }
+
         // A new user (with the device as presetDevice leaves it) taps the sign-in page's button and sets the PIN; the
         // account the backend made is stored.
         static void CreateThrough(string button, Action presetDevice)

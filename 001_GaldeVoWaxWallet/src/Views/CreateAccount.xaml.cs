@@ -40,8 +40,8 @@ namespace GaldeVo.WaxWallet.Views
                 Navigation.RemovePage(backPages);
                 Navigation.PopAsync();
 
-                // Returning false lets the platform continue its default back handling as well.
-                return false;
+                // Returning true marks the press as handled, so the platform pops nothing more.
+                return true;
             }
             catch (Exception e)
             {

@@ -194,11 +194,12 @@ namespace GaldeVo.WaxWallet.Views
                 if(balanceObj != null)
                 {
                     // Each balance string must hold a number followed by a space, e.g. "12.5000
-                    // TLOS" gives 12.5. IndexOf returns -1 when there is no space, and Substring
-                    // then throws, so all four fields need that form.
-                    var str = Math.Round(Convert.ToDouble(balanceObj.TelosMain.Substring(0, balanceObj.TelosMain.IndexOf(" ")))
-                        + Convert.ToDouble(balanceObj.TelosStaked.Substring(0, balanceObj.TelosStaked.IndexOf(" "))) + Convert.ToDouble(balanceObj.TelosUnStaked.Substring(0, balanceObj.TelosUnStaked.IndexOf(" ")))
-                        + Convert.ToDouble(balanceObj.TelosVoteStaked.Substring(0, balanceObj.TelosVoteStaked.IndexOf(" "))), 5);
+                    // TLOS" gives 12.5, read with the invariant culture like the price above.
+                    // IndexOf returns -1 when there is no space, and Substring then throws, so all
+                    // four fields need that form.
+                    var str = Math.Round(Convert.ToDouble(balanceObj.TelosMain.Substring(0, balanceObj.TelosMain.IndexOf(" ")), CultureInfo.InvariantCulture)
+                        + Convert.ToDouble(balanceObj.TelosStaked.Substring(0, balanceObj.TelosStaked.IndexOf(" ")), CultureInfo.InvariantCulture) + Convert.ToDouble(balanceObj.TelosUnStaked.Substring(0, balanceObj.TelosUnStaked.IndexOf(" ")), CultureInfo.InvariantCulture)
+                        + Convert.ToDouble(balanceObj.TelosVoteStaked.Substring(0, balanceObj.TelosVoteStaked.IndexOf(" ")), CultureInfo.InvariantCulture), 5);
 
                     // Worked example: a total of 12.5 tokens at a stored price of 0.2 gives 2.5,
                     // shown as "2.5". The format drops trailing zeros and has no "$", unlike the
@@ -217,7 +218,7 @@ namespace GaldeVo.WaxWallet.Views
         /// </summary>
         async void WalletTabtap_Tapped(object sender, EventArgs e)
         {
-            var popupManageWallet = new Popup_Home_ManageTokens(Height);
+            var popupManageWallet = new Popup_Home_ManageTokens(this, Height);
             await PopupNavigation.Instance.PushAsync(popupManageWallet);
         }
 
@@ -302,7 +303,7 @@ namespace GaldeVo.WaxWallet.Views
             }
             else if (active == "Explore")
             {
-                tabs.Children.Add(new Home_Explore());
+                tabs.Children.Add(new Home_Explore(this));
 
                 walletTab_icon.Source = ImageSource.FromFile("tabContainer_01.png");
                 walletTab_title.TextColor = notactiveTabColor;
@@ -498,19 +499,21 @@ namespace GaldeVo.WaxWallet.Views
 		//	Access: Protected
 		protected override bool OnBackButtonPressed()
 		{
-			if (ActiveTab == $"Wallets")
+			if (ActiveTab == $"Wallet")
 			{
 				// Closing the main window of the current process stands in for exiting the app
-				// when the wallet list is already showing.
+				// when the wallet list is already showing; on a phone it does nothing, so the
+				// press is left to the platform, whose own back handling leaves the app.
 				var currentProcess = System.Diagnostics.Process.GetCurrentProcess();
 				currentProcess.CloseMainWindow();
+				return false;
 			}
 			else
 			{
-				SwitchTab($"Wallets");
+				SwitchTab($"Wallet");
 			}
-			// Returning true marks the press as handled, so the platform never runs its own back
-			// navigation, even after the process is asked to close.
+			// Returning true marks the tab switch as handled, so the platform runs no back
+			// navigation of its own.
 			return true;
 		}
 
@@ -563,7 +566,7 @@ namespace GaldeVo.WaxWallet.Views
 				// The new tab starts at opacity 0 and is the only child after removal, so this
 				// fades in the view just added.
 				await tabs.Children.FirstOrDefault().FadeTo(1, 300);
-				this.ActiveTab = "wallet";
+				this.ActiveTab = "Wallet";
 			}
 		}
 

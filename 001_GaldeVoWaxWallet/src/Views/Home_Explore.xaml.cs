@@ -9,11 +9,11 @@ namespace GaldeVo.WaxWallet.Views
     public partial class Home_Explore : PopupFrameRadius
     {
         private Home_Explore_ViewModel ViewModel;
-        public Home_Explore()
+        public Home_Explore(Page parentPage)
         {
             // Builds the XAML controls before the view model is bound to them.
             InitializeComponent();
-            ViewModel = new Home_Explore_ViewModel((Page)Parent);
+            ViewModel = new Home_Explore_ViewModel(parentPage);
             BindingContext = ViewModel;
         }
 

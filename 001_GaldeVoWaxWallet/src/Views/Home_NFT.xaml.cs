@@ -49,16 +49,18 @@ namespace GaldeVo.WaxWallet.Views
         {
             try
             {
-                // Reload only when this panel sits inside a Home page; any exception from the
-                // lookup or the reload is swallowed.
+                // Reload only when this panel sits inside a Home page; otherwise, or when the
+                // lookup or the reload throws, the spinner is stopped.
                 Home current = this.GetParentPage() as Home;
                 if (current != null)
                 {
                     current.RefreshNFTs();
                 }
+                else
+                    assetsList.IsRefreshing = false;
             }catch(Exception)
             {
-
+                assetsList.IsRefreshing = false;
             }
         }
     }

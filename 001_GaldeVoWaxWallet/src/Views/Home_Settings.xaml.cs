@@ -102,6 +102,8 @@ namespace GaldeVo.WaxWallet.Views
         public Home_Settings()
         {
             InitializeComponent();
+            ViewModel = new Home_Settings_ViewModel(ParentPage);
+            this.BindingContext = ViewModel;
 
             var keyManagementTap = new TapGestureRecognizer();
             // The PIN screen is pushed first and is told to go on to key management afterwards, so

@@ -29,9 +29,9 @@ namespace GaldeVo.WaxWallet.Views
 		protected override bool OnBackButtonPressed()
 		{
 
-		     // Pushes a new Home page onto the stack rather than popping, so each back press
-		     // deepens navigation. Returning true stops the platform's default back handling.
-		     Navigation.PushAsync(new Home("Settings"));
+		     // Goes back to the Home page below, which still shows its settings tab, past the PIN
+		     // page. Returning true stops the platform's default back handling.
+		     Navigation.PopToRootAsync();
 		     return true;
 		}
 

@@ -39,12 +39,14 @@ namespace GaldeVo.WaxWallet.Views
                 }
 
                 Navigation.PopAsync();
+                // Returning true marks the press as handled, so the platform pops nothing more.
+                return true;
             }
             catch (Exception)
             {
 
             }
-            // Returning false hands the back press on to the default handling as well.
+            // Only when nothing was popped does the back press go on to the default handling.
             return false;
         }
     }

@@ -53,11 +53,11 @@ namespace GaldeVo.WaxWallet.Views
 
         protected override bool OnBackButtonPressed()
         {
-            // Returning true consumes Back, so the page is never popped; instead the main window
-            // is asked to close, which quits the app.
+            // Closing the main window does nothing on a phone, so Back is left to the platform,
+            // which pops this page or, at the root, leaves the app.
             Process.GetCurrentProcess().CloseMainWindow();
 
-            return true;
+            return false;
         }
     }
 }

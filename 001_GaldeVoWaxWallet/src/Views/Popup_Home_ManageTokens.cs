@@ -13,7 +13,7 @@ namespace GaldeVo.WaxWallet.Views
     public partial class Popup_Home_ManageTokens : PopupPage
     {
         Popup_Home_ManageTokens_ViewModel ViewModel;
-        public Popup_Home_ManageTokens(double height = 800)
+        public Popup_Home_ManageTokens(Page page, double height = 800)
         {
             InitializeComponent();
 
@@ -21,9 +21,9 @@ namespace GaldeVo.WaxWallet.Views
             // 667 of offset; a larger height shows less of the sheet.
             popupModalStack.Margin = new Thickness( 0,  ( height / 1.2 ), 0, 0 );
 
-            // Parent is read right after construction, before the page is pushed, so the view
-            // model may receive null here.
-            ViewModel = new Popup_Home_ManageTokens_ViewModel( ( Page )Parent );
+            // The view model gets the page the popup is shown over; Parent is still null while
+            // the popup is built.
+            ViewModel = new Popup_Home_ManageTokens_ViewModel( page );
             BindingContext = ViewModel;
         }
     }

@@ -51,9 +51,9 @@ namespace GaldeVo.WaxWallet.Views
                 DrawPoints();
             }
             
-			// The first availability check blocks on .Result; the block runs only for returning
-			// users on the login flow, never on first run or PIN creation.
-			if (CrossFingerprint.Current.IsAvailableAsync().Result && !ViewModel.IsFirstRun && !ViewModel.IsCreate) {
+			// The first availability check is awaited; the block runs only for returning users
+			// on the login flow, never on first run or PIN creation.
+			if (await CrossFingerprint.Current.IsAvailableAsync() && !ViewModel.IsFirstRun && !ViewModel.IsCreate) {
                 // Read before the try so the account lookup still runs when fingerprint login is
                 // off; the stored preference only gates the prompt.
                 var isEnabled = CrossSettings.Current.GetValueOrDefault("FingerPrint", false); 
