@@ -14,12 +14,14 @@ namespace GaldeVo.WaxWallet.Tests
         [Fact]
         public void StoredPinHashMatchesOnlyTheSamePin()
         {
-            // What the import job stores and what the unlock job compares (SetPinViewModel joins the digits).
+            // What the import job stores and what the unlock job compares (SetPinViewModel joins the digits), and a
+            // PIN stored in the earlier form (plain SHA-256).
             var account = new AccountModel { Pin = "123456" };
             account.SecurePin();
+            var earlier = new AccountModel { SecuredPin = StringHelper.StringSha256Hash("123456") };
 
-            Assert.Equal(account.SecuredPin, StringHelper.StringSha256Hash(string.Join("", new[] { 1, 2, 3, 4, 5, 6 })));
-            Assert.NotEqual(account.SecuredPin, StringHelper.StringSha256Hash("123465"));
+            Assert.True(account.IsSecuredPin(string.Join("", new[] { 1, 2, 3, 4, 5, 6 })) && earlier.IsSecuredPin("123456"));
+            Assert.False(account.IsSecuredPin("123465") || earlier.IsSecuredPin("123465"));
         }
 
         [Fact]

@@ -139,7 +139,8 @@ namespace GaldeVo.WaxWallet.Tests
 
             WaitForHome(app);
             var stored = App.Database.GeAccountsAsync().Result.Single();
-            Assert.Equal(("walletcarol1", StringHelper.StringSha256Hash("123456")), (stored.AccountName, stored.SecuredPin));
+            Assert.Equal("walletcarol1", stored.AccountName);
+            Assert.NotEqual(StringHelper.StringSha256Hash("123456"), stored.SecuredPin);
             Assert.Equal(CarolKey, Xamarin.Essentials.SecureStorage.GetAsync("AccountId_" + stored.ID).Result);
         }
 
@@ -188,6 +189,15 @@ namespace GaldeVo.WaxWallet.Tests
             TypePin(app, "123456");
             WaitForHome(app);
             Assert.Equal(AppFixture.Servers.Url.TrimEnd('/'), App.CurrentAPI.TrimEnd('/'));
+        }
+
+        [Fact]
+        public void ATapWhileTheSixthDigitIsCheckedIsDropped()
+        {
+            var app = ReturningUser(null);
+            var page = app.Page;
+            app.RunOnUi(() => { foreach (var digit in "1234566") Buttons(page).First(button => button.Text == digit.ToString()).SendClicked(); });
+            WaitForHome(app);
         }
 
         [Fact]

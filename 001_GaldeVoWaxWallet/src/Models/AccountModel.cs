@@ -4,6 +4,7 @@ using SQLite;
 using System;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
+using System.Security.Cryptography;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
 
@@ -55,9 +56,35 @@ namespace GaldeVo.WaxWallet.Models
         [Required]
         public string PrivateKey { get => mPrivateKey; set { mPrivateKey = value; RaisePropertyChanged(nameof(PrivateKey)); } }
 
+        const int PinHashIterations = 100000;
+
+        /// <summary>
+        /// Stores the PIN as "iterations.salt.hash" (base64): PBKDF2-SHA256 with a random salt.
+        /// </summary>
         public void SecurePin()
         {
-            SecuredPin = StringHelper.StringSha256Hash(Pin);
+            var salt = new byte[16];
+            using (var random = RandomNumberGenerator.Create())
+                random.GetBytes(salt);
+            SecuredPin = $"{PinHashIterations}.{Convert.ToBase64String(salt)}.{Convert.ToBase64String(PinHash(Pin, salt, PinHashIterations))}";
+        }
+
+        /// <summary>
+        /// Whether pin is the secured PIN; a SecuredPin stored before salting (the plain SHA-256
+        /// hex of the PIN) still matches.
+        /// </summary>
+        public bool IsSecuredPin(string pin)
+        {
+            var parts = SecuredPin?.Split('.');
+            if (parts?.Length != 3)
+                return SecuredPin == StringHelper.StringSha256Hash(pin);
+            return Convert.ToBase64String(PinHash(pin, Convert.FromBase64String(parts[1]), int.Parse(parts[0]))) == parts[2];
+        }
+
+        static byte[] PinHash(string pin, byte[] salt, int iterations)
+        {
+            using (var pbkdf2 = new Rfc2898DeriveBytes(pin, salt, iterations, HashAlgorithmName.SHA256))
+                return pbkdf2.GetBytes(32);
         }
 
         public async Task SavePrivateKey()

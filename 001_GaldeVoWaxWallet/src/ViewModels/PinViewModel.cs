@@ -145,7 +145,9 @@ namespace GaldeVo.WaxWallet.ViewModels
         {
             try
             {
-                if (sender != null)
+                // A tap while an earlier one is still running (the delay or ProcessPin below) is
+                // dropped, so the PIN never grows past six digits.
+                if (sender != null && !IsBusy)
                 {
                     IsBusy = true;
                     sender = null;
@@ -176,6 +178,7 @@ namespace GaldeVo.WaxWallet.ViewModels
             catch (System.Exception ex)
             {
                 CrashLogger.Report(ex);
+                IsBusy = false;
             }
         }
     }

@@ -474,10 +474,9 @@ namespace GaldeVo.WaxWallet.ViewModels
                     // stored hash from matching.
                     string key = string.Join("", Pin);
 
-                    // The entered PIN is never compared directly, only as a SHA-256 hash of the
-                    // joined digits against the stored SecuredPin. A mismatch leaves the user on
-                    // this screen.
-                    if (App.CurrentAccount.SecuredPin == StringHelper.StringSha256Hash(key))
+                    // The entered PIN is never compared directly, only hashed the way the stored
+                    // SecuredPin was. A mismatch leaves the user on this screen.
+                    if (App.CurrentAccount.IsSecuredPin(key))
                     {
                         // For KeyDetail the screen closes its own modal instead of pushing a new
                         // page, and the static IsAuthenticated flag is set first so it is already
