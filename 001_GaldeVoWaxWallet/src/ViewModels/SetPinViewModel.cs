@@ -164,6 +164,7 @@ namespace GaldeVo.WaxWallet.ViewModels
             set
             {
                 _isVisibleFingerprint = value;
+                RaisePropertyChanged(nameof(IsVisibleFingerprint));
             }
         }
 
