@@ -48,6 +48,19 @@ namespace GaldeVo.WaxWallet.Tests
         }
 
         [Fact]
+        public void ShareImageThatFailsToLoadThrowsAndKeepsTheEarlierFile()
+        {
+            AppFixture.Launch();
+            var share = DependencyService.Get<IShare>();
+            share.ShareImage("logowithouttext.png", ImageSource.FromFile("logowithouttext.png")).Wait();
+            var requests = Xamarin.Essentials.Share.DeviceRequests.Count;
+
+            Assert.ThrowsAny<System.Exception>(() => share.ShareImage("logowithouttext.png", ImageSource.FromFile("missing.png")).Wait());
+            Assert.Equal(requests, Xamarin.Essentials.Share.DeviceRequests.Count);
+            Png.Open(Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads + "/logowithouttext.png").AbsolutePath);
+        }
+
+        [Fact]
         public void RenderersLeaveTheNativeViewsAsTheirCodeSays()
         {
             var app = AppFixture.Launch();

@@ -19,7 +19,7 @@ namespace GaldeVo.WaxWallet.Droid.Helpers
          /// <summary>
          /// Saves the image as a PNG in the public Downloads folder under the given name, then
          /// opens the system share sheet for that file. Only file, stream and URI image sources can
-         /// be loaded; any other kind throws.
+         /// be loaded; any other kind throws, as does an image that fails to load.
          /// </summary>
          public async Task ShareImage(string name, ImageSource imageSource)
          {
@@ -41,6 +41,8 @@ namespace GaldeVo.WaxWallet.Droid.Helpers
             }
             
              Bitmap bmp = await ish.LoadImageAsync(imageSource, Plugin.CurrentActivity.CrossCurrentActivity.Current.AppContext);
+             if (bmp == null)
+                 throw new System.IO.IOException("The image could not be loaded.");
              // The name becomes a file inside Downloads, and FileMode.Create overwrites an
              // existing file with that name.
              var sdCardPath = Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads + Java.IO.File.Separator + name);
