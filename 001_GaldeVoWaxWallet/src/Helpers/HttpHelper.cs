@@ -46,9 +46,8 @@ namespace GaldeVo.WaxWallet.Helpers
         /// </summary>
         public static Res Post<Req, Res>(string url, Req contentValue, string token = "")
         {
-            // Unlike the other methods this client is not disposed and no base address is set, so
-            // url must be absolute.
-            var client = new HttpClient();
+            // Unlike the other methods no base address is set, so url must be absolute.
+            using var client = new HttpClient();
             try
             {
                 // An empty or null token sends no Authorization header.

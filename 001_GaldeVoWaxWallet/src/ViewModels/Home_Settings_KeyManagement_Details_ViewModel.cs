@@ -121,7 +121,6 @@ namespace GaldeVo.WaxWallet.ViewModels
                     Popup.SetBinding(PopupMenu.ItemsSourceProperty, nameof(PopupMenuViewModel.KeyManagementPrivateVisible));
                 else
                     Popup.SetBinding(PopupMenu.ItemsSourceProperty, nameof(PopupMenuViewModel.KeyManagementPrivateHiden));
-                _PrivateIsVisible = false;
             }
             get { return _PrivateIsVisible; }
         }
