@@ -51,107 +51,75 @@ namespace GaldeVo.WaxWallet.Tests
         [Fact]
         public void ScannedSigningRequestIsListedAndConfirmPushesItsActionsCancelDiscardsIt()
         {
-            using (var user = new ReturningUser(("walletalice1", NftTests.AliceKey)))
+            var bobBefore = WaxBalance("walletbob111");
+            OnSignTab(QrPicture(TransferRequest("walletbob111", "0.10000000 WAX", "esr test")), (app, sign, viewModel) =>
             {
-                var app = user.App;
-                var sign = OpenSignTab(app);
-                var viewModel = (Home_Sign_ViewModel)sign.BindingContext;
-                var bobBefore = WaxBalance("walletbob111");
-                try
-                {
-                    ZXing.Mobile.MobileBarcodeScanner.DevicePicture = QrPicture(TransferRequest("walletbob111", "0.10000000 WAX", "esr test"));
-                    app.RunOnUi(() => Button(sign, viewModel.ScanQrCommand).SendClicked());
-                    Assert.True(app.WaitFor(() => viewModel.TrxReady && !viewModel.IsBusy, AppFixture.Timeout));
-                    var list = app.RunOnUi(() => sign.Descendants().OfType<ListView>().Single());
-                    Assert.True(list.IsVisible);
-                    var action = list.ItemsSource.Cast<SignTrx>().Single();
-                    Assert.Equal(("eosio.token", "transfer", "walletalice1", "active", "walletalice1", "walletbob111"),
-                        (action.Account, action.Name, action.Actor, action.Permission, action.Data["from"], action.Data["to"]));
-                    app.RunOnUi(() => Button(sign, viewModel.CancelCommand).SendClicked());
-                    Assert.False(viewModel.TrxReady);
+                app.RunOnUi(() => Button(sign, viewModel.ScanQrCommand).SendClicked());
+                Assert.True(app.WaitFor(() => viewModel.TrxReady && !viewModel.IsBusy, AppFixture.Timeout));
+                var list = app.RunOnUi(() => sign.Descendants().OfType<ListView>().Single());
+                Assert.True(list.IsVisible);
+                var action = list.ItemsSource.Cast<SignTrx>().Single();
+                Assert.Equal(("eosio.token", "transfer", "walletalice1", "active", "walletalice1", "walletbob111"),
+                    (action.Account, action.Name, action.Actor, action.Permission, action.Data["from"], action.Data["to"]));
+                app.RunOnUi(() => Button(sign, viewModel.CancelCommand).SendClicked());
+                Assert.False(viewModel.TrxReady);
 
-                    app.RunOnUi(() => Button(sign, viewModel.ScanQrCommand).SendClicked());
-                    Assert.True(app.WaitFor(() => viewModel.TrxReady && !viewModel.IsBusy, AppFixture.Timeout));
-                    app.RunOnUi(() => Button(sign, viewModel.ConfirmCommand).SendClicked());
-                    Assert.True(app.WaitFor(() => app.Screen is Popup_CreateTransaction_CompleteMessage, AppFixture.Timeout), $"shown: {app.Screen}");
-                    Assert.Equal(bobBefore + 0.1m, WaxBalance("walletbob111"));
-                    app.RunOnUi(() => app.Screen.FindByName<Button>("okBtn").SendClicked());
-                    Assert.True(app.WaitFor(() => app.Screen is Home, AppFixture.Timeout), $"shown: {app.Screen}");
-                }
-                finally
-                {
-                    ZXing.Mobile.MobileBarcodeScanner.DevicePicture = null;
-                }
-            }
+                app.RunOnUi(() => Button(sign, viewModel.ScanQrCommand).SendClicked());
+                Assert.True(app.WaitFor(() => viewModel.TrxReady && !viewModel.IsBusy, AppFixture.Timeout));
+                app.RunOnUi(() => Button(sign, viewModel.ConfirmCommand).SendClicked());
+                Assert.True(app.WaitFor(() => app.Screen is Popup_CreateTransaction_CompleteMessage, AppFixture.Timeout), $"shown: {app.Screen}");
+                Assert.Equal(bobBefore + 0.1m, WaxBalance("walletbob111"));
+                app.RunOnUi(() => app.Screen.FindByName<Button>("okBtn").SendClicked());
+                Assert.True(app.WaitFor(() => app.Screen is Home, AppFixture.Timeout), $"shown: {app.Screen}");
+            });
         }
 
         [Fact]
-        public void CancelledScanShowsTheCancelMessageAndParsesNothing()
+        public void ScanThatIsCancelledOrDoesNotParseLeavesNothingToConfirm()
         {
-            using (var user = new ReturningUser(("walletalice1", NftTests.AliceKey)))
-            {
-                var app = user.App;
-                var sign = OpenSignTab(app);
-                var viewModel = (Home_Sign_ViewModel)sign.BindingContext;
-                app.RunOnUi(() => Button(sign, viewModel.ScanQrCommand).SendClicked());
-
-                AlertArguments alert = null;
-                Assert.True(app.WaitFor(() => (alert = app.Dialogs.OfType<AlertArguments>().FirstOrDefault()) != null, AppFixture.Timeout));
-                Assert.Equal("The scan was cancelled.", alert.Message);
-                alert.SetResult(false);
-                Assert.False(viewModel.TrxReady);
-                Assert.Empty(viewModel.SignTrxs);
-            }
+            foreach (var (picture, message) in new (byte[], string)[] { (null, "The scan was cancelled."), (QrPicture("esr:not-a-request"), null) })
+                OnSignTab(picture, (app, sign, viewModel) =>
+                {
+                    app.RunOnUi(() => Button(sign, viewModel.ScanQrCommand).SendClicked());
+                    AlertArguments alert = null;
+                    Assert.True(app.WaitFor(() => (alert = app.Dialogs.OfType<AlertArguments>().FirstOrDefault()) != null && !viewModel.IsBusy, AppFixture.Timeout));
+                    Assert.Equal(message ?? alert.Message, alert.Message);
+                    alert.SetResult(false);
+                    Assert.False(viewModel.TrxReady);
+                    Assert.Empty(viewModel.SignTrxs);
+                });
         }
 
         [Fact]
         public void ConfirmErrorsWithoutDetailsOrJsonGetTheirAlertAndPushNothing()
         {
-            using (var user = new ReturningUser(("walletalice1", NftTests.AliceKey)))
+            var bobBefore = WaxBalance("walletbob111");
+            OnSignTab(QrPicture(TransferRequest("walletbob111", "0.10000000 WAX", "esr error test")), (app, sign, viewModel) =>
             {
-                var app = user.App;
-                var sign = OpenSignTab(app);
-                var viewModel = (Home_Sign_ViewModel)sign.BindingContext;
-                var bobBefore = WaxBalance("walletbob111");
-                try
-                {
-                    ZXing.Mobile.MobileBarcodeScanner.DevicePicture = QrPicture(TransferRequest("walletbob111", "0.10000000 WAX", "esr error test"));
-                    app.RunOnUi(() => Button(sign, viewModel.ScanQrCommand).SendClicked());
-                    Assert.True(app.WaitFor(() => viewModel.TrxReady && !viewModel.IsBusy, AppFixture.Timeout));
-                    foreach (var (status, body, message) in new[] { (500, "{\"error\":{\"code\":1,\"what\":\"node failed\",\"details\":[]}}", "node failed"), (502, "bad gateway", "[502] bad gateway") })
-                        using (new FailingNode("/v1/chain/push_transaction", status, body))
-                        {
-                            app.RunOnUi(() => Button(sign, viewModel.ConfirmCommand).SendClicked());
-                            AlertArguments alert = null;
-                            Assert.True(app.WaitFor(() => (alert = app.Dialogs.OfType<AlertArguments>().FirstOrDefault(a => a.Message == message)) != null && !viewModel.IsBusy, AppFixture.Timeout), message);
-                            alert.SetResult(false);
-                        }
-                    Assert.Equal(bobBefore, WaxBalance("walletbob111"));
-                }
-                finally
-                {
-                    ZXing.Mobile.MobileBarcodeScanner.DevicePicture = null;
-                }
-            }
+                app.RunOnUi(() => Button(sign, viewModel.ScanQrCommand).SendClicked());
+                Assert.True(app.WaitFor(() => viewModel.TrxReady && !viewModel.IsBusy, AppFixture.Timeout));
+                foreach (var (status, body, message) in new[] { (500, "{\"error\":{\"code\":1,\"what\":\"node failed\",\"details\":[]}}", "node failed"), (502, "bad gateway", "[502] bad gateway") })
+                    using (new FailingNode("/v1/chain/push_transaction", status, body))
+                    {
+                        app.RunOnUi(() => Button(sign, viewModel.ConfirmCommand).SendClicked());
+                        AlertArguments alert = null;
+                        Assert.True(app.WaitFor(() => (alert = app.Dialogs.OfType<AlertArguments>().FirstOrDefault(a => a.Message == message)) != null && !viewModel.IsBusy, AppFixture.Timeout), message);
+                        alert.SetResult(false);
+                    }
+                Assert.Equal(bobBefore, WaxBalance("walletbob111"));
+            });
         }
 
-        [Fact]
-        public void ScannedCodeThatDoesNotParseLeavesNothingToConfirm()
+        // A returning walletalice1 on the sign tab, whose camera sees the picture given (none: the scan is cancelled).
+        static void OnSignTab(byte[] picture, Action<AppHandle, Home_Sign, Home_Sign_ViewModel> test)
         {
             using (var user = new ReturningUser(("walletalice1", NftTests.AliceKey)))
             {
-                var app = user.App;
-                var sign = OpenSignTab(app);
-                var viewModel = (Home_Sign_ViewModel)sign.BindingContext;
+                var sign = OpenSignTab(user.App);
                 try
                 {
-                    ZXing.Mobile.MobileBarcodeScanner.DevicePicture = QrPicture("esr:not-a-request");
-                    app.RunOnUi(() => Button(sign, viewModel.ScanQrCommand).SendClicked());
-                    AlertArguments alert = null;
-                    Assert.True(app.WaitFor(() => (alert = app.Dialogs.OfType<AlertArguments>().FirstOrDefault()) != null && !viewModel.IsBusy, AppFixture.Timeout));
-                    alert.SetResult(false);
-                    Assert.False(viewModel.TrxReady);
-                    Assert.Empty(viewModel.SignTrxs);
+                    ZXing.Mobile.MobileBarcodeScanner.DevicePicture = picture;
+                    test(user.App, sign, (Home_Sign_ViewModel)sign.BindingContext);
                 }
                 finally
                 {

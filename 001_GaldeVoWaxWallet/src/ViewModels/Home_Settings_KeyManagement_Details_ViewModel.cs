@@ -121,6 +121,7 @@ namespace GaldeVo.WaxWallet.ViewModels
                     Popup.SetBinding(PopupMenu.ItemsSourceProperty, nameof(PopupMenuViewModel.KeyManagementPrivateVisible));
                 else
                     Popup.SetBinding(PopupMenu.ItemsSourceProperty, nameof(PopupMenuViewModel.KeyManagementPrivateHiden));
+                _PrivateIsVisible = false;
             }
             get { return _PrivateIsVisible; }
         }
