@@ -32,6 +32,25 @@ namespace GaldeVo.WaxWallet.Tests
         {
             return Host.Launch(new HostOptions { DataFolder = DataFolder, Servers = Servers.Url });
         }
+
+        // Waits for an alert with the message and the view model no longer busy, then answers the open alerts.
+        public static void AlertShown(AppHandle app, ViewModels.Core.BaseViewModel viewModel, string message)
+        {
+            Assert.True(app.WaitFor(() => app.Dialogs.OfType<AlertArguments>().Any(a => a.Message == message) && !viewModel.IsBusy, Timeout),
+                string.Join(" | ", app.Dialogs.OfType<AlertArguments>().Select(a => a.Message)));
+            app.RunOnUi(() => app.Dialogs.OfType<AlertArguments>().ToList().ForEach(a => a.SetResult(false)));
+        }
+
+        // Taps while the node holds its answers (the test holds the servers' state): whether the main thread still answers.
+        public static bool MainThreadFreeWhileTheNodeWaits(AppHandle app, Action tap)
+        {
+            lock (Servers.State.Lock)
+            {
+                app.RunOnUiAsync(() => { tap(); return System.Threading.Tasks.Task.CompletedTask; });
+                System.Threading.Thread.Sleep(1000);
+                return app.RunOnUiAsync(() => System.Threading.Tasks.Task.CompletedTask).Wait(TimeSpan.FromSeconds(2));
+            }
+        }
     }
 
     // A returning user whose stored accounts (the first is the active one) are those given, stored as the app's import

@@ -102,9 +102,7 @@ namespace GaldeVo.WaxWallet.Tests
                     using (new FailingNode("/v1/chain/push_transaction", status, body))
                     {
                         app.RunOnUi(() => Button(sign, viewModel.ConfirmCommand).SendClicked());
-                        AlertArguments alert = null;
-                        Assert.True(app.WaitFor(() => (alert = app.Dialogs.OfType<AlertArguments>().FirstOrDefault(a => a.Message == message)) != null && !viewModel.IsBusy, AppFixture.Timeout), message);
-                        alert.SetResult(false);
+                        AppFixture.AlertShown(app, viewModel, message);
                     }
                 Assert.Equal(bobBefore, WaxBalance("walletbob111"));
             });

@@ -155,7 +155,7 @@ namespace GaldeVo.WaxWallet.Tests
             var tooMuch = (BalanceAndQuota().Balance + cpuBefore + 1000).ToString(CultureInfo.InvariantCulture);
             app.RunOnUi(() => update.FindByName<Entry>("CPU_box").Text = tooMuch);
             Plugin.Toast.CrossToastPopUp.DeviceToasts.Clear();
-            Assert.True(MainThreadFreeWhileTheNodeWaits(() => update.FindByName<Button>("updateValues").SendClicked()));
+            Assert.True(AppFixture.MainThreadFreeWhileTheNodeWaits(app, () => update.FindByName<Button>("updateValues").SendClicked()));
             Assert.True(app.WaitFor(() => Dialog() != null, AppFixture.Timeout), $"shown: {app.Page}");
             Assert.Equal("assertion failure with message: overdrawn balance", ((AlertArguments)Dialog()).Message);
             var updated = DependencyService.Get<ITranslator>().Translate("STAKE_UPDATED");
@@ -188,7 +188,7 @@ namespace GaldeVo.WaxWallet.Tests
             var ram = Panel<AccountRescources_RAM>();
             using (new FailingNode("/v1/chain/get_table_rows", 500, "{\"error\":{\"code\":3010001,\"details\":[{\"message\":\"rammarket unreadable\"}]}}"))
             {
-                Assert.True(MainThreadFreeWhileTheNodeWaits(() => ram.FindByName<Button>("UpdateRAM").SendClicked()));
+                Assert.True(AppFixture.MainThreadFreeWhileTheNodeWaits(app, () => ram.FindByName<Button>("UpdateRAM").SendClicked()));
                 Assert.True(app.WaitFor(() => Dialog() != null, AppFixture.Timeout), $"shown: {app.Page}");
             }
             Assert.Equal("rammarket unreadable", ((AlertArguments)Dialog()).Message);
@@ -227,17 +227,6 @@ namespace GaldeVo.WaxWallet.Tests
                 && !resources.ViewModel.IsRefreshing && panel.FindByName<Label>("ratio").Text != "0 / 0 ms Left" && panel.FindByName<Label>("ratio").Text != " / ", AppFixture.Timeout),
                 $"panels: {string.Join(", ", resources.FindByName<Grid>("tabbsDetails").Children)}; {Dialog()}");
             return panel;
-        }
-
-        // Taps while the node holds its answers (the test holds the servers' state): the main thread must still answer.
-        bool MainThreadFreeWhileTheNodeWaits(Action tap)
-        {
-            lock (AppFixture.Servers.State.Lock)
-            {
-                app.RunOnUiAsync(() => { tap(); return System.Threading.Tasks.Task.CompletedTask; });
-                System.Threading.Thread.Sleep(1000);
-                return app.RunOnUiAsync(() => System.Threading.Tasks.Task.CompletedTask).Wait(TimeSpan.FromSeconds(2));
-            }
         }
 
         Page OpenUpdateStake<T>(string tab, Func<T> panel) where T : View

@@ -111,7 +111,7 @@ namespace GaldeVo.WaxWallet.Tests
                     using (new FailingNode("/v1/chain/push_transaction", status, body))
                     {
                         app.RunOnUi(() => ((IButtonController)Find<Button>(app.Page).First(b => b.Command == vm.ConfirmCommand)).SendClicked());
-                        AlertShown(app, vm, message);
+                        AppFixture.AlertShown(app, vm, message);
                     }
                 Assert.IsType<CreateTransaction_ConfirmAndSend>(app.Page);
                 Assert.Equal(pushed, HistoryCount());
@@ -179,12 +179,6 @@ namespace GaldeVo.WaxWallet.Tests
         static readonly (int, string, string)[] NodeErrors =
             { (500, "{\"error\":{\"code\":1,\"what\":\"node failed\",\"details\":[]}}", "node failed"), (502, "bad gateway", "502: bad gateway") };
 
-        static void AlertShown(AppHandle app, GaldeVo.WaxWallet.ViewModels.Core.BaseViewModel vm, string message)
-        {
-            Assert.True(app.WaitFor(() => app.Dialogs.OfType<AlertArguments>().Any(a => a.Message == message) && !vm.IsBusy, AppFixture.Timeout), Dialogs(app));
-            app.RunOnUi(() => app.Dialogs.OfType<AlertArguments>().ToList().ForEach(a => a.SetResult(false)));
-        }
-
         static ListView HistoryList(AppHandle app, Wallet_Details details)
         {
             Assert.True(app.WaitFor(() => app.RunOnUi(() => Find<Wallet_Details_TransactionsList>(details).Any()), AppFixture.Timeout));
@@ -200,13 +194,7 @@ namespace GaldeVo.WaxWallet.Tests
                 Plugin.Toast.CrossToastPopUp.DeviceToasts.Clear();
                 using (new FailingNode("/v1/chain/get_table_rows", 500, "{\"error\":{\"code\":1,\"what\":\"unspecified\",\"details\":[]}}"))
                 {
-                    // The node holds its answers while the test holds the servers' state: the main thread must still answer.
-                    lock (AppFixture.Servers.State.Lock)
-                    {
-                        app.RunOnUiAsync(() => { tap("aboutBtn"); return System.Threading.Tasks.Task.CompletedTask; });
-                        System.Threading.Thread.Sleep(1000);
-                        Assert.True(app.RunOnUiAsync(() => System.Threading.Tasks.Task.CompletedTask).Wait(TimeSpan.FromSeconds(2)), "the main thread waits for the node");
-                    }
+                    Assert.True(AppFixture.MainThreadFreeWhileTheNodeWaits(app, () => tap("aboutBtn")), "the main thread waits for the node");
                     Assert.True(app.WaitFor(() => Plugin.Toast.CrossToastPopUp.DeviceToasts.Contains("unspecified"), AppFixture.Timeout), Toasts());
                 }
                 tap("transactionsBtn");
