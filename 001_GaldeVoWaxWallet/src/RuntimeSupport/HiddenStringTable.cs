@@ -1,11 +1,11 @@
 // Stand-in for the hidden string table that WalletDetailsTransactionListViewModel and
 // CreateTransaction_SelectToken_ViewModel read their texts from. Its contents are hidden, so it
 // decodes nothing and every id gives string.Empty.
-namespace LsHMWPvbU7vSKjuoxV
+namespace RuntimeSupport
 {
-    public static class dwsJUFnqRdIbCotyIM
+    public static class HiddenStringTable
     {
-        public static string tYb0fXNID3(int id)
+        public static string Get(int id)
         {
             return string.Empty;
         }

@@ -5,6 +5,7 @@ using GaldeVo.WaxWallet;
 using GaldeVo.WaxWallet.ViewModels.Core;
                 using System.Collections.Generic ;
 using System.Runtime.CompilerServices;
+using RuntimeSupport;
 
 namespace GaldeVo.WaxWallet.ViewModels
 {
@@ -24,7 +25,7 @@ namespace GaldeVo.WaxWallet.ViewModels
             // empty until changed.
             _tokensList = new List<Token>()
 			{
-				new Token{Name = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(23128), Image = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(25380), Scour = string.Format(LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(26080), 0), Active = true },
+				new Token{Name = HiddenStringTable.Get(23128), Image = HiddenStringTable.Get(25380), Scour = string.Format(HiddenStringTable.Get(26080), 0), Active = true },
 			};
 		}
 	}

@@ -15,6 +15,7 @@ using RendaNo.Wallet.EosSdk;
 using Plugin.Toast;
 using Plugin.Toast.Abstractions;
 using Rg.Plugins.Popup.Services;
+using RuntimeSupport;
 using Views = GaldeVo.WaxWallet.Views;
 using Xamarin.Forms;
 namespace GaldeVo.WaxWallet.ViewModels {
@@ -47,7 +48,7 @@ namespace GaldeVo.WaxWallet.ViewModels {
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             set {
                 _isRefreshing = value;
-                RaisePropertyChanged(LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(14776));
+                RaisePropertyChanged(HiddenStringTable.Get(14776));
             }
         }
         Views.Wallet_Details_TransactionsList View;
@@ -62,7 +63,7 @@ namespace GaldeVo.WaxWallet.ViewModels {
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             set {
                 transactions = value;
-                RaisePropertyChanged(LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(23910));
+                RaisePropertyChanged(HiddenStringTable.Get(23910));
             }
         }
         List<EosTransaction> eosTransactions;
@@ -73,7 +74,7 @@ namespace GaldeVo.WaxWallet.ViewModels {
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             set {
                 eosTransactions = value;
-                RaisePropertyChanged(LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28594));
+                RaisePropertyChanged(HiddenStringTable.Get(28594));
             }
         }
         ICommand _loadMore;
@@ -101,7 +102,7 @@ namespace GaldeVo.WaxWallet.ViewModels {
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public WalletDetailsTransactionListViewModel(Views.Wallet_Details_TransactionsList view) {
-            Title = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28628);
+            Title = HiddenStringTable.Get(28628);
             View = view;
             RefreshCommand = new Command(async () => { await RefreshAction(); });
             ShowDetailsCommand = new Command<Transaction>(async (transaction) => { await ShowDetailsAction(transaction); });
@@ -134,7 +135,7 @@ namespace GaldeVo.WaxWallet.ViewModels {
                 await Task.Run(async () => {
                     #region Init Blockchain Engine
                     if (!EosClient.Init(App.CurrentAccount.PrivateKey, App.CurrentAPI, App.CurrentChainId)) {
-                        await ShowAlert(Translator.Translate(LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(23532)), LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(23992));
+                        await ShowAlert(Translator.Translate(HiddenStringTable.Get(23532)), HiddenStringTable.Get(23992));
                         IsRefreshing = false;
                         return;
                     }
@@ -148,7 +149,7 @@ namespace GaldeVo.WaxWallet.ViewModels {
                     _currentSkip += _pageSize;
                     // Drops rows sent to one fixed recipient before mapping, so the offset counts
                     // rows the user never sees. A page can show fewer than 20 rows, or none.
-                    EosTransactions = EosTransactions.Where(t => t.To != LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28698)).ToList();
+                    EosTransactions = EosTransactions.Where(t => t.To != HiddenStringTable.Get(28698)).ToList();
                     foreach (var transaction in EosTransactions) {
                         var trx = new Transaction {
                             Date = transaction.Time?.ToString(CultureInfo.InvariantCulture),
@@ -158,47 +159,47 @@ namespace GaldeVo.WaxWallet.ViewModels {
                         // Token transfers from one contract get an amount with a sign and a
                         // rounded dollar value. The recipient and sender checks run in order, so
                         // the fixed-party cases win over the plain sent/received cases.
-                        if (transaction.Account == LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(26286)) {
+                        if (transaction.Account == HiddenStringTable.Get(26286)) {
                             // Rounded to 2 places. If the conversion gives 12.3456, the row shows
                             // 12.35.
-                            var usdPrice = Math.Round(App.CryptoExchange.Convert(LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(23128), LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(23138), transaction.Quantity.FromString()), 2);
-                            if (transaction.To == LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28726)) {
-                                trx.Address = Translator.Translate(LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(5664));
-                                trx.Score = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(26280) + transaction.Quantity;
-                                trx.Price = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28748) + usdPrice.ToString(CultureInfo.InvariantCulture);
-                                trx.Image = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(4948);
-                            } else if (transaction.To == LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28756)) {
-                                trx.Address = Translator.Translate(LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28782));
-                                trx.Score = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(26280) + transaction.Quantity;
-                                trx.Price = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28748) + usdPrice.ToString(CultureInfo.InvariantCulture);
-                                trx.Image = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28816);
-                            } else if (transaction.From == LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28756)) {
-                                trx.Address = Translator.Translate(LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28844));
-                                trx.Score = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(20644) + transaction.Quantity;
-                                trx.Price = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28882) + usdPrice.ToString(CultureInfo.InvariantCulture);
-                                trx.Image = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28816);
+                            var usdPrice = Math.Round(App.CryptoExchange.Convert(HiddenStringTable.Get(23128), HiddenStringTable.Get(23138), transaction.Quantity.FromString()), 2);
+                            if (transaction.To == HiddenStringTable.Get(28726)) {
+                                trx.Address = Translator.Translate(HiddenStringTable.Get(5664));
+                                trx.Score = HiddenStringTable.Get(26280) + transaction.Quantity;
+                                trx.Price = HiddenStringTable.Get(28748) + usdPrice.ToString(CultureInfo.InvariantCulture);
+                                trx.Image = HiddenStringTable.Get(4948);
+                            } else if (transaction.To == HiddenStringTable.Get(28756)) {
+                                trx.Address = Translator.Translate(HiddenStringTable.Get(28782));
+                                trx.Score = HiddenStringTable.Get(26280) + transaction.Quantity;
+                                trx.Price = HiddenStringTable.Get(28748) + usdPrice.ToString(CultureInfo.InvariantCulture);
+                                trx.Image = HiddenStringTable.Get(28816);
+                            } else if (transaction.From == HiddenStringTable.Get(28756)) {
+                                trx.Address = Translator.Translate(HiddenStringTable.Get(28844));
+                                trx.Score = HiddenStringTable.Get(20644) + transaction.Quantity;
+                                trx.Price = HiddenStringTable.Get(28882) + usdPrice.ToString(CultureInfo.InvariantCulture);
+                                trx.Image = HiddenStringTable.Get(28816);
                             } else if (transaction.From == App.CurrentAccount.AccountName) {
                                 trx.Address = transaction.To;
-                                trx.Score = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(26280) + transaction.Quantity;
-                                trx.Price = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28748) + usdPrice.ToString(CultureInfo.InvariantCulture);
-                                trx.Image = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28890);
+                                trx.Score = HiddenStringTable.Get(26280) + transaction.Quantity;
+                                trx.Price = HiddenStringTable.Get(28748) + usdPrice.ToString(CultureInfo.InvariantCulture);
+                                trx.Image = HiddenStringTable.Get(28890);
                             } else {
                                 trx.Address = transaction.From;
-                                trx.Score = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(20644) + transaction.Quantity;
-                                trx.Price = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28882) + usdPrice.ToString(CultureInfo.InvariantCulture);
-                                trx.Image = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28910);
+                                trx.Score = HiddenStringTable.Get(20644) + transaction.Quantity;
+                                trx.Price = HiddenStringTable.Get(28882) + usdPrice.ToString(CultureInfo.InvariantCulture);
+                                trx.Image = HiddenStringTable.Get(28910);
                             }
-                        } else if (transaction.Account == LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28936)) {
+                        } else if (transaction.Account == HiddenStringTable.Get(28936)) {
                             if (transaction.From == App.CurrentAccount.AccountName) {
                                 trx.Address = transaction.To;
                                 trx.Score = transaction.Asset_Ids?.FirstOrDefault() ?? "";
-                                trx.Price = Translator.Translate(LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28964));
-                                trx.Image = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28976);
+                                trx.Price = Translator.Translate(HiddenStringTable.Get(28964));
+                                trx.Image = HiddenStringTable.Get(28976);
                             } else {
                                 trx.Address = transaction.From;
                                 trx.Score = transaction.Asset_Ids?.FirstOrDefault() ?? "";
-                                trx.Price = Translator.Translate(LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(20650));
-                                trx.Image = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28976);
+                                trx.Price = Translator.Translate(HiddenStringTable.Get(20650));
+                                trx.Image = HiddenStringTable.Get(28976);
                             }
                         }
                         preTransactions.Add(trx);
@@ -221,27 +222,27 @@ namespace GaldeVo.WaxWallet.ViewModels {
                     }
                 });
             } catch (ApiErrorException ex) {
-                CrashLogger.SetCustomKey(LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(24042), ex.error?.name);
-                CrashLogger.SetCustomKey(LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(24078), ex.error?.what);
+                CrashLogger.SetCustomKey(HiddenStringTable.Get(24042), ex.error?.name);
+                CrashLogger.SetCustomKey(HiddenStringTable.Get(24078), ex.error?.what);
                 int label = 0;
                 // Details are numbered from 1 as separate crash keys.
                 foreach (var error in ex.Details()) {
                     label++;
-                    CrashLogger.SetCustomKey(String.Format(LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(24114), label), String.Format(LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(24162), error?.file, error?.line_number, error?.message));
+                    CrashLogger.SetCustomKey(String.Format(HiddenStringTable.Get(24114), label), String.Format(HiddenStringTable.Get(24162), error?.file, error?.line_number, error?.message));
                 }
                 CrashLogger.Report(ex);
                 // Shows only the first detail message, else the error's description.
-                await ShowAlert(ex.FirstMessage(), LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(23992));
+                await ShowAlert(ex.FirstMessage(), HiddenStringTable.Get(23992));
             } catch (ApiException ex) {
                 CrashLogger.Report(ex);
                 // Reads the error body as dynamic JSON and shows its error and error_description
                 // fields, else its code and message (a body that is not JSON gives the HTTP status
                 // and the body).
                 dynamic eResponse = ex.ContentJson();
-                await ShowAlert(string.Format(LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(23560), eResponse.error ?? eResponse.code, eResponse.error_description ?? eResponse.message), LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(23992));
+                await ShowAlert(string.Format(HiddenStringTable.Get(23560), eResponse.error ?? eResponse.code, eResponse.error_description ?? eResponse.message), HiddenStringTable.Get(23992));
             } catch (Exception ex) {
                 CrashLogger.Report(ex);
-                await ShowAlert(ex.Message, LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(23992));
+                await ShowAlert(ex.Message, HiddenStringTable.Get(23992));
             } finally {
                 IsRefreshing = false;
                 _loading.Release();
@@ -255,7 +256,7 @@ namespace GaldeVo.WaxWallet.ViewModels {
                 await Task.Run(async () => {
                     #region Init Blockchain Engine
                     if (!EosClient.Init(App.CurrentAccount.PrivateKey, App.CurrentAPI, App.CurrentChainId)) {
-                        await ShowAlert(Translator.Translate(LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(23532)), LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(23992));
+                        await ShowAlert(Translator.Translate(HiddenStringTable.Get(23532)), HiddenStringTable.Get(23992));
                         IsRefreshing = false;
                         return;
                     }
@@ -272,52 +273,52 @@ namespace GaldeVo.WaxWallet.ViewModels {
                         EosTransactions = await EosClient.GetTransactionsHybirion(App.CurrentAccount.AccountName, 0, 500);
                     }
                     // Same recipient filter as in paging, so both paths leave out the same rows.
-                    EosTransactions = EosTransactions.Where(t => t.To != LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28698)).ToList();
+                    EosTransactions = EosTransactions.Where(t => t.To != HiddenStringTable.Get(28698)).ToList();
                     foreach (var transaction in EosTransactions) {
                         var trx = new Transaction {
                             Date = transaction.Time?.ToString(CultureInfo.InvariantCulture),
                             Memo = transaction.Memo,
                             Hash = transaction.Hash,
                         };
-                        if (transaction.Account == LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(26286)) {
-                            var usdPrice = Math.Round(App.CryptoExchange.Convert(LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(23128), LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(23138), transaction.Quantity.FromString()), 2);
-                            if (transaction.To == LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28726)) {
-                                trx.Address = Translator.Translate(LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(5664));
-                                trx.Score = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(26280) + transaction.Quantity;
-                                trx.Price = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28748) + usdPrice.ToString(CultureInfo.InvariantCulture);
-                                trx.Image = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(4948);
-                            } else if (transaction.To == LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28756)) {
-                                trx.Address = Translator.Translate(LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28782));
-                                trx.Score = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(26280) + transaction.Quantity;
-                                trx.Price = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28748) + usdPrice.ToString(CultureInfo.InvariantCulture);
-                                trx.Image = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28816);
-                            } else if (transaction.From == LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28756)) {
-                                trx.Address = Translator.Translate(LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28844));
-                                trx.Score = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(20644) + transaction.Quantity;
-                                trx.Price = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28882) + usdPrice.ToString(CultureInfo.InvariantCulture);
-                                trx.Image = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28816);
+                        if (transaction.Account == HiddenStringTable.Get(26286)) {
+                            var usdPrice = Math.Round(App.CryptoExchange.Convert(HiddenStringTable.Get(23128), HiddenStringTable.Get(23138), transaction.Quantity.FromString()), 2);
+                            if (transaction.To == HiddenStringTable.Get(28726)) {
+                                trx.Address = Translator.Translate(HiddenStringTable.Get(5664));
+                                trx.Score = HiddenStringTable.Get(26280) + transaction.Quantity;
+                                trx.Price = HiddenStringTable.Get(28748) + usdPrice.ToString(CultureInfo.InvariantCulture);
+                                trx.Image = HiddenStringTable.Get(4948);
+                            } else if (transaction.To == HiddenStringTable.Get(28756)) {
+                                trx.Address = Translator.Translate(HiddenStringTable.Get(28782));
+                                trx.Score = HiddenStringTable.Get(26280) + transaction.Quantity;
+                                trx.Price = HiddenStringTable.Get(28748) + usdPrice.ToString(CultureInfo.InvariantCulture);
+                                trx.Image = HiddenStringTable.Get(28816);
+                            } else if (transaction.From == HiddenStringTable.Get(28756)) {
+                                trx.Address = Translator.Translate(HiddenStringTable.Get(28844));
+                                trx.Score = HiddenStringTable.Get(20644) + transaction.Quantity;
+                                trx.Price = HiddenStringTable.Get(28882) + usdPrice.ToString(CultureInfo.InvariantCulture);
+                                trx.Image = HiddenStringTable.Get(28816);
                             } else if (transaction.From == App.CurrentAccount.AccountName) {
                                 trx.Address = transaction.To;
-                                trx.Score = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(26280) + transaction.Quantity;
-                                trx.Price = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28748) + usdPrice.ToString(CultureInfo.InvariantCulture);
-                                trx.Image = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28890);
+                                trx.Score = HiddenStringTable.Get(26280) + transaction.Quantity;
+                                trx.Price = HiddenStringTable.Get(28748) + usdPrice.ToString(CultureInfo.InvariantCulture);
+                                trx.Image = HiddenStringTable.Get(28890);
                             } else {
                                 trx.Address = transaction.From;
-                                trx.Score = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(20644) + transaction.Quantity;
-                                trx.Price = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28882) + usdPrice.ToString(CultureInfo.InvariantCulture);
-                                trx.Image = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28910);
+                                trx.Score = HiddenStringTable.Get(20644) + transaction.Quantity;
+                                trx.Price = HiddenStringTable.Get(28882) + usdPrice.ToString(CultureInfo.InvariantCulture);
+                                trx.Image = HiddenStringTable.Get(28910);
                             }
-                        } else if (transaction.Account == LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28936)) {
+                        } else if (transaction.Account == HiddenStringTable.Get(28936)) {
                             if (transaction.From == App.CurrentAccount.AccountName) {
                                 trx.Address = transaction.To;
                                 trx.Score = transaction.Asset_Ids?.FirstOrDefault() ?? "";
-                                trx.Price = Translator.Translate(LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28964));
-                                trx.Image = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28976);
+                                trx.Price = Translator.Translate(HiddenStringTable.Get(28964));
+                                trx.Image = HiddenStringTable.Get(28976);
                             } else {
                                 trx.Address = transaction.From;
                                 trx.Score = transaction.Asset_Ids?.FirstOrDefault() ?? "";
-                                trx.Price = Translator.Translate(LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(20650));
-                                trx.Image = LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(28976);
+                                trx.Price = Translator.Translate(HiddenStringTable.Get(20650));
+                                trx.Image = HiddenStringTable.Get(28976);
                             }
                         }
 
@@ -328,22 +329,22 @@ namespace GaldeVo.WaxWallet.ViewModels {
                     Transactions = new List<Transaction>(preTransactions);
                 });
             } catch (ApiErrorException ex) {
-                CrashLogger.SetCustomKey(LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(24042), ex.error?.name);
-                CrashLogger.SetCustomKey(LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(24078), ex.error?.what);
+                CrashLogger.SetCustomKey(HiddenStringTable.Get(24042), ex.error?.name);
+                CrashLogger.SetCustomKey(HiddenStringTable.Get(24078), ex.error?.what);
                 int label = 0;
                 foreach (var error in ex.Details()) {
                     label++;
-                    CrashLogger.SetCustomKey(String.Format(LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(24114), label), String.Format(LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(24162), error?.file, error?.line_number, error?.message));
+                    CrashLogger.SetCustomKey(String.Format(HiddenStringTable.Get(24114), label), String.Format(HiddenStringTable.Get(24162), error?.file, error?.line_number, error?.message));
                 }
                 CrashLogger.Report(ex);
-                await ShowAlert(ex.FirstMessage(), LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(23992));
+                await ShowAlert(ex.FirstMessage(), HiddenStringTable.Get(23992));
             } catch (ApiException ex) {
                 CrashLogger.Report(ex);
                 dynamic eResponse = ex.ContentJson();
-                await ShowAlert(string.Format(LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(23560), eResponse.error ?? eResponse.code, eResponse.error_description ?? eResponse.message), LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(23992));
+                await ShowAlert(string.Format(HiddenStringTable.Get(23560), eResponse.error ?? eResponse.code, eResponse.error_description ?? eResponse.message), HiddenStringTable.Get(23992));
             } catch (Exception ex) {
                 CrashLogger.Report(ex);
-                await ShowAlert(ex.Message, LsHMWPvbU7vSKjuoxV.dwsJUFnqRdIbCotyIM.tYb0fXNID3(23992));
+                await ShowAlert(ex.Message, HiddenStringTable.Get(23992));
             } finally {
                 IsRefreshing = false;
                 _loading.Release();
