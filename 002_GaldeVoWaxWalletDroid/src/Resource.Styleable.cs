@@ -1,4 +1,4 @@
-// The Styleable arrays that Resource.Designer.cs fills in its static constructor; their declarations were missing.
+// The Styleable arrays that Resource.Designer.cs fills in its static constructor.
 namespace GaldeVo.WaxWallet.Droid {
     
     

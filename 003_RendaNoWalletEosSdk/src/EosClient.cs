@@ -357,7 +357,6 @@ namespace RendaNo.Wallet.EosSdk
             var res = new List<EosTransaction>();
             // pos -1 with offset -500 asks for up to the 500 most recent actions.
             var result = await Eos.GetActions(accountName, -1, -500);
-            var json = JsonConvert.SerializeObject(result.actions);
 
             foreach (var tr in result.actions)
             {
@@ -390,7 +389,6 @@ namespace RendaNo.Wallet.EosSdk
         {
             var res = new List<EosTransaction>();
             var result = await Eos.GetActionsHybirion(accountName, pos, offset);
-            var json = JsonConvert.SerializeObject(result.actions);
 
             foreach (var tr in result.actions)
             {
@@ -421,7 +419,6 @@ namespace RendaNo.Wallet.EosSdk
         {
             var res = new List<EosTransaction>();
             var result = await Eos.GetActionsHybirionV2(accountName, limit, skip);
-            var json = JsonConvert.SerializeObject(result.actions);
 
             foreach (var tr in result.actions)
             {

@@ -31,14 +31,12 @@ namespace GaldeVo.WaxWallet.Droid.Dependencies
 
                 var options = new MobileBarcodeScanningOptions();
 
-                var options1 = new MobileBarcodeScanningOptions();
-
                 ZXing.Mobile.MobileBarcodeScanner scanner = new MobileBarcodeScanner();
                 scanner.TopText = "QR Code Scan ";
                 scanner.BottomText = "Please Wait…..";
 
                 // A cancelled scan gives a null result and falls through to the fallback text.
-                var result = await scanner.Scan(options1);
+                var result = await scanner.Scan(options);
              
                 if (result != null)
                     return result.Text;

@@ -29,7 +29,7 @@ namespace GaldeVo.WaxWallet.Droid.Elements
                 // A transparent drawable replaces the native underline background. It is set only
                 // when the control is created.
                 var gd = new Android.Graphics.Drawables.GradientDrawable();
-                gd.SetColor((int)Android.Graphics.Color.Transparent);
+                gd.SetColor(Android.Graphics.Color.Transparent);
                 Control.SetBackgroundDrawable(gd);
 
             }

@@ -15,8 +15,8 @@ namespace RendaNo.Wallet.EosSdk.Helpers
             // Null, empty or "-" give 0; a string with no digits makes Parse throw.
             if (!string.IsNullOrEmpty(balance) && balance != "-")
             {
-                var sName = new string(balance.Where(c => Char.IsDigit(c) || c == '.').ToArray());
-                var number = double.Parse(sName, NumberStyles.Currency, CultureInfo.InvariantCulture);
+                var digits = new string(balance.Where(c => Char.IsDigit(c) || c == '.').ToArray());
+                var number = double.Parse(digits, NumberStyles.Currency, CultureInfo.InvariantCulture);
                 return Math.Round(number, 2);
             }
             else
