@@ -1,4 +1,4 @@
-// Issue 4: the chain node replacement (stubs/Servers), started in this process on a fresh seed for each test and
+// The chain node replacement (stubs/Servers), started in this process on a fresh seed for each test and
 // driven through the app's EosClient.
 using System;
 using System.Threading.Tasks;

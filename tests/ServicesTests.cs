@@ -1,4 +1,4 @@
-// Issue 5: the app's own clients of the wallet backend, AtomicAssets, the price service and the signing request
+// The app's own clients of the wallet backend, AtomicAssets, the price service and the signing request
 // parser, on the launched app (its settings point them at the replacement servers).
 using System;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Issue 6: the popup stack the jobs rest on, through the app's own pages (the popup menu and the QR image are
+// The popup stack that the pages rest on, driven through the app's own pages (the popup menu and the QR image are
 // covered by HomeTests' explorer link and receive tests).
 // Each test stores the accounts it needs in place of those stored before, and puts those back at the end.
 using System;
