@@ -26,14 +26,11 @@ namespace GaldeVo.WaxWallet.ViewModels {
     public class WalletDetailsTransactionListViewModel : Core.BaseViewModel, INotifyPropertyChanged {
         string _title;
         public string Title {
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get => _title;
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             set => _title = value;
 
         }
         public virtual event PropertyChangedEventHandler PropertyChanged;
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public virtual void RaisePropertyChanged(string propName) {
             var handler = PropertyChanged;
             if (handler != null) {
@@ -43,9 +40,7 @@ namespace GaldeVo.WaxWallet.ViewModels {
         bool _isRefreshing;
         public bool IsRefreshing
         {
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get => _isRefreshing;
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             set {
                 _isRefreshing = value;
                 RaisePropertyChanged(HiddenStringTable.Get(14776));
@@ -58,9 +53,7 @@ namespace GaldeVo.WaxWallet.ViewModels {
         List<Transaction> transactions;
         public List<Transaction> Transactions
         {
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get => transactions;
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             set {
                 transactions = value;
                 RaisePropertyChanged(HiddenStringTable.Get(23910));
@@ -69,9 +62,7 @@ namespace GaldeVo.WaxWallet.ViewModels {
         List<EosTransaction> eosTransactions;
         public List<EosTransaction> EosTransactions
         {
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get => eosTransactions;
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             set {
                 eosTransactions = value;
                 RaisePropertyChanged(HiddenStringTable.Get(28594));
@@ -80,9 +71,7 @@ namespace GaldeVo.WaxWallet.ViewModels {
         ICommand _loadMore;
         public ICommand LoadMore
         {
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get => _loadMore;
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             set => _loadMore = value;
 
         }
@@ -94,13 +83,10 @@ namespace GaldeVo.WaxWallet.ViewModels {
         GaldeVo.WaxWallet.Helpers.ITranslator _translator;
         public GaldeVo.WaxWallet.Helpers.ITranslator Translator
         {
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get => _translator;
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             set => _translator = value;
 
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public WalletDetailsTransactionListViewModel(Views.Wallet_Details_TransactionsList view) {
             Title = HiddenStringTable.Get(28628);
             View = view;
@@ -122,12 +108,10 @@ namespace GaldeVo.WaxWallet.ViewModels {
         /// Empties only the accumulated list; Transactions and _currentSkip keep their values, so
         /// the next LoadMoreAction continues from the current offset into an empty list.
         /// </summary>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public Task ClearTransactions() {
             allTransactions.Clear();
             return Task.CompletedTask;
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         async Task LoadMoreAction() {
             await _loading.WaitAsync();
             try {
@@ -248,7 +232,6 @@ namespace GaldeVo.WaxWallet.ViewModels {
                 _loading.Release();
             }
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         async Task RefreshAction() {
             await _loading.WaitAsync();
             try {
@@ -350,7 +333,6 @@ namespace GaldeVo.WaxWallet.ViewModels {
                 _loading.Release();
             }
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private async Task ShowDetailsAction(Transaction transaction) {
             // Passes the current page height to the popup, so this must run after the view has
             // been laid out.
@@ -358,7 +340,6 @@ namespace GaldeVo.WaxWallet.ViewModels {
             await PopupNavigation.Instance.PushAsync(popup, true);
         }
         #region Alerts
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public async Task ShowAlert(string message, string buttonText = "Dismiss") {
             async void displayAlert() {
                 await this.View.GetParentPage().DisplayAlert(this.Title, message, buttonText);
@@ -369,7 +350,6 @@ namespace GaldeVo.WaxWallet.ViewModels {
                 // ignored
             }
         }
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public async Task Toast(string message) {
             CrossToastPopUp.Current.ShowToastMessage(message, ToastLength.Short);
         }
