@@ -208,11 +208,11 @@ namespace GaldeVo.WaxWallet.ViewModels {
             } catch (ApiErrorException ex) {
                 CrashLogger.SetCustomKey(HiddenStringTable.Get(24042), ex.error?.name);
                 CrashLogger.SetCustomKey(HiddenStringTable.Get(24078), ex.error?.what);
-                int label = 0;
+                int detailNumber = 0;
                 // Details are numbered from 1 as separate crash keys.
-                foreach (var error in ex.Details()) {
-                    label++;
-                    CrashLogger.SetCustomKey(String.Format(HiddenStringTable.Get(24114), label), String.Format(HiddenStringTable.Get(24162), error?.file, error?.line_number, error?.message));
+                foreach (var detail in ex.Details()) {
+                    detailNumber++;
+                    CrashLogger.SetCustomKey(String.Format(HiddenStringTable.Get(24114), detailNumber), String.Format(HiddenStringTable.Get(24162), detail?.file, detail?.line_number, detail?.message));
                 }
                 CrashLogger.Report(ex);
                 // Shows only the first detail message, else the error's description.
@@ -314,10 +314,10 @@ namespace GaldeVo.WaxWallet.ViewModels {
             } catch (ApiErrorException ex) {
                 CrashLogger.SetCustomKey(HiddenStringTable.Get(24042), ex.error?.name);
                 CrashLogger.SetCustomKey(HiddenStringTable.Get(24078), ex.error?.what);
-                int label = 0;
-                foreach (var error in ex.Details()) {
-                    label++;
-                    CrashLogger.SetCustomKey(String.Format(HiddenStringTable.Get(24114), label), String.Format(HiddenStringTable.Get(24162), error?.file, error?.line_number, error?.message));
+                int detailNumber = 0;
+                foreach (var detail in ex.Details()) {
+                    detailNumber++;
+                    CrashLogger.SetCustomKey(String.Format(HiddenStringTable.Get(24114), detailNumber), String.Format(HiddenStringTable.Get(24162), detail?.file, detail?.line_number, detail?.message));
                 }
                 CrashLogger.Report(ex);
                 await ShowAlert(ex.FirstMessage(), HiddenStringTable.Get(23992));
