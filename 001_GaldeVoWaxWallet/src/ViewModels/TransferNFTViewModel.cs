@@ -124,7 +124,7 @@ namespace GaldeVo.WaxWallet.ViewModels
                     }
                     // Looks up the recipient before sending; the result is not used, so any effect
                     // comes from an exception thrown for an account that cannot be read.
-                    var accountObject = await RendaNo.Wallet.EosSdk.EosClient.GetAccount(RecipientAccount);
+                    await RendaNo.Wallet.EosSdk.EosClient.GetAccount(RecipientAccount);
                     // The asset id is sent as text with an empty memo.
                     await RendaNo.Wallet.EosSdk.EosClient.TransferAsset(App.CurrentAccount.AccountName,
                         RecipientAccount, Asset.Asset_Id.ToString(), "");
@@ -157,9 +157,9 @@ namespace GaldeVo.WaxWallet.ViewModels
                     // The response body is read as loose JSON, so the code and message fields are
                     // looked up by name at runtime; a body that is not JSON gives the HTTP status
                     // and the raw text.
-                    dynamic reviewer = ex.ContentJson();
+                    dynamic content = ex.ContentJson();
 
-                    await ShowAlert(string.Format("Error messsage Code: {0}\nMessage: {1}", (object)reviewer.code, (object)reviewer.message), "Alert");
+                    await ShowAlert(string.Format("Error messsage Code: {0}\nMessage: {1}", content.code, content.message), "Alert");
                 }
                 catch (Exception ex)
                 {
