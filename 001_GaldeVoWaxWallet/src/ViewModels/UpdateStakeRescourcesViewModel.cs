@@ -225,8 +225,8 @@ namespace GaldeVo.WaxWallet.ViewModels
                 {
                     CrashLogger.Report(exx);
                     // Content is read as JSON for the code and message fields of the alert.
-                    dynamic push = exx.ContentJson();
-                    await ShowAlert(string.Format(Translator.Translate("TRANSACTION_FAILURE"), (object)push.code, (object)push.message), "WAX-WALLET ERROR");
+                    dynamic content = exx.ContentJson();
+                    await ShowAlert(string.Format(Translator.Translate("TRANSACTION_FAILURE"), content.code, content.message), "WAX-WALLET ERROR");
                 }
                 catch (Exception ex)
                 {
@@ -275,8 +275,8 @@ namespace GaldeVo.WaxWallet.ViewModels
                 catch (EosSharp.Core.Exceptions.ApiException exx)
                 {
                     CrashLogger.Report(exx);
-                    dynamic push = exx.ContentJson();
-                    await ShowAlert(string.Format(Translator.Translate("TRANSACTION_FAILURE"), (object)push.code, (object)push.message), "WAX-WALLET ERROR");
+                    dynamic content = exx.ContentJson();
+                    await ShowAlert(string.Format(Translator.Translate("TRANSACTION_FAILURE"), content.code, content.message), "WAX-WALLET ERROR");
                 }
                 catch (Exception ex)
                 {
@@ -335,8 +335,8 @@ namespace GaldeVo.WaxWallet.ViewModels
                 catch (EosSharp.Core.Exceptions.ApiException exx)
                 {
                     CrashLogger.Report(exx);
-                    dynamic push = exx.ContentJson();
-                    await ShowAlert(string.Format(Translator.Translate("TRANSACTION_FAILURE"), (object)push.code, (object)push.message), "WAX-WALLET ERROR");
+                    dynamic content = exx.ContentJson();
+                    await ShowAlert(string.Format(Translator.Translate("TRANSACTION_FAILURE"), content.code, content.message), "WAX-WALLET ERROR");
                 }
                 catch (Exception ex)
                 {
