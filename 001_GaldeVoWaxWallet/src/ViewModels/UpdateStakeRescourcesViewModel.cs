@@ -204,28 +204,28 @@ namespace GaldeVo.WaxWallet.ViewModels
                     _ = await EosClient.Stake(App.CurrentAccount.AccountName, newCpu.ToString("0.00000000", CultureInfo.InvariantCulture) + " WAX", newNetwork.ToString("0.00000000", CultureInfo.InvariantCulture) + " WAX");
                     return true;
                 }
-                catch (EosSharp.Core.Exceptions.ApiErrorException exz)
+                catch (EosSharp.Core.Exceptions.ApiErrorException apiErrorEx)
                 {
                     // The error name, description and each detail entry are stored as crash-log
                     // keys before the report, so the report carries the chain's error text.
                     // Details are numbered from 1.
-                    CrashLogger.SetCustomKey("TransactionErrorName", exz.error?.name);
-                    CrashLogger.SetCustomKey("TransactionErrorWhat", exz.error?.what);
+                    CrashLogger.SetCustomKey("TransactionErrorName", apiErrorEx.error?.name);
+                    CrashLogger.SetCustomKey("TransactionErrorWhat", apiErrorEx.error?.what);
                     var detailIndex = 0;
-                    foreach(var item in exz.Details())
+                    foreach(var item in apiErrorEx.Details())
                     {
                         detailIndex++;
                         CrashLogger.SetCustomKey(string.Format("TransactionErrorDetail{0}", detailIndex), string.Format("{0} ({1}) -> {2}", item?.file, item?.line_number, item?.message));
                     }
-                    CrashLogger.Report(exz);
+                    CrashLogger.Report(apiErrorEx);
                     // The first detail message is used as the user-facing alert text.
-                    await ShowAlert(exz.FirstMessage(), "WAX-WALLET ERROR");
+                    await ShowAlert(apiErrorEx.FirstMessage(), "WAX-WALLET ERROR");
                 }
-                catch (EosSharp.Core.Exceptions.ApiException exx)
+                catch (EosSharp.Core.Exceptions.ApiException apiEx)
                 {
-                    CrashLogger.Report(exx);
+                    CrashLogger.Report(apiEx);
                     // Content is read as JSON for the code and message fields of the alert.
-                    dynamic content = exx.ContentJson();
+                    dynamic content = apiEx.ContentJson();
                     await ShowAlert(string.Format(Translator.Translate("TRANSACTION_FAILURE"), content.code, content.message), "WAX-WALLET ERROR");
                 }
                 catch (Exception ex)
@@ -259,23 +259,23 @@ namespace GaldeVo.WaxWallet.ViewModels
                     _ = await EosClient.Unstake(App.CurrentAccount.AccountName, newCpu.ToString("0.00000000", CultureInfo.InvariantCulture) + " WAX", newNetwork.ToString("0.00000000", CultureInfo.InvariantCulture) + " WAX");
                     return true;
                 }
-                catch (EosSharp.Core.Exceptions.ApiErrorException exz)
+                catch (EosSharp.Core.Exceptions.ApiErrorException apiErrorEx)
                 {
-                    CrashLogger.SetCustomKey("TransactionErrorName", exz.error?.name);
-                    CrashLogger.SetCustomKey("TransactionErrorWhat", exz.error?.what);
+                    CrashLogger.SetCustomKey("TransactionErrorName", apiErrorEx.error?.name);
+                    CrashLogger.SetCustomKey("TransactionErrorWhat", apiErrorEx.error?.what);
                     var detailIndex = 0;
-                    foreach(var item in exz.Details())
+                    foreach(var item in apiErrorEx.Details())
                     {
                         detailIndex++;
                         CrashLogger.SetCustomKey(string.Format("TransactionErrorDetail{0}", detailIndex), string.Format("{0} ({1}) -> {2}", item?.file, item?.line_number, item?.message));
                     }
-                    CrashLogger.Report(exz);
-                    await ShowAlert(exz.FirstMessage(), "WAX-WALLET ERROR");
+                    CrashLogger.Report(apiErrorEx);
+                    await ShowAlert(apiErrorEx.FirstMessage(), "WAX-WALLET ERROR");
                 }
-                catch (EosSharp.Core.Exceptions.ApiException exx)
+                catch (EosSharp.Core.Exceptions.ApiException apiEx)
                 {
-                    CrashLogger.Report(exx);
-                    dynamic content = exx.ContentJson();
+                    CrashLogger.Report(apiEx);
+                    dynamic content = apiEx.ContentJson();
                     await ShowAlert(string.Format(Translator.Translate("TRANSACTION_FAILURE"), content.code, content.message), "WAX-WALLET ERROR");
                 }
                 catch (Exception ex)
@@ -319,23 +319,23 @@ namespace GaldeVo.WaxWallet.ViewModels
                     Network = (decimal)BalanceHelper.FromString(account.NetSelfStaked);
                     _oldNetwork = Network;
                 }
-                catch (EosSharp.Core.Exceptions.ApiErrorException exz)
+                catch (EosSharp.Core.Exceptions.ApiErrorException apiErrorEx)
                 {
-                    CrashLogger.SetCustomKey("TransactionErrorName", exz.error?.name);
-                    CrashLogger.SetCustomKey("TransactionErrorWhat", exz.error?.what);
+                    CrashLogger.SetCustomKey("TransactionErrorName", apiErrorEx.error?.name);
+                    CrashLogger.SetCustomKey("TransactionErrorWhat", apiErrorEx.error?.what);
                     var detailIndex = 0;
-                    foreach(var item in exz.Details())
+                    foreach(var item in apiErrorEx.Details())
                     {
                         detailIndex++;
                         CrashLogger.SetCustomKey(string.Format("TransactionErrorDetail{0}", detailIndex), string.Format("{0} ({1}) -> {2}", item?.file, item?.line_number, item?.message));
                     }
-                    CrashLogger.Report(exz);
-                    await ShowAlert(exz.FirstMessage(), "WAX-WALLET ERROR");
+                    CrashLogger.Report(apiErrorEx);
+                    await ShowAlert(apiErrorEx.FirstMessage(), "WAX-WALLET ERROR");
                 }
-                catch (EosSharp.Core.Exceptions.ApiException exx)
+                catch (EosSharp.Core.Exceptions.ApiException apiEx)
                 {
-                    CrashLogger.Report(exx);
-                    dynamic content = exx.ContentJson();
+                    CrashLogger.Report(apiEx);
+                    dynamic content = apiEx.ContentJson();
                     await ShowAlert(string.Format(Translator.Translate("TRANSACTION_FAILURE"), content.code, content.message), "WAX-WALLET ERROR");
                 }
                 catch (Exception ex)
