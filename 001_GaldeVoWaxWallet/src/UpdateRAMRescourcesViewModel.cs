@@ -14,7 +14,7 @@ using GaldeVo.WaxWallet.Extensions;
 using GaldeVo.WaxWallet.ViewModels.Core;
 using Xamarin.Forms;
 
-namespace GaldeVo.WaxWallet .ViewModels
+namespace GaldeVo.WaxWallet.ViewModels
 {
     public class UpdateRAMRescourcesViewModel : BaseViewModel
     {
