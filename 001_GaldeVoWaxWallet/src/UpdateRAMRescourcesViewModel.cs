@@ -115,9 +115,9 @@ namespace GaldeVo.WaxWallet.ViewModels
                 CrashLogger.Report(ex);
                 // The response body is read as JSON; without error.code and error.details the
                 // body's code and message are shown.
-                var c = ex.ContentJson();
+                var content = ex.ContentJson();
 
-                await ShowAlert($"{c.error?.code ?? c.code}\n{c.error?.details?[0]?.message ?? c.message}", "Wax Wallet");
+                await ShowAlert($"{content.error?.code ?? content.code}\n{content.error?.details?[0]?.message ?? content.message}", "Wax Wallet");
             }
             catch (Exception ex)
             {
@@ -182,9 +182,9 @@ namespace GaldeVo.WaxWallet.ViewModels
             catch (ApiException ex)
             {
                 CrashLogger.Report(ex);
-                var c = ex.ContentJson();
+                var content = ex.ContentJson();
 
-                await ShowAlert($"{c.error?.code ?? c.code}\n{c.error?.details?[0]?.message ?? c.message}", "Wax Wallet");
+                await ShowAlert($"{content.error?.code ?? content.code}\n{content.error?.details?[0]?.message ?? content.message}", "Wax Wallet");
             }
             catch (Exception ex)
             {
