@@ -486,7 +486,7 @@ namespace GaldeVo.WaxWallet.ViewModels
                         {
                             IsAuthenticated = true;
 
-                            await (SetPinPage.Navigation.PopModalAsync() as Task<Page>);
+                            await SetPinPage.Navigation.PopModalAsync();
                         }
                         else
                         {
@@ -560,7 +560,7 @@ namespace GaldeVo.WaxWallet.ViewModels
                 {
                     IsAuthenticated = true;
 
-                    await (SetPinPage.Navigation.PopModalAsync() as Task<Page>);
+                    await SetPinPage.Navigation.PopModalAsync();
                 }
                 else
                 {
