@@ -231,7 +231,7 @@ namespace GaldeVo.WaxWallet.ViewModels
 
                     // The account row is saved before its key, and the current account is then
                     // re-read by name so it reflects what was stored.
-                    var result = await App.Database.SaveSaveAsync(account);
+                    await App.Database.SaveSaveAsync(account);
 
                     await account.SavePrivateKey();
                     App.CurrentAccount = (await App.Database.GeAccountsAsync()).Where(acc => acc.AccountName == account.AccountName).FirstOrDefault();
