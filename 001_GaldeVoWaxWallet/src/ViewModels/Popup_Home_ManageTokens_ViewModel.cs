@@ -17,7 +17,7 @@ namespace GaldeVo.WaxWallet.ViewModels
         {
             _TokensList = new List<Token>
             {
-                new Token(){Name = "Wax", Image = "wax.png" , Scour = $"{4}", Active = true},
+                new Token(){Name = "Wax", Image = "wax.png" , Scour = "4", Active = true},
             };
         }
     }
