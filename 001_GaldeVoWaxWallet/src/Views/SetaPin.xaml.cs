@@ -23,22 +23,22 @@ namespace GaldeVo.WaxWallet.Views
 
         private Color coloredDot;
 		
-        public SetaPin(bool isCreate, AccountOption account, bool isFirstRun, bool isOneClick, RedirectTo redirect = RedirectTo.Splash, Home_Settings_KeyManagement_Details_ViewModel m = null)
+        public SetaPin(bool isCreate, AccountOption account, bool isFirstRun, bool isOneClick, RedirectTo redirect = RedirectTo.Splash, Home_Settings_KeyManagement_Details_ViewModel keyManagementDetailsViewModel = null)
         {
             InitializeComponent();
             coloredDot = (Color)Application.Current.Resources["create_ledger_account_color"];
-            this.ViewModel = new SetPinViewModel(this, isFirstRun, redirect, m)
+            this.ViewModel = new SetPinViewModel(this, isFirstRun, redirect, keyManagementDetailsViewModel)
             {
                 IsCreate = isCreate,
                 AccountOption = account,
                 IsOneClick = isOneClick
             };
-            var test = new TapGestureRecognizer();
-            test.Tapped += (s, e) => {
+            var useFingerprintTap = new TapGestureRecognizer();
+            useFingerprintTap.Tapped += (s, e) => {
                 ViewModel.UseFingerprintCommand.Execute(null);
 			};
 
-            useFingerprint.GestureRecognizers.Add(test);
+            useFingerprint.GestureRecognizers.Add(useFingerprintTap);
             useFingerprint.FlowDirection = ((App)App.Current).IsRTL ? FlowDirection.RightToLeft : FlowDirection.LeftToRight;
             this.BindingContext = this.ViewModel;
         }
@@ -80,20 +80,20 @@ namespace GaldeVo.WaxWallet.Views
                     if (isEnabled) {
                         // The stored value is keyed by account name with a "_Password" suffix; an
                         // empty or missing value skips the prompt entirely.
-                        var testFinger = await SecureService.GetValue($"{result.Result.Account.Name}_Password");
+                        var encryptedPin = await SecureService.GetValue($"{result.Result.Account.Name}_Password");
 
-                        if (!string.IsNullOrEmpty(testFinger)) {
+                        if (!string.IsNullOrEmpty(encryptedPin)) {
 
                             // A short delay after the page appears before the system dialog is
                             // shown.
                             await Task.Delay(300);
-                            var validate = await CrossFingerprint.Current.AuthenticateAsync(new Plugin.Fingerprint.Abstractions.AuthenticationRequestConfiguration(AppResources.EnterFingerprintToLogin, AppResources.NoPinNeeded) { FallbackTitle = AppResources.EnterDevicePin, CancelTitle = AppResources.Cancel });
-                            if (validate.Authenticated)
+                            var authentication = await CrossFingerprint.Current.AuthenticateAsync(new Plugin.Fingerprint.Abstractions.AuthenticationRequestConfiguration(AppResources.EnterFingerprintToLogin, AppResources.NoPinNeeded) { FallbackTitle = AppResources.EnterDevicePin, CancelTitle = AppResources.Cancel });
+                            if (authentication.Authenticated)
                             {
                                 await Task.Delay(300);
                                 // Repeats the emptiness check made before the prompt, so with the
                                 // shown code this branch is never entered.
-                                if (string.IsNullOrEmpty(testFinger))
+                                if (string.IsNullOrEmpty(encryptedPin))
                                 {
                                     // The "11" and "22" suffixes tell the two failure points apart
                                     // in an otherwise identical message.
@@ -104,7 +104,7 @@ namespace GaldeVo.WaxWallet.Views
                                 var pinService = new PinService();
                                 // An empty decrypt result is treated as failure rather than passed
                                 // to the home page as a PIN.
-                                var pin = pinService.Decrypt(testFinger);
+                                var pin = pinService.Decrypt(encryptedPin);
 
                                 if (string.IsNullOrEmpty(pin))
                                 {
