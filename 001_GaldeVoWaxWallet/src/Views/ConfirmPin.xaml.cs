@@ -51,9 +51,9 @@ namespace GaldeVo.WaxWallet.Views
                         ViewModel.IsBusy = true;
                         // The account name is lower-cased before it is passed on, so names
                         // differing only in case give the same key.
-                        var concreteResult = await FingerprintService.ProcessAuthentication(ViewModel.ActiveAccount.Name.ToLower());
+                        var authenticated = await FingerprintService.ProcessAuthentication(ViewModel.ActiveAccount.Name.ToLower());
 
-                        if (concreteResult)
+                        if (authenticated)
                         {
                             // An empty PIN list is passed with the second argument true, so this
                             // check relies on the view model's fingerprint path and not on typed

@@ -35,9 +35,9 @@ namespace GaldeVo.WaxWallet.Views
             {
                 // Count - 2 is the page below this one; with fewer than two pages the index throws
                 // and the catch reports it.
-                var backPages = Navigation.NavigationStack[Navigation.NavigationStack.Count - 2];
+                var previousPage = Navigation.NavigationStack[Navigation.NavigationStack.Count - 2];
                 // Removing the previous page first means the pop lands two pages back.
-                Navigation.RemovePage(backPages);
+                Navigation.RemovePage(previousPage);
                 Navigation.PopAsync();
 
                 // Returning true marks the press as handled, so the platform pops nothing more.
