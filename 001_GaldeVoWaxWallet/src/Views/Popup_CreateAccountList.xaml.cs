@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 using GaldeVo.WaxWallet.Models;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
@@ -13,23 +12,8 @@ namespace GaldeVo.WaxWallet.Views
 		/// <summary>
 		/// Whether account creation runs as one-click; fixed at construction.
 		/// </summary>
-		private bool oc;
+		private bool _isOneClick;
 
-		private bool _isOneClick
-		{
-			[MethodImpl(MethodImplOptions.NoInlining)]
-			get
-			{
-				return oc;
-			}
-			[MethodImpl(MethodImplOptions.NoInlining)]
-			set
-			{
-				oc = value;
-			}
-		}
-
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public Popup_CreateAccountList(bool isOneClick, double height = 800.0)
 		{
 			InitializeComponent();
@@ -37,13 +21,12 @@ namespace GaldeVo.WaxWallet.Views
 			// The view model receives this page so it can act on the popup; set _isOneClick first,
 			// since the tap handler passes it on to SetaPin.
 			base.BindingContext = new GaldeVo.WaxWallet.ViewModels.CreateAccountListViewModel(this);
-			((View)popupModalStack).Margin = new Thickness(0.0, height / 1.74, 0.0, 0.0);
+			popupModalStack.Margin = new Thickness(0.0, height / 1.74, 0.0, 0.0);
 		}
 
 		/// <summary>
 		/// close the popup page when the background is clicked
 		/// </summary>
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		protected override bool OnBackgroundClicked()
 		{
 			// Popping here closes the popup even when the base handler does not.
@@ -51,14 +34,13 @@ namespace GaldeVo.WaxWallet.Views
 			return base.OnBackgroundClicked();
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void createOptions_ItemTapped(object sender, ItemTappedEventArgs e)
 		{
 			AccountOption accOption = (AccountOption) e.Item;
 			// Close the popup before pushing SetaPin, so the PIN page opens on the underlying
 			// navigation stack rather than behind the popup.
 			PopupNavigation.Instance.PopAsync(true);
-			base.Navigation.PushAsync((Page) new SetaPin(true, accOption, true, _isOneClick, GaldeVo.WaxWallet.Enums.RedirectTo.Splash, null), true);
+			base.Navigation.PushAsync(new SetaPin(true, accOption, true, _isOneClick, GaldeVo.WaxWallet.Enums.RedirectTo.Splash, null), true);
 		}
 	}
 }
