@@ -20,7 +20,6 @@ namespace GaldeVo.WaxWallet.Views
             InitializeComponent();
             ViewModel = new ExternalSigninViewModel(this);
             BindingContext = ViewModel;
-            var tapGestureRecognizer = new TapGestureRecognizer();
         }
 
         protected override async void OnAppearing()
