@@ -5,6 +5,7 @@ using Xamarin.Forms.Xaml;
 
 using Rg.Plugins.Popup.Services;
 
+using GaldeVo.WaxWallet.Interfaces;
 using GaldeVo.WaxWallet.Models;
 using GaldeVo.WaxWallet.Services;
 using GaldeVo.WaxWallet.ViewModels;
@@ -12,13 +13,13 @@ using GaldeVo.WaxWallet.ViewModels;
 namespace GaldeVo.WaxWallet.Views 
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class ConfirmPin : ContentPage, GaldeVo.WaxWallet.Interfaces.IFillPoints, GaldeVo.WaxWallet.Interfaces.IClearPoints
+    public partial class ConfirmPin : ContentPage, IFillPoints, IClearPoints
     {
         /// <summary>
         /// Created in the constructor and used as the binding context; OnAppearing reads its flags,
         /// account and PIN list from here.
         /// </summary>
-        protected GaldeVo.WaxWallet.ViewModels.ConfirmPinViewModel ViewModel { get; set; }
+        protected ConfirmPinViewModel ViewModel { get; set; }
         Color coloredDot;
 
 
@@ -30,7 +31,7 @@ namespace GaldeVo.WaxWallet.Views
             // "Light" key is missing, the constructor throws before the view model exists.
             coloredDot = (Color)Application.Current.Resources["Light"];
 
-            ViewModel = new GaldeVo.WaxWallet.ViewModels.ConfirmPinViewModel(this, isCreate, pin, account, isOnClick);
+            ViewModel = new ConfirmPinViewModel(this, isCreate, pin, account, isOnClick);
             BindingContext = ViewModel;
 
         }

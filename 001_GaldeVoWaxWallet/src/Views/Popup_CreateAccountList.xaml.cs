@@ -1,4 +1,6 @@
+using GaldeVo.WaxWallet.Enums;
 using GaldeVo.WaxWallet.Models;
+using GaldeVo.WaxWallet.ViewModels;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
@@ -20,7 +22,7 @@ namespace GaldeVo.WaxWallet.Views
 			_isOneClick = isOneClick;
 			// The view model receives this page so it can act on the popup; set _isOneClick first,
 			// since the tap handler passes it on to SetaPin.
-			base.BindingContext = new GaldeVo.WaxWallet.ViewModels.CreateAccountListViewModel(this);
+			BindingContext = new CreateAccountListViewModel(this);
 			popupModalStack.Margin = new Thickness(0.0, height / 1.74, 0.0, 0.0);
 		}
 
@@ -40,7 +42,7 @@ namespace GaldeVo.WaxWallet.Views
 			// Close the popup before pushing SetaPin, so the PIN page opens on the underlying
 			// navigation stack rather than behind the popup.
 			PopupNavigation.Instance.PopAsync(true);
-			base.Navigation.PushAsync(new SetaPin(true, accOption, true, _isOneClick, GaldeVo.WaxWallet.Enums.RedirectTo.Splash, null), true);
+			Navigation.PushAsync(new SetaPin(true, accOption, true, _isOneClick, RedirectTo.Splash, null), true);
 		}
 	}
 }
