@@ -1,5 +1,5 @@
 // Stand-in for the ProgressRing plug-in (the package is not served here): a Xamarin.Forms
-// ProgressBar (the code casts it to one and sets Progress) that keeps the ring's colours, thickness
+// ProgressBar (the code sets its Progress) that keeps the ring's colours, thickness
 // and easing as set. Drawing a ring instead of a bar is visual only.
 using Xamarin.Forms;
 

@@ -299,12 +299,12 @@ namespace GaldeVo.WaxWallet.ViewModels
         /// The redirect defaults to Splash. The key details view model is kept only so it is
         /// available when the screen was opened from key details.
         /// </summary>
-        public SetPinViewModel(Views.SetaPin page, bool isFirstRun, RedirectTo redirect = RedirectTo.Splash, Home_Settings_KeyManagement_Details_ViewModel keyDetailsViewModel = null) : base(page)
+        public SetPinViewModel(Views.SetaPin page, bool isFirstRun, RedirectTo redirect = RedirectTo.Splash, Home_Settings_KeyManagement_Details_ViewModel keyManagementDetailsViewModel = null) : base(page)
         {
             IsFirstRun = isFirstRun;
             Redirect = redirect;
 
-            KeyManagement_Details_ViewModel = keyDetailsViewModel;
+            KeyManagement_Details_ViewModel = keyManagementDetailsViewModel;
 
             ClearAppCommand = new Command(sender =>
             {
