@@ -49,24 +49,24 @@ namespace GaldeVo.WaxWallet
             }
         }
 
-        private static KeyDb _key;
+        private static KeyDb _keyDb;
         public static KeyDb KeyDb
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                if (_key == null)
+                if (_keyDb == null)
                 {
                     try
                     {
                         // Shares the account database file rather than using a separate key file.
-                        _key = new KeyDb(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "GaldeVo_AccountDB.db3"));
+                        _keyDb = new KeyDb(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "GaldeVo_AccountDB.db3"));
                     }
                     catch (Exception)
                     {
                     }
                 }
-                return _key;
+                return _keyDb;
             }
         }
 
@@ -97,8 +97,8 @@ namespace GaldeVo.WaxWallet
             get
             {
                 // Null until ActiveEndpoint is set; nothing in this class sets it.
-                return ActiveEndpoint?.Url; 
-      }
+                return ActiveEndpoint?.Url;
+            }
         }
 
         public static string CurrentChainId
@@ -189,13 +189,13 @@ namespace GaldeVo.WaxWallet
             set { if (Settings.IsRTL == value) return; Settings.IsRTL = value; OnPropertyChanged(nameof(IsRTL)); }
         }
 
-        private static bool _showUntable = true;
+        private static bool _showUpdateNotification = true;
         public static bool ShowUpdateNotification
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
-            get { return _showUntable; }
+            get { return _showUpdateNotification; }
             [MethodImpl(MethodImplOptions.NoInlining)]
-            set { _showUntable = value; }
+            set { _showUpdateNotification = value; }
         }
 
         private static CryptoExchange.ICryptoExchangeProvider _cryptoExchangeProvider;
