@@ -17,10 +17,10 @@ namespace GaldeVo.WaxWallet.ESR
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static AlTransaction ParseEsr(string esr, string accountName, string permission)
         {
-            var dynamic = new EsrReq {url = esr, account = accountName, permission = permission};
+            var body = new EsrReq {url = esr, account = accountName, permission = permission};
             var request = new RestRequest("/api/v1/graphene/parse", Method.POST);
             request.RequestFormat = DataFormat.Json;
-            request.AddJsonBody(dynamic);
+            request.AddJsonBody(body);
             string text = Client.Execute(request).Content;
             dynamic response = JsonConvert.DeserializeObject<dynamic>(text);
             var data = response.data;
