@@ -53,8 +53,6 @@ namespace GaldeVo.WaxWallet.Helpers
             {
                 Endpoint ep = null;
 
-                var message = string.Empty;
-
                 var authenticationResult = AuthenticationManager.Authenticate(AuthenticationHelper.Instance().UserName, AuthenticationHelper.Instance().Password);
 
                 // A null result or a non-success code is treated as a connection error.
