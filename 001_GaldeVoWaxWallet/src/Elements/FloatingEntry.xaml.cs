@@ -176,7 +176,7 @@ namespace GaldeVo.WaxWallet.Elements
                 lblTitle.TranslationY = transitionY;
                 // Matches titleFontSize, so an instant move ends in the same state as the animated
                 // one.
-                lblTitle.FontSize = 14;
+                lblTitle.FontSize = titleFontSize;
 
                 return Task.CompletedTask;
             }
