@@ -20,8 +20,7 @@ namespace GaldeVo.WaxWallet.ApiClient
         public static async Task<ApiResult<Endpoint>> GetActiveEndpoint(string token = "")
         {
 
-            // The path has no placeholders, so string.Format leaves it as it is.
-            return await GaldeVo.WaxWallet.Helpers.HttpHelper.Get<ApiResult<Endpoint>>(string.Format("api/AppSettings/GetActiveEndpoint"), token);
+            return await GaldeVo.WaxWallet.Helpers.HttpHelper.Get<ApiResult<Endpoint>>("api/AppSettings/GetActiveEndpoint", token);
         }
 
         /// <summary>
