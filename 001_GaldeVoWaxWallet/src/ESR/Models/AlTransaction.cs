@@ -25,13 +25,13 @@ namespace GaldeVo.WaxWallet.ESR.Models
 
                         foreach (AlAction action in _actions)
                         {
-                            var jayson = JsonConvert.SerializeObject(action.data);
+                            var json = JsonConvert.SerializeObject(action.data);
                             _toActions.Add(new AlAction
                             {
                                 account = action.account,
                                 authorization = action.authorization,
                                 name = action.name,
-                                data = JsonConvert.DeserializeObject<Dictionary<string, string>>(jayson)
+                                data = JsonConvert.DeserializeObject<Dictionary<string, string>>(json)
                             });
                         }
                         return _toActions;
@@ -53,14 +53,14 @@ namespace GaldeVo.WaxWallet.ESR.Models
                     _actions = value;
                     foreach (var action in value)
                     {
-                        string jayson = JsonConvert.SerializeObject(action.data);
+                        string json = JsonConvert.SerializeObject(action.data);
 
                         base.actions.Add(new EosSharp.Core.Api.v1.Action()
                         {
                             account = action.account,
                             authorization = action.authorization,
                             name = action.name,
-                            data = JsonConvert.DeserializeObject<Dictionary<string, string>>(jayson)
+                            data = JsonConvert.DeserializeObject<Dictionary<string, string>>(json)
                         });
                         
                     }
