@@ -81,7 +81,7 @@ namespace GaldeVo.WaxWallet.Helpers
         /// Errors are swallowed after reporting, so callers cannot tell a failed put from a
         /// successful one.
         /// </summary>
-        public static async Task Put<T>(string url, T stringValue)
+        public static async Task Put<T>(string url, T contentValue)
         {
             try
             {
@@ -91,7 +91,7 @@ namespace GaldeVo.WaxWallet.Helpers
                     // against it.
                     client.BaseAddress = new Uri(BaseAddress);
 
-                    var content = new StringContent(JsonConvert.SerializeObject(stringValue), Encoding.UTF8, "application/json");
+                    var content = new StringContent(JsonConvert.SerializeObject(contentValue), Encoding.UTF8, "application/json");
 
                     var response = await client.PutAsync(url, content);
 
