@@ -83,9 +83,9 @@ namespace GaldeVo.WaxWallet.Models
 
                     // Keeps only digits and dots, so the token symbol and any minus sign are
                     // dropped before an invariant-culture parse.
-                    double amountNp = double.Parse(new string(eosResult.Where(c => char.IsDigit(c) || c == '.').ToArray()),
+                    double amount = double.Parse(new string(eosResult.Where(c => char.IsDigit(c) || c == '.').ToArray()),
                            NumberStyles.Currency, CultureInfo.InvariantCulture);
-                    Balance = amountNp;
+                    Balance = amount;
                 }
                 catch (System.Exception e)
                 {
