@@ -5,7 +5,7 @@ using Xamarin.Forms.Xaml;
 namespace GaldeVo.WaxWallet
 {
     [DesignTimeVisible(false)]
-   public partial class MainPage : ContentPage
+    public partial class MainPage : ContentPage
     {
         /// <summary>
         /// Layout, including the gradient button, is declared in MainPage.xaml.
