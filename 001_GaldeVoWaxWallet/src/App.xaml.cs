@@ -80,7 +80,7 @@ namespace GaldeVo.WaxWallet
                 {
                     try
                     {
-                        // Shares the account database file rather than using a separate key file.
+                        // Shares the account database file rather than using a separate social account file.
                         _socialAccountDb = new SocialAccountDb(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "GaldeVo_AccountDB.db3"));
                     }
                     catch (Exception)
