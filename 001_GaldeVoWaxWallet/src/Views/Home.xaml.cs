@@ -76,10 +76,10 @@ namespace GaldeVo.WaxWallet.Views
             {
                 var walletList = await new WalletRepository().GetAllWalletsAsync();
                 // The popup receives one more than the number of stored wallets.
-                int walletListC = walletList.Count + 1;
+                int walletCount = walletList.Count + 1;
                 // The push is not awaited, so the handler ends while the popup is still animating
                 // in.
-                PopupNavigation.Instance.PushAsync(new Popup_NFT_Notification(this, walletListC), true);
+                PopupNavigation.Instance.PushAsync(new Popup_NFT_Notification(this, walletCount), true);
             };
             nftTab.GestureRecognizers.Add(nftTabtap);
 
@@ -113,8 +113,8 @@ namespace GaldeVo.WaxWallet.Views
             };
             settingsTab.GestureRecognizers.Add(settingstap);
 
-            var contractstap = new TapGestureRecognizer();
-            contractstap.Tapped += async (s, e) =>
+            var signTabtap = new TapGestureRecognizer();
+            signTabtap.Tapped += async (s, e) =>
             {
                 if (String.IsNullOrWhiteSpace(await SecureStorage.GetAsync("ACTIVE_WALLET_NAME")))
                 {
@@ -127,7 +127,7 @@ namespace GaldeVo.WaxWallet.Views
             };
             // The sign tab's tap leads to the Explore content; a tap on its scan icon opens the
             // Sign content.
-            signTab.GestureRecognizers.Add(contractstap);
+            signTab.GestureRecognizers.Add(signTabtap);
             signTab_icon.GestureRecognizers.Add(new TapGestureRecognizer { Command = new Command(() => SwitchTab("Sign")) });
 
             var walletSwitchertap = new TapGestureRecognizer();
@@ -197,14 +197,14 @@ namespace GaldeVo.WaxWallet.Views
                     // TLOS" gives 12.5, read with the invariant culture like the price above.
                     // IndexOf returns -1 when there is no space, and Substring then throws, so all
                     // four fields need that form.
-                    var str = Math.Round(Convert.ToDouble(balanceObj.TelosMain.Substring(0, balanceObj.TelosMain.IndexOf(" ")), CultureInfo.InvariantCulture)
+                    var totalBalance = Math.Round(Convert.ToDouble(balanceObj.TelosMain.Substring(0, balanceObj.TelosMain.IndexOf(" ")), CultureInfo.InvariantCulture)
                         + Convert.ToDouble(balanceObj.TelosStaked.Substring(0, balanceObj.TelosStaked.IndexOf(" ")), CultureInfo.InvariantCulture) + Convert.ToDouble(balanceObj.TelosUnStaked.Substring(0, balanceObj.TelosUnStaked.IndexOf(" ")), CultureInfo.InvariantCulture)
                         + Convert.ToDouble(balanceObj.TelosVoteStaked.Substring(0, balanceObj.TelosVoteStaked.IndexOf(" ")), CultureInfo.InvariantCulture), 5);
 
                     // Worked example: a total of 12.5 tokens at a stored price of 0.2 gives 2.5,
                     // shown as "2.5". The format drops trailing zeros and has no "$", unlike the
                     // "$0.00" default kept when no balance object exists.
-                    value = tlosPrice * Convert.ToDecimal(str);
+                    value = tlosPrice * Convert.ToDecimal(totalBalance);
                     amountStr = value.ToString("0.######");
                 }
 
