@@ -499,7 +499,7 @@ namespace GaldeVo.WaxWallet.Views
 		//	Access: Protected
 		protected override bool OnBackButtonPressed()
 		{
-			if (ActiveTab == $"Wallet")
+			if (ActiveTab == "Wallet")
 			{
 				// Closing the main window of the current process stands in for exiting the app
 				// when the wallet list is already showing; on a phone it does nothing, so the
@@ -510,7 +510,7 @@ namespace GaldeVo.WaxWallet.Views
 			}
 			else
 			{
-				SwitchTab($"Wallet");
+				SwitchTab("Wallet");
 			}
 			// Returning true marks the tab switch as handled, so the platform runs no back
 			// navigation of its own.

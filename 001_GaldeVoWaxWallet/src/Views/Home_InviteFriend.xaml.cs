@@ -25,7 +25,7 @@ namespace GaldeVo.WaxWallet.Views
             {
                 await Share.RequestAsync(new ShareTextRequest
                 {
-                    Uri = $"https://waxnetwork.site/wax/arabiaWallet/download.php",
+                    Uri = "https://waxnetwork.site/wax/arabiaWallet/download.php",
                     Title = "Share Arabia Wallet"
                 });
             }
