@@ -28,17 +28,17 @@ namespace GaldeVo.WaxWallet.Views
             ViewModel = new Home_Settings_ViewModel(ParentPage);
             this.BindingContext = ViewModel;
 
-            var tGReg = new TapGestureRecognizer();
-            tGReg.Tapped += (s, e) =>
+            var keyManagementTap = new TapGestureRecognizer();
+            keyManagementTap.Tapped += (s, e) =>
             {
                 // Key management is reached only through the PIN page, which then redirects to it,
                 // so keys never open without a PIN prompt.
                 Navigation.PushAsync(new SetaPin(false, null, false, false, RedirectTo.KeyManagement, null));
             };
-            KeyManagementBtn.GestureRecognizers.Add(tGReg);
+            KeyManagementBtn.GestureRecognizers.Add(keyManagementTap);
 
-            var tGReg2 = new TapGestureRecognizer();
-            tGReg2.Tapped += (s, e) =>
+            var supportTap = new TapGestureRecognizer();
+            supportTap.Tapped += (s, e) =>
             {
                 try
                 {
@@ -52,10 +52,10 @@ namespace GaldeVo.WaxWallet.Views
                     Plugin.Toast.CrossToastPopUp.Current.ShowToastMessage("Unable to send email!", Plugin.Toast.Abstractions.ToastLength.Short);
                 }
             };
-            SupportBtn.GestureRecognizers.Add(tGReg2);
+            SupportBtn.GestureRecognizers.Add(supportTap);
 
-            var tGReg3 = new TapGestureRecognizer();
-            tGReg3.Tapped += (s, e) =>
+            var joinDiscTap = new TapGestureRecognizer();
+            joinDiscTap.Tapped += (s, e) =>
             {
                 try
                 {
@@ -66,10 +66,10 @@ namespace GaldeVo.WaxWallet.Views
                     Device.OpenUri(new Uri("https://discord.gg/invite-code", true));
                 }
             };
-            JoinDiscBtn.GestureRecognizers.Add(tGReg3);
+            JoinDiscBtn.GestureRecognizers.Add(joinDiscTap);
 
-            var tGReg4 = new TapGestureRecognizer();
-            tGReg4.Tapped += (s, e) =>
+            var rateTap = new TapGestureRecognizer();
+            rateTap.Tapped += (s, e) =>
             {
                 try
                 {
@@ -84,15 +84,15 @@ namespace GaldeVo.WaxWallet.Views
                 }
 
             };
-            RateBtn.GestureRecognizers.Add(tGReg4);
+            RateBtn.GestureRecognizers.Add(rateTap);
 
-            var tGReg6 = new TapGestureRecognizer();
-            tGReg6.Tapped += (s, e) =>
+            var languageTap = new TapGestureRecognizer();
+            languageTap.Tapped += (s, e) =>
             {
                 // The tapped view is passed as the command parameter.
                 ViewModel.LanguagesCommand.Execute(s);
             };
-            languagePanel.GestureRecognizers.Add(tGReg6);
+            languagePanel.GestureRecognizers.Add(languageTap);
         }
 
         /// <summary>
