@@ -208,7 +208,7 @@ namespace GaldeVo.WaxWallet.Views
         /// resolves the text from Text alone and never reads the provider.
         /// </summary>
         private static string Translate(string key) {
-            return (string)((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null);
+            return (string)new TranslateExtension { Text = key }.ProvideValue(null);
         }
 
         private static Color StaticColor(string key) {
@@ -231,7 +231,7 @@ namespace GaldeVo.WaxWallet.Views
             await Xamarin.Essentials.Clipboard.SetTextAsync(pubKeyLbl.Text);
             if (Xamarin.Essentials.Clipboard.HasText)
             {
-                string text = await Xamarin.Essentials.Clipboard.GetTextAsync();
+                await Xamarin.Essentials.Clipboard.GetTextAsync();
                 CrossToastPopUp.Current.ShowToastMessage(Translator.Translate("copied_to_clipboard"), ToastLength.Short);
             }
         }
@@ -257,7 +257,7 @@ namespace GaldeVo.WaxWallet.Views
             await Xamarin.Essentials.Clipboard.SetTextAsync(privKeyLbl.Text);
             if (Xamarin.Essentials.Clipboard.HasText)
             {
-                string text = await Xamarin.Essentials.Clipboard.GetTextAsync();
+                await Xamarin.Essentials.Clipboard.GetTextAsync();
                 CrossToastPopUp.Current.ShowToastMessage(Translator.Translate("copied_to_clipboard"), ToastLength.Short);
             }
         }
