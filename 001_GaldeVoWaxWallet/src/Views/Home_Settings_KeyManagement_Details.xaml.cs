@@ -35,8 +35,8 @@ namespace GaldeVo.WaxWallet.Views
             BindingContext = ViewModel;
             this.Translator = DependencyService.Get<ITranslator>();
 
-            var tap = new TapGestureRecognizer();
-            tap.Tapped += async (s, e) =>
+            var pubKeyTap = new TapGestureRecognizer();
+            pubKeyTap.Tapped += async (s, e) =>
             {
                 // Copies whatever the label displays at tap time, so the clipboard matches what
                 // the user sees.
@@ -46,15 +46,15 @@ namespace GaldeVo.WaxWallet.Views
                 UserDialogs.ShowToast(this.Translator.Get("Ui-Text-Copied", "Copied!"));
             };
 
-            pubKeyLbl.GestureRecognizers.Add(tap);
-            var tap2 = new TapGestureRecognizer();
-            tap2.Tapped += async (s, e) =>
+            pubKeyLbl.GestureRecognizers.Add(pubKeyTap);
+            var privKeyTap = new TapGestureRecognizer();
+            privKeyTap.Tapped += async (s, e) =>
             {
                 await Clipboard.SetTextAsync(privKeyLbl.Text);
                 UserDialogs.ShowToast(this.Translator.Get("Ui-Text-Copied", "Copied!"));
             };
 
-            privKeyLbl.GestureRecognizers.Add(tap2);
+            privKeyLbl.GestureRecognizers.Add(privKeyTap);
         }
 
         /// <summary>
