@@ -134,7 +134,7 @@ namespace GaldeVo.WaxWallet.Views
             assetImage.Source = ImageSource.FromStream(() => new System.IO.MemoryStream(buffer));
         }
 
-		private sealed partial class az
+		private sealed partial class RowTemplate
 		{
 			/// <summary>
 			/// Builds one list row as a ViewCell; the shared resource lookups throw if
