@@ -86,8 +86,8 @@ namespace GaldeVo.WaxWallet.Views
 
                     // The response body is read for its "name" and "what" fields, else its code and
                     // message.
-                    var objResponse2 = ex.ContentJson();
-                    CrossToastPopUp.Current.ShowToastMessage($"Transaction Bailed! message: {objResponse2.name ?? objResponse2.code}, message: {objResponse2.what ?? objResponse2.message}");
+                    var content = ex.ContentJson();
+                    CrossToastPopUp.Current.ShowToastMessage($"Transaction Bailed! message: {content.name ?? content.code}, message: {content.what ?? content.message}");
                 }
                 catch (Exception ex)
                 {
