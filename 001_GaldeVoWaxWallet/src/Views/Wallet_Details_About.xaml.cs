@@ -57,7 +57,7 @@ namespace GaldeVo.WaxWallet.Views
             detail_link.GestureRecognizers.Add(gestureRecognizer);
         }
 
-        private async Task< Stat> GetStat()
+        private async Task<Stat> GetStat()
         {
             Stat stat = new Stat();
             // The work runs on a pool thread and is awaited, so the caller's thread is not blocked.
