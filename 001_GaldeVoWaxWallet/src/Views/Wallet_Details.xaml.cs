@@ -28,9 +28,9 @@ namespace GaldeVo.WaxWallet.Views
             ViewModel = new WalletDetailsViewModel(this) { AccountName = App.CurrentAccount.AccountName, Wallet = wallet };
             BindingContext = ViewModel;
 
-            var tabbsTap = new TapGestureRecognizer();
-            tabbsTap.Tapped += (s, e) => { ViewModel.TransactionListCommand.Execute(null); };
-            transactionsBtn.GestureRecognizers.Add(tabbsTap);
+            var transactionsTap = new TapGestureRecognizer();
+            transactionsTap.Tapped += (s, e) => { ViewModel.TransactionListCommand.Execute(null); };
+            transactionsBtn.GestureRecognizers.Add(transactionsTap);
 
             var aboutTap = new TapGestureRecognizer();
             aboutTap.Tapped += (s, e) => { ViewModel.AboutCommand.Execute(null); };
