@@ -41,10 +41,10 @@ namespace GaldeVo.WaxWallet.Views
         {
             try
             {
-                var storageAllowed = await Plugin.Permissions.CrossPermissions.Current.CheckPermissionStatusAsync(Permission.Storage);
+                var storagePermission = await Plugin.Permissions.CrossPermissions.Current.CheckPermissionStatusAsync(Permission.Storage);
                 // Only a Denied status triggers a permission request. Any other status, including
                 // Granted or Unknown, goes straight to sharing in the else branch.
-                if (storageAllowed == PermissionStatus.Denied)
+                if (storagePermission == PermissionStatus.Denied)
                 {
                     var storageResult = await Plugin.Permissions.CrossPermissions.Current.RequestPermissionsAsync(Permission.Storage);
                     var storageStatus = storageResult.FirstOrDefault();
