@@ -110,7 +110,7 @@ namespace GaldeVo.WaxWallet.Views
 
         void ViewOnExplorer_Clicked(object sender, EventArgs e)
         {
-            Device.OpenUri(new Uri(string.Format("https://wax.atomichub.io/explorer/asset/{0}", Asset.Asset_Id)));
+            Device.OpenUri(new Uri(string.Format(Constants.ConstantsManager.ATOMIC_ASSETS_EXPLORER, Asset.Asset_Id)));
         }
 
         public NFT_Details()
