@@ -35,8 +35,8 @@ namespace GaldeVo.WaxWallet.Views
             BindingContext = ViewModel;
             this.Translator = DependencyService.Get<ITranslator>();
 
-            var tap = new TapGestureRecognizer();
-            tap.Tapped += async (s, e) =>
+            var pubKeyTap = new TapGestureRecognizer();
+            pubKeyTap.Tapped += async (s, e) =>
             {
                 // Copies whatever the label displays at tap time, so the clipboard matches what
                 // the user sees.
@@ -46,15 +46,15 @@ namespace GaldeVo.WaxWallet.Views
                 UserDialogs.ShowToast(this.Translator.Get("Ui-Text-Copied", "Copied!"));
             };
 
-            pubKeyLbl.GestureRecognizers.Add(tap);
-            var tap2 = new TapGestureRecognizer();
-            tap2.Tapped += async (s, e) =>
+            pubKeyLbl.GestureRecognizers.Add(pubKeyTap);
+            var privKeyTap = new TapGestureRecognizer();
+            privKeyTap.Tapped += async (s, e) =>
             {
                 await Clipboard.SetTextAsync(privKeyLbl.Text);
                 UserDialogs.ShowToast(this.Translator.Get("Ui-Text-Copied", "Copied!"));
             };
 
-            privKeyLbl.GestureRecognizers.Add(tap2);
+            privKeyLbl.GestureRecognizers.Add(privKeyTap);
         }
 
         /// <summary>
@@ -208,7 +208,7 @@ namespace GaldeVo.WaxWallet.Views
         /// resolves the text from Text alone and never reads the provider.
         /// </summary>
         private static string Translate(string key) {
-            return (string)((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null);
+            return (string)new TranslateExtension { Text = key }.ProvideValue(null);
         }
 
         private static Color StaticColor(string key) {
@@ -231,7 +231,7 @@ namespace GaldeVo.WaxWallet.Views
             await Xamarin.Essentials.Clipboard.SetTextAsync(pubKeyLbl.Text);
             if (Xamarin.Essentials.Clipboard.HasText)
             {
-                string text = await Xamarin.Essentials.Clipboard.GetTextAsync();
+                await Xamarin.Essentials.Clipboard.GetTextAsync();
                 CrossToastPopUp.Current.ShowToastMessage(Translator.Translate("copied_to_clipboard"), ToastLength.Short);
             }
         }
@@ -257,7 +257,7 @@ namespace GaldeVo.WaxWallet.Views
             await Xamarin.Essentials.Clipboard.SetTextAsync(privKeyLbl.Text);
             if (Xamarin.Essentials.Clipboard.HasText)
             {
-                string text = await Xamarin.Essentials.Clipboard.GetTextAsync();
+                await Xamarin.Essentials.Clipboard.GetTextAsync();
                 CrossToastPopUp.Current.ShowToastMessage(Translator.Translate("copied_to_clipboard"), ToastLength.Short);
             }
         }

@@ -110,7 +110,7 @@ namespace GaldeVo.WaxWallet.Views
 
         void ViewOnExplorer_Clicked(object sender, EventArgs e)
         {
-            Device.OpenUri(new Uri(string.Format("https://wax.atomichub.io/explorer/asset/{0}", Asset.Asset_Id)));
+            Device.OpenUri(new Uri(string.Format(Constants.ConstantsManager.ATOMIC_ASSETS_EXPLORER, Asset.Asset_Id)));
         }
 
         public NFT_Details()
@@ -134,7 +134,7 @@ namespace GaldeVo.WaxWallet.Views
             assetImage.Source = ImageSource.FromStream(() => new System.IO.MemoryStream(buffer));
         }
 
-		private sealed partial class az
+		private sealed partial class RowTemplate
 		{
 			/// <summary>
 			/// Builds one list row as a ViewCell; the shared resource lookups throw if

@@ -57,7 +57,7 @@ namespace GaldeVo.WaxWallet.Views
             detail_link.GestureRecognizers.Add(gestureRecognizer);
         }
 
-        private async Task< Stat> GetStat()
+        private async Task<Stat> GetStat()
         {
             Stat stat = new Stat();
             // The work runs on a pool thread and is awaited, so the caller's thread is not blocked.
@@ -86,8 +86,8 @@ namespace GaldeVo.WaxWallet.Views
 
                     // The response body is read for its "name" and "what" fields, else its code and
                     // message.
-                    var objResponse2 = ex.ContentJson();
-                    CrossToastPopUp.Current.ShowToastMessage($"Transaction Bailed! message: {objResponse2.name ?? objResponse2.code}, message: {objResponse2.what ?? objResponse2.message}");
+                    var content = ex.ContentJson();
+                    CrossToastPopUp.Current.ShowToastMessage($"Transaction Bailed! message: {content.name ?? content.code}, message: {content.what ?? content.message}");
                 }
                 catch (Exception ex)
                 {
