@@ -12,7 +12,6 @@ using Syncfusion.Licensing;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
 using Xamarin.Essentials;
-using System.Runtime.CompilerServices;
 using GaldeVo.WaxWallet.Helpers;
 using GaldeVo.WaxWallet.ApiClient;
 using System.Collections.Generic;
@@ -26,7 +25,6 @@ namespace GaldeVo.WaxWallet
         private static AccountDb _accountDb;
         public static AccountDb Database
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 // Lazy creation is not locked, so two threads reaching this at once can each build
@@ -52,7 +50,6 @@ namespace GaldeVo.WaxWallet
         private static KeyDb _keyDb;
         public static KeyDb KeyDb
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 if (_keyDb == null)
@@ -73,7 +70,6 @@ namespace GaldeVo.WaxWallet
         private static SocialAccountDb _socialAccountDb;
         public static SocialAccountDb SocialAccDb
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 if (_socialAccountDb == null)
@@ -93,7 +89,6 @@ namespace GaldeVo.WaxWallet
 
         public static string CurrentAPI
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 // Null until ActiveEndpoint is set; nothing in this class sets it.
@@ -103,7 +98,6 @@ namespace GaldeVo.WaxWallet
 
         public static string CurrentChainId
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 return Constants.ConstantsManager.MAIN_CHAIN_ID;
@@ -112,7 +106,6 @@ namespace GaldeVo.WaxWallet
 
         public static string CurrentAccountCreatorApi
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 return Settings.AccountCreatorApi;
@@ -121,7 +114,6 @@ namespace GaldeVo.WaxWallet
 
         public static string CurrentAccountCreatorSocialApi
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 return Settings.AccountCreatorSocialApi;
@@ -130,7 +122,6 @@ namespace GaldeVo.WaxWallet
 
         public static string CurrentAuthApi
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 return Settings.AuthApi;
@@ -139,7 +130,6 @@ namespace GaldeVo.WaxWallet
 
         public static string CurrentGetAccountByImeiApi
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 return "https://accounts.wallet.example/imei/";
@@ -148,7 +138,6 @@ namespace GaldeVo.WaxWallet
 
         public static string CurrentBlockchainExplorer
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 return "https://explorer.wallet.example/";
@@ -158,55 +147,43 @@ namespace GaldeVo.WaxWallet
         private static AccountModel _currentAccount;
         public static AccountModel CurrentAccount
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return _currentAccount; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { _currentAccount = value; }
         }
 
         private static Endpoint _activeEndpoint;
         public static Endpoint ActiveEndpoint
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return _activeEndpoint; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { _activeEndpoint = value; }
         }
 
         public string Language
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return Settings.Language; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { if (Settings.Language == value) return; Settings.Language = value; OnPropertyChanged(nameof(Language)); }
         }
 
         public bool IsRTL
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return Settings.IsRTL; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { if (Settings.IsRTL == value) return; Settings.IsRTL = value; OnPropertyChanged(nameof(IsRTL)); }
         }
 
         private static bool _showUpdateNotification = true;
         public static bool ShowUpdateNotification
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return _showUpdateNotification; }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { _showUpdateNotification = value; }
         }
 
         private static CryptoExchange.ICryptoExchangeProvider _cryptoExchangeProvider;
         public static CryptoExchange.ICryptoExchangeProvider CryptoExchange
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 return _cryptoExchangeProvider;
             }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
                 _cryptoExchangeProvider = value;
@@ -220,7 +197,6 @@ namespace GaldeVo.WaxWallet
 
         public static Func<IEnumerable<string>> JailBreaks;
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static string GetJailBreakAlertMessage()
         {
             // Both delegates are filled in from outside this class; until both are set the check
@@ -232,14 +208,12 @@ namespace GaldeVo.WaxWallet
             return IsJailBroken() ? String.Join(", ", JailBreaks()) : null;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool IsConnected()
         {
             // Only full internet access counts; local-only or constrained access returns false.
             return Connectivity.NetworkAccess == NetworkAccess.Internet;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public App()
         {
             // The licence is registered before InitializeComponent and any page is built, so
@@ -287,19 +261,16 @@ namespace GaldeVo.WaxWallet
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         protected override void OnStart()
         {
             // Handle when your app starts
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         protected override void OnSleep()
         {
             // Handle when your app sleeps
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         protected override void OnResume()
         {
             // Handle when your app resumes

@@ -5,7 +5,6 @@ using Newtonsoft.Json;
 
 namespace GaldeVo.WaxWallet.ESR
 {
-    using System.Runtime.CompilerServices;
     using RestSharp;
 
     public class EsrParser
@@ -14,7 +13,6 @@ namespace GaldeVo.WaxWallet.ESR
 
         public static RestClient Client => _client ?? (_client = new RestClient(GaldeVo.WaxWallet.Helpers.Settings.EsrParseApi));
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static AlTransaction ParseEsr(string esr, string accountName, string permission)
         {
             var body = new EsrReq {url = esr, account = accountName, permission = permission};

@@ -10,7 +10,6 @@ using GaldeVo.WaxWallet.Helpers;
 using RestSharp.Extensions;
 using System.Net;
 using Xamarin.Essentials;
-using System.Runtime.CompilerServices;
 
 namespace GaldeVo.WaxWallet.Views
 {
@@ -141,7 +140,6 @@ namespace GaldeVo.WaxWallet.Views
 			/// PrimaryColor, WhiteTextColor or GrayTextColor is missing from
 			/// Application.Current.Resources.
 			/// </summary>
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			internal object LoadDataTemplate()
 			{
 				StackLayout stackLayout = new StackLayout();

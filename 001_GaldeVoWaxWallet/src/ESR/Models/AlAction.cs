@@ -1,13 +1,12 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.Runtime.CompilerServices;
 using EosSharp.Core.Api.v1;
 
 namespace GaldeVo.WaxWallet.ESR.Models
 {
     public class AlAction : EosSharp.Core.Api.v1.Action
     {
-        public new System.Collections.Generic.Dictionary<string, string> data { [MethodImpl(MethodImplOptions.NoInlining)] get; [MethodImpl(MethodImplOptions.NoInlining)] set; }
+        public new System.Collections.Generic.Dictionary<string, string> data { get; set; }
     }
 }

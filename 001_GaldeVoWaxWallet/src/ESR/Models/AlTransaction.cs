@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.Runtime.CompilerServices;
 using GaldeVo.WaxWallet.Dependencies;
 using EosSharp.Core.Api.v1;
 using Newtonsoft.Json;
@@ -15,7 +14,6 @@ namespace GaldeVo.WaxWallet.ESR.Models
 
         public new List<AlAction> actions
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get {
                 try
                 {
@@ -46,7 +44,6 @@ namespace GaldeVo.WaxWallet.ESR.Models
                 }
                 
             }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set {
                 try
                 {
@@ -74,9 +71,8 @@ namespace GaldeVo.WaxWallet.ESR.Models
         }
 
 
-        public ICrashLogger CrashLogger { [MethodImpl(MethodImplOptions.NoInlining)] get; [MethodImpl(MethodImplOptions.NoInlining)] set; }
+        public ICrashLogger CrashLogger { get; set; }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public AlTransaction()
         {
             CrashLogger = DependencyService.Get<ICrashLogger>();
