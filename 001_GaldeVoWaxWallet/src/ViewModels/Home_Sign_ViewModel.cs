@@ -58,9 +58,9 @@ namespace GaldeVo.WaxWallet.ViewModels
             SignTrxs = new ObservableCollection<SignTrx>();
             TrxReady = false;
 
-            ScanQrCommand = new RelayCommand(new System.Action(async () => await ScanQrAction()), new System.Func<bool>(CanScanQr));
-            ConfirmCommand = new RelayCommand(new System.Action(async () => await ConfirmAction()), new System.Func<bool>(CanConfirm));
-            CancelCommand = new RelayCommand(new System.Action(() => { TrxReady = false; }), new System.Func<bool>(CanCancel));
+            ScanQrCommand = new RelayCommand(async () => await ScanQrAction(), CanScanQr);
+            ConfirmCommand = new RelayCommand(async () => await ConfirmAction(), CanConfirm);
+            CancelCommand = new RelayCommand(() => { TrxReady = false; }, CanCancel);
 
         }
 
@@ -84,7 +84,7 @@ namespace GaldeVo.WaxWallet.ViewModels
                 {
                     // Signs and broadcasts the parsed request; the result is not read, only
                     // success or an exception matters.
-                    var result = await EosClient.Eos.CreateTransaction(Transaction);
+                    await EosClient.Eos.CreateTransaction(Transaction);
                     await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PushAsync(new Popup_CreateTransaction_CompleteMessage(), true);
                     TrxReady = false;
                 }
