@@ -154,13 +154,13 @@ namespace GaldeVo.WaxWallet.ViewModels
 
                 if (item == translator.Translate("removeAccountQuestion"))
                 {
-                    var result = await App.Current.MainPage.DisplayAlert(translator.Translate("removeAccountQuestion"), translator.Translate("removeAccountDetailedQuestion"), translator.Translate("yes"), translator.Translate("cancel"));
-                    if (result)
+                    var confirmed = await App.Current.MainPage.DisplayAlert(translator.Translate("removeAccountQuestion"), translator.Translate("removeAccountDetailedQuestion"), translator.Translate("yes"), translator.Translate("cancel"));
+                    if (confirmed)
                     {
                         // Removal needs two confirmations in a row, and cancelling either one
                         // leaves the account untouched.
-                        var result2 = await App.Current.MainPage.DisplayAlert(translator.Translate("removeAccountWarning"), translator.Translate("removeAccountDetailedWarning"), translator.Translate("yes"), translator.Translate("cancel"));
-                        if (result2)
+                        var confirmedAgain = await App.Current.MainPage.DisplayAlert(translator.Translate("removeAccountWarning"), translator.Translate("removeAccountDetailedWarning"), translator.Translate("yes"), translator.Translate("cancel"));
+                        if (confirmedAgain)
                         {
                             // The passcode entry is keyed per account ID, so it is cleared before
                             // the database row is deleted and the app window is closed.
