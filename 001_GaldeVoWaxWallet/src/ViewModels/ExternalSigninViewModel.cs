@@ -53,7 +53,7 @@ namespace GaldeVo.WaxWallet.ViewModels
                 // Linked accounts are removed before navigating, so the import/register page
                 // starts with none stored.
                 await App.SocialAccDb.DeleteAllAccountsAsync();
-                await _page.Navigation.PushAsync((Page)new ImportRegister());
+                await _page.Navigation.PushAsync(new ImportRegister());
                 IsBusy = false;
             }
             catch (Exception ex)
