@@ -329,8 +329,8 @@ namespace GaldeVo.WaxWallet.ViewModels
             }
             catch (EosSharp.Core.Exceptions.ApiErrorException ex)
             {
-                CrashLogger.SetCustomKey("error_name", ex.error?.name);
-                CrashLogger.SetCustomKey("error_what", ex.error?.what);
+                CrashLogger.SetCustomKey(ICrashLogger.EOS_ERROR_NAME, ex.error?.name);
+                CrashLogger.SetCustomKey(ICrashLogger.EOS_ERROR_WHAT, ex.error?.what);
 
                 // Detail keys are numbered from 1: error_detail_1, error_detail_2, and so on.
                 var index = 0;
