@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using System.Windows.Input;
 
@@ -40,25 +39,18 @@ namespace GaldeVo.WaxWallet.ViewModels
 
         public AccountOption AccountOption
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return _accountOption; }
-
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { _accountOption = value; }
         }
 
         public AccountModel Account
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return _account; }
-
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { _account = value; }
         }
 
         public bool IsCreateEnabled
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 return Account.AccountName.Length == 12;
@@ -67,28 +59,19 @@ namespace GaldeVo.WaxWallet.ViewModels
 
         public ICommand BackCommand
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return _backCommand; }
-
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { _backCommand = value; }
         }
 
         public RelayCommand CreateAccountCommand
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return _createAccountCommand; }
-
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { _createAccountCommand = value; }
         }
 
         public ITranslator Translator
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get { return _translator; }
-
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set { _translator = value; }
         }
 
@@ -96,7 +79,6 @@ namespace GaldeVo.WaxWallet.ViewModels
 
         #region Constructors
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public CreateAccountViewModel(
             Page page,
             AccountOption accountOption,
@@ -132,7 +114,6 @@ namespace GaldeVo.WaxWallet.ViewModels
 
         #region Methods
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private bool CanCreateAccount()
         {
             var result = false;
@@ -143,7 +124,6 @@ namespace GaldeVo.WaxWallet.ViewModels
             return result;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         protected override void IsBusyChanged()
         {
             base.IsBusyChanged();
@@ -153,7 +133,6 @@ namespace GaldeVo.WaxWallet.ViewModels
             CreateAccountCommand?.RaiseCanExecuteChanged();
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private async Task CreateAccountAction()
         {
             try
@@ -303,7 +282,6 @@ namespace GaldeVo.WaxWallet.ViewModels
             IsBusy = false;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private async Task CreateAccount()
         {
             try
@@ -377,7 +355,6 @@ namespace GaldeVo.WaxWallet.ViewModels
             await importAccountViewModel.ImportAccountAction();
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void BackAction()
         {
             try
