@@ -1,10 +1,8 @@
-#pragma warning disable
 using GaldeVo.WaxWallet.Models;
 using GaldeVo.WaxWallet.ViewModels;
 using GaldeVo.WaxWallet;
 using GaldeVo.WaxWallet.ViewModels.Core;
-                using System.Collections.Generic ;
-using System.Runtime.CompilerServices;
+using System.Collections.Generic;
 using RuntimeSupport;
 
 namespace GaldeVo.WaxWallet.ViewModels
@@ -18,7 +16,6 @@ namespace GaldeVo.WaxWallet.ViewModels
 		readonly List<Token> _tokensList;
 		public List<Token> TokensList => _tokensList;
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public CreateTransaction_SelectToken_ViewModel(Xamarin.Forms.Page page) : base(page)
 		{
             // The one token starts Active with its amount formatted from zero, so it reads as
@@ -30,4 +27,3 @@ namespace GaldeVo.WaxWallet.ViewModels
 		}
 	}
 }
-#pragma warning restore
