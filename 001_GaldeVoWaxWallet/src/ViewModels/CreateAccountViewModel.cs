@@ -116,12 +116,7 @@ namespace GaldeVo.WaxWallet.ViewModels
 
         private bool CanCreateAccount()
         {
-            var result = false;
-
-            if (!IsBusy)
-                result = true;
-
-            return result;
+            return !IsBusy;
         }
 
         protected override void IsBusyChanged()
@@ -367,7 +362,7 @@ namespace GaldeVo.WaxWallet.ViewModels
                 }
                 _page.Navigation.PopAsync();
             }
-            catch (Exception exceptions)
+            catch (Exception)
             {
                 // If the stack cannot be trimmed, a plain pop still leaves this screen.
                 try
