@@ -156,7 +156,7 @@ namespace GaldeVo.WaxWallet.ViewModels
             IsBusy = true;
 
             // The backend calls run off the UI thread. Every failure inside is caught and alerted,
-            // so line 286 always runs and re-enables the command.
+            // so the IsBusy = false below always runs and re-enables the command.
             await Task.Run(async () =>
             {
                 try
