@@ -136,10 +136,10 @@ namespace GaldeVo.WaxWallet.ViewModels
             {
                 try
                 {
-                    var ret = await EosClient.InitAsync(App.CurrentAccount.PrivateKey, App.CurrentAPI, App.CurrentChainId);
+                    var initialized = await EosClient.InitAsync(App.CurrentAccount.PrivateKey, App.CurrentAPI, App.CurrentChainId);
                     // A failed init returns before any request; the finally block below still
                     // clears IsRefreshing.
-                    if (!ret)
+                    if (!initialized)
                     {
                         await ShowAlert(Translator.Translate("Cant Initialize Transaction"), "Ok");
                         IsRefreshing = false;
