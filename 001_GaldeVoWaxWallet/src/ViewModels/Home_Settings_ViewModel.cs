@@ -85,12 +85,12 @@ namespace GaldeVo.WaxWallet.ViewModels
             // the translated names in Popup_OnItemSelected.
             if (((App)Application.Current).Language == "en")
             {
-                Popup.SetBinding(Xam.Plugin.PopupMenu.ItemsSourceProperty, nameof(ViewModel.LanguagesWithoutEnglishList), BindingMode.Default, null, null);
+                Popup.SetBinding(PopupMenu.ItemsSourceProperty, nameof(ViewModel.LanguagesWithoutEnglishList));
 
             }
             else if (((App)Application.Current).Language == "ar-EG")
             {
-                Popup.SetBinding(Xam.Plugin.PopupMenu.ItemsSourceProperty, nameof(ViewModel.LanguagesWithoutArabicList), BindingMode.Default, null, null);
+                Popup.SetBinding(PopupMenu.ItemsSourceProperty, nameof(ViewModel.LanguagesWithoutArabicList));
             }
 
             // The handler is async void in effect; exceptions from the dialog are not observed by
