@@ -64,7 +64,7 @@ namespace GaldeVo.WaxWallet.ViewModels
                 RaisePropertyChanged(nameof(RecipientAccount));
 
                 // The recipient command is re-evaluated on every keystroke so that the length rule
-                // above enables or disables it.
+                // in CanEnterReceipientAccount enables or disables it.
                 EnterRecipientAccountCommand.RaiseCanExecuteChanged();
             }
         }
