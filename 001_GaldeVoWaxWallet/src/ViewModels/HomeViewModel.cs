@@ -94,7 +94,7 @@ namespace GaldeVo.WaxWallet.ViewModels
             ViewModel = new PopupMenuViewModel(page);
             Popup = new PopupMenu { BindingContext = ViewModel };
             Popup.SetBinding(PopupMenu.ItemsSourceProperty, nameof(PopupMenuViewModel.HomeItems));
-            Popup.OnItemSelected += (sender) => Popup_OnItemSelected(sender);
+            Popup.OnItemSelected += (item) => Popup_OnItemSelected(item);
 
             Translator = DependencyService.Get<ITranslator>();
         }

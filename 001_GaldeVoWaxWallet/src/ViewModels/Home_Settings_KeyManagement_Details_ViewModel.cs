@@ -55,9 +55,9 @@ namespace GaldeVo.WaxWallet.ViewModels
 
             // Exceptions cannot escape this async handler because Popup_OnItemSelected catches
             // them and reports them to CrashLogger.
-            Popup.OnItemSelected += async (string sender) =>
+            Popup.OnItemSelected += async (string item) =>
             {
-                await Popup_OnItemSelected(sender);
+                await Popup_OnItemSelected(item);
             };
 
             SelectedAccount = selectedAccount;

@@ -95,7 +95,7 @@ namespace GaldeVo.WaxWallet.ViewModels
 
             // The handler is async void in effect; exceptions from the dialog are not observed by
             // the caller.
-            Popup.OnItemSelected += async sender => { await Popup_OnItemSelected(sender); };
+            Popup.OnItemSelected += async item => { await Popup_OnItemSelected(item); };
             _languagesCommand = new Command(sender =>
             {
                 // The popup is anchored to the command parameter, which must be the tapped View; a
