@@ -85,17 +85,17 @@ namespace GaldeVo.WaxWallet.ViewModels
             // the translated names in Popup_OnItemSelected.
             if (((App)Application.Current).Language == "en")
             {
-                Popup.SetBinding(Xam.Plugin.PopupMenu.ItemsSourceProperty, nameof(ViewModel.LanguagesWithoutEnglishList), BindingMode.Default, null, null);
+                Popup.SetBinding(PopupMenu.ItemsSourceProperty, nameof(ViewModel.LanguagesWithoutEnglishList));
 
             }
             else if (((App)Application.Current).Language == "ar-EG")
             {
-                Popup.SetBinding(Xam.Plugin.PopupMenu.ItemsSourceProperty, nameof(ViewModel.LanguagesWithoutArabicList), BindingMode.Default, null, null);
+                Popup.SetBinding(PopupMenu.ItemsSourceProperty, nameof(ViewModel.LanguagesWithoutArabicList));
             }
 
             // The handler is async void in effect; exceptions from the dialog are not observed by
             // the caller.
-            Popup.OnItemSelected += async sender => { await Popup_OnItemSelected(sender); };
+            Popup.OnItemSelected += async item => { await Popup_OnItemSelected(item); };
             _languagesCommand = new Command(sender =>
             {
                 // The popup is anchored to the command parameter, which must be the tapped View; a
