@@ -159,7 +159,7 @@ namespace GaldeVo.WaxWallet.ViewModels
                     // and the raw text.
                     dynamic content = ex.ContentJson();
 
-                    await ShowAlert(string.Format("Error messsage Code: {0}\nMessage: {1}", content.code, content.message), "Alert");
+                    await ShowAlert(string.Format("Error messsage Code: {0}\nMessage: {1}", (object)content.code, (object)content.message), "Alert");
                 }
                 catch (Exception ex)
                 {

@@ -226,7 +226,7 @@ namespace GaldeVo.WaxWallet.ViewModels
                     CrashLogger.Report(apiEx);
                     // Content is read as JSON for the code and message fields of the alert.
                     dynamic content = apiEx.ContentJson();
-                    await ShowAlert(string.Format(Translator.Translate("TRANSACTION_FAILURE"), content.code, content.message), "WAX-WALLET ERROR");
+                    await ShowAlert(string.Format(Translator.Translate("TRANSACTION_FAILURE"), (object)content.code, (object)content.message), "WAX-WALLET ERROR");
                 }
                 catch (Exception ex)
                 {
@@ -276,7 +276,7 @@ namespace GaldeVo.WaxWallet.ViewModels
                 {
                     CrashLogger.Report(apiEx);
                     dynamic content = apiEx.ContentJson();
-                    await ShowAlert(string.Format(Translator.Translate("TRANSACTION_FAILURE"), content.code, content.message), "WAX-WALLET ERROR");
+                    await ShowAlert(string.Format(Translator.Translate("TRANSACTION_FAILURE"), (object)content.code, (object)content.message), "WAX-WALLET ERROR");
                 }
                 catch (Exception ex)
                 {
@@ -336,7 +336,7 @@ namespace GaldeVo.WaxWallet.ViewModels
                 {
                     CrashLogger.Report(apiEx);
                     dynamic content = apiEx.ContentJson();
-                    await ShowAlert(string.Format(Translator.Translate("TRANSACTION_FAILURE"), content.code, content.message), "WAX-WALLET ERROR");
+                    await ShowAlert(string.Format(Translator.Translate("TRANSACTION_FAILURE"), (object)content.code, (object)content.message), "WAX-WALLET ERROR");
                 }
                 catch (Exception ex)
                 {

@@ -97,7 +97,7 @@ namespace GaldeVo.WaxWallet.ViewModels
                 {
                     CrashLogger.Report(apiEx);
                     var errorContents = apiEx.ContentJson();
-                    await ShowAlert(string.Format(Translator.Translate("exception_eos_api_exception"), errorContents.code, errorContents.error ?? errorContents.message), "generic_error_title");
+                    await ShowAlert(string.Format(Translator.Translate("exception_eos_api_exception"), (object)errorContents.code, (object)(errorContents.error ?? errorContents.message)), "generic_error_title");
                 }
                 catch (Exception ex)
                 {
