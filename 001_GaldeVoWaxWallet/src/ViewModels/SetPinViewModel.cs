@@ -293,7 +293,7 @@ namespace GaldeVo.WaxWallet.ViewModels
 
         #endregion
 
-        #region Contractors
+        #region Constructors
 
         /// <summary>
         /// The redirect defaults to Splash. The key details view model is kept only so it is
